@@ -1,0 +1,8 @@
+namespace DallaTo.ViewModels
+{
+    public class finalqr
+    {
+        public string g { get; set; }
+        public string s { get;set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DallaTo.Models
+{
+    public class AddressSuggestion
+    {
+        public string Address { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DallaTo.Models
+{
+    class MetrobusTracker
+    {
+    }
+}

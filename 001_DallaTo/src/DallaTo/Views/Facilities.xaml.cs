@@ -1,0 +1,77 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using DallaTo.Services;
+using DallaTo.ViewModels;
+
+namespace DallaTo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Facilities : ContentPage
+    {
+        FacilitiesViewModel vm;
+        public Facilities(int? tab)
+        {
+            InitializeComponent();
+
+            vm = new FacilitiesViewModel();
+            BindingContext = vm;
+
+            Button_Rail.GestureRecognizers.Add(new TapGestureRecognizer()
+            {
+                Command = new Command(() => { showtab(0); } )
+            });
+            Button_Mover.GestureRecognizers.Add(new TapGestureRecognizer()
+            {
+                Command = new Command(() => { showtab(1); })
+            });
+
+            vm.LoadListsCommand.Execute(null);
+
+            showtab(tab.Value);
+        }
+        
+        private void showtab(int tab)
+        {
+
+            RailResults.IsVisible = false;
+            MoverResults.IsVisible = false;
+            Button_RailBar.IsVisible = false;
+            Button_MoverBar.IsVisible = false;
+
+            switch (tab)
+            {
+                case 0:
+                    RailResults.IsVisible = true;
+                    Button_RailBar.IsVisible = true;
+                    DataStore.AppCounter("Elevators/Escalators", "Rail", null);
+                    AutomationProperties.SetHelpText(Button_Rail, "metrorail service updates button, active");
+                    AutomationProperties.SetHelpText(Button_Mover, "metromover service updates button");
+                    break;
+                case 1:
+                    DataStore.AppCounter("Elevators/Escalators", "Mover", null);
+                    Button_MoverBar.IsVisible = true;
+                    MoverResults.IsVisible = true;
+                    AutomationProperties.SetHelpText(Button_Rail, "metrorail service updates button");
+                    AutomationProperties.SetHelpText(Button_Mover, "metromover service updates button, active");
+                    break;
+            }
+
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // check for internet
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                Navigation.PushAsync(new ConnectionLost());
+                return;
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using DallaTo.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DallaTo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HtmlPage : ContentPage
+    {
+
+        LinkViewModel vm;
+        public HtmlPage(bool isAppforward, string title, string source, string v1 = null, string v2 = null, string v3 = null, string v4 = null, string v5 = null)
+        {
+            InitializeComponent();
+
+            thetitle.Text = title;
+
+
+            MessagingCenter.Subscribe<App>(
+                Application.Current as App,
+                "this is a pdf",
+                async (sender) =>
+                {
+                    try
+                    {
+                        if (Device.RuntimePlatform == "Android")
+                        {
+                            Device.OpenUri(new Uri(vm.Link));
+                            await Navigation.PopAsync();
+                        }
+
+                    }
+                    catch
+                    {
+
+                    }
+                  
+                });
+
+
+
+            if (isAppforward == true)
+            {
+               
+                 vm = new LinkViewModel(source, v1, v2,v3,v4,v5);
+                BindingContext = vm;
+                vm.GetTheLinkAsync();
+            }
+            else
+            {
+
+                thewebview.Source = new HtmlWebViewSource
+                {
+                    Html = source,
+                  
+                }; ;
+            }
+
+
+
+
+        }
+    }
+}

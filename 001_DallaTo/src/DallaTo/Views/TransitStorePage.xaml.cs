@@ -1,0 +1,57 @@
+using DallaTo.ViewModels;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DallaTo.Views {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TransitStorePage : ContentPage {
+
+        private string option;
+        private string add;
+        private TransitStoreViewModel vm;
+
+        private void checkLogin() {
+            try {
+                //Funcion para obtener la URL del Store
+                vm.getUrl();
+            } catch {
+            }
+        }
+
+        #region Constructor
+        public TransitStorePage(string option, string add = null) {
+            InitializeComponent();
+            Footer.ActivePage = "store";
+            this.option = option;
+            this.add = add;
+
+            BindingContext = vm = new TransitStoreViewModel(option, add);
+
+            MessagingCenter.Subscribe<App>(Xamarin.Forms.Application.Current, "Login successfull", (sender) => {
+                checkLogin();
+
+            });
+        }
+        #endregion
+
+        #region Eventos
+
+
+        protected override void OnAppearing() {
+            base.OnAppearing();
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+                Navigation.PushAsync(new ConnectionLost());
+            else
+                this.checkLogin();
+        }
+
+        private void aml(App sender) {
+            checkLogin();
+        }
+
+
+
+    }
+    #endregion
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace DallaTo.Views
+{
+    public partial class RailStation : ContentPage
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using DallaTo.CustomComponents;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace DallaTo.Views.Modal
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+
+    public partial class PendingPayment : ContentPage
+    {
+        public PendingPayment()
+        {
+            InitializeComponent();
+        }
+    }
+}
