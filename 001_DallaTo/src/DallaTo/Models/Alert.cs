@@ -1,0 +1,7 @@
+namespace DallaTo.Models
+{
+    public class Alert
+    {
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DallaTo.Models
+{
+    public enum MenuItemType
+    {
+        Browse,
+        About
+    }
+}
