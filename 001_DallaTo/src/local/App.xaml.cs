@@ -139,6 +139,17 @@ namespace DallaTo
             }
         }
 
+        public NavigationPage MenuPage
+        {
+            get
+            {
+                if (menu == null)
+                {
+                    menu = new NavigationPage(new MenuPage());
+                }
+                return menu;
+            }
+        }
 
         protected override void OnStart()
         {
@@ -168,6 +179,7 @@ namespace DallaTo
         NavigationPage transitrail;
         NavigationPage transitsts;
         NavigationPage store;
+        NavigationPage menu;
         
 
         static MelvariaDb db;

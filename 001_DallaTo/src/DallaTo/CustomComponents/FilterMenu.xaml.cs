@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DallaTo.Converters;
 using DallaTo.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

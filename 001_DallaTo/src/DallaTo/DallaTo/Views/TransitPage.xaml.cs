@@ -5,6 +5,7 @@ using DallaTo.ViewModels;
 using Xamarin.Essentials;
 using DallaTo.Models;
 using DallaTo.Helpers;
+using DallaTo.CustomComponents;
 
 namespace DallaTo.Views
 {
@@ -18,6 +19,8 @@ namespace DallaTo.Views
             vm = new TransitPageViewModel();
             BindingContext = vm;
             Footer.ActivePage = "transit";
+            NearByList.ItemTemplate = CreateNearbyItemTemplate();
+            ParkRideList.ItemTemplate = new DataTemplate(LoadStopCellTemplate);
 
             App app = (Application.Current as App);
 
@@ -95,7 +98,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(async () =>
                 {
-                    await Navigation.PushAsync(new ServiceUpdates(manualMode: 0));
+                    await Navigation.PushAsync(new ServiceUpdates(0));
                 })
             });
 
@@ -103,7 +106,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(async () =>
                 {
-                    await Navigation.PushAsync(new Alert_Global(supportmode: 0));
+                    await Navigation.PushAsync(new Alert_Global(0));
                 })
             });
 
@@ -146,14 +149,105 @@ namespace DallaTo.Views
                 if (obj.type == "Bus")
                 {
                     if (obj.vehicleid != "SCH" && obj.vehicleid != "DLY")
-                        await Navigation.PushAsync(new BusRouteMap(0, obj.routeid, type: "Bus", direccion: obj.direccion, jsonvehicleid: obj.vehicleid));
+                        await Navigation.PushAsync(new BusRouteMap(0, obj.routeid, "Bus", false, false, 0, obj.direccion, obj.vehicleid));
                     else
-                        await Navigation.PushAsync(new BusRouteMap(0, obj.routeid, type: "Bus", direccion: obj.direccion, isScheduled: true));
+                        await Navigation.PushAsync(new BusRouteMap(0, obj.routeid, "Bus", false, false, 0, obj.direccion, null, true));
                 }
             }
             catch
             {
             }
+        }
+
+        private static DataTemplate CreateNearbyItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var tile = new NearByTile { TabIndex = 14 };
+                tile.SetBinding(BindableObject.BindingContextProperty, ".");
+                return new ViewCell { View = tile };
+            });
+        }
+
+        private object LoadStopCellTemplate()
+        {
+            var cell = new ViewCell();
+
+            var frame = new Frame
+            {
+                MinimumHeightRequest = 50d,
+                Margin = new Thickness(0d, 0d, 0d, 5d),
+                BackgroundColor = Color.FromRgb(32, 38, 43)
+            };
+
+            var row = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+
+            var stopInfo = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Margin = new Thickness(0d, 0d, 0d, 0d),
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.Start
+            };
+
+            var nameLabel = new LetterSpacingLabel();
+            AutomationProperties.SetIsInAccessibleTree(nameLabel, true);
+            nameLabel.LetterSpacing = 0.125f;
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            nameLabel.Style = GetResourceStyle("stopLoc");
+            stopInfo.Children.Add(nameLabel);
+
+            var descriptionLabel = new LetterSpacingLabel();
+            AutomationProperties.SetIsInAccessibleTree(descriptionLabel, true);
+            descriptionLabel.LetterSpacing = 0.0625f;
+            descriptionLabel.SetBinding(Label.TextProperty, "Description");
+            descriptionLabel.Style = GetResourceStyle("toLoc");
+            stopInfo.Children.Add(descriptionLabel);
+
+            row.Children.Add(stopInfo);
+
+            var distanceInfo = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                MinimumWidthRequest = 100d,
+                VerticalOptions = LayoutOptions.Center
+            };
+
+            var distanceLabel = new Label();
+            AutomationProperties.SetIsInAccessibleTree(distanceLabel, true);
+            distanceLabel.FontSize = Device.GetNamedSize(NamedSize.Small, distanceLabel);
+            distanceLabel.SetBinding(Label.TextProperty, "DistanceToMe");
+            distanceLabel.Style = GetResourceStyle("timeToArrival");
+            distanceLabel.HorizontalOptions = LayoutOptions.End;
+            distanceInfo.Children.Add(distanceLabel);
+
+            var unitLabel = new LetterSpacingLabel();
+            AutomationProperties.SetIsInAccessibleTree(unitLabel, true);
+            unitLabel.FontSize = Device.GetNamedSize(NamedSize.Small, unitLabel);
+            unitLabel.LetterSpacing = 0.125f;
+            unitLabel.Text = "MI";
+            unitLabel.Style = GetResourceStyle("timeUnit");
+            unitLabel.HorizontalOptions = LayoutOptions.End;
+            unitLabel.Margin = new Thickness(0d, -1d, 0d, 0d);
+            distanceInfo.Children.Add(unitLabel);
+
+            row.Children.Add(distanceInfo);
+
+            frame.Content = row;
+            cell.View = frame;
+            return cell;
+        }
+
+        private Style GetResourceStyle(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return (Style)value;
+            return (Style)Application.Current.Resources[key];
         }
     }
 }

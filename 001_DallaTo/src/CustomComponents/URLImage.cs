@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace DallaTo.CustomComponents
+{
+    // An Image whose Source is the URL of an ad.
+    public class URLImage : Image
+    {
+    }
+}

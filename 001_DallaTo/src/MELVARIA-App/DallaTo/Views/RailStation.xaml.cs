@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace DallaTo.Views
-{
-    public partial class RailStation : ContentPage
-    {
-    }
-}

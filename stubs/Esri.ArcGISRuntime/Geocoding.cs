@@ -1,0 +1,73 @@
+// Stand-in for Esri.ArcGISRuntime.Tasks.Geocoding: the World geocoder answers from the stand-ins' place list, without the network.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Esri.ArcGISRuntime.Geometry;
+using StandIns;
+
+namespace Esri.ArcGISRuntime.Tasks.Geocoding
+{
+    public class LocatorInfo
+    {
+        public bool SupportsSuggestions => true;
+    }
+
+    public class SuggestParameters
+    {
+        public int MaxResults { get; set; } = 5;
+        public string CountryCode { get; set; }
+    }
+
+    public class SuggestResult
+    {
+        internal SuggestResult(string label)
+        {
+            Label = label;
+        }
+
+        public string Label { get; }
+        public bool IsCollection => false;
+    }
+
+    public class GeocodeResult
+    {
+        internal GeocodeResult(Place p, double score)
+        {
+            Label = p.Label;
+            Score = score;
+            DisplayLocation = new MapPoint(p.Lon, p.Lat, SpatialReferences.Wgs84);
+        }
+
+        public string Label { get; }
+        public double Score { get; }
+        public MapPoint DisplayLocation { get; }
+    }
+
+    public class LocatorTask
+    {
+        public LocatorTask(Uri serviceUri)
+        {
+            Uri = serviceUri;
+        }
+
+        public Uri Uri { get; }
+        public LocatorInfo LocatorInfo { get; } = new LocatorInfo();
+
+        public Task LoadAsync() => Task.CompletedTask;
+
+        public Task<IReadOnlyList<SuggestResult>> SuggestAsync(string searchText, SuggestParameters parameters)
+        {
+            IReadOnlyList<SuggestResult> found = Places.Search(searchText).Take(parameters?.MaxResults ?? 5).Select(f => new SuggestResult(f.Place.Label)).ToList();
+            return Task.FromResult(found);
+        }
+
+        public Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(string searchText)
+        {
+            IReadOnlyList<GeocodeResult> found = Places.Search(searchText).Select(f => new GeocodeResult(f.Place, f.Score)).ToList();
+            return Task.FromResult(found);
+        }
+
+        public Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(SuggestResult suggestResult) => GeocodeAsync(suggestResult.Label);
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for Xamarin.Essentials Launcher and PhoneDialer: what the app opens is recorded in Launcher.Opened for the phone to show.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class Launcher
+    {
+        // Stand-in only: every uri opened (dialled numbers as "tel:NUMBER"), oldest first.
+        public static List<string> Opened { get; } = new List<string>();
+
+        public static Task OpenAsync(Uri uri)
+        {
+            Record(uri.ToString());
+            return Task.CompletedTask;
+        }
+
+        internal static void Record(string target)
+        {
+            lock (Opened)
+            {
+                Opened.Add(target);
+            }
+        }
+    }
+
+    public static class PhoneDialer
+    {
+        public static void Open(string number)
+        {
+            Launcher.Record("tel:" + number);
+        }
+    }
+}

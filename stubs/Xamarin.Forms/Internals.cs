@@ -1,0 +1,471 @@
+// Stand-in for Xamarin.Forms: Xamarin.Forms.Internals (name scopes, the one UI thread, dialogs waiting for the user, opened URIs).
+//
+// PHONE-FACING API (what a device driver uses; everything else is ordinary Xamarin.Forms surface):
+//  UI thread      UiThread.Start(); UiThread.Invoke(Action) / Invoke<T>(Func<T>) run on it and wait; UiThread.BeginInvoke(Action);
+//                 UiThread.WaitIdle(settle, timeout) -> true once nothing is queued/running and it stayed quiet for the settle period
+//                 (UiThread.SettlePeriod, default 400 ms or env DALLATO_SETTLE_MS; async-void work pending counts as busy up to
+//                 UiThread.AsyncGrace); UiThread.Errors / UnhandledException: exceptions thrown on it (the app would crash).
+//  Application    Application.Current; SendStart() (shows MainPage: Appearing), SendSleep() (saves Properties), SendResume();
+//                 VisiblePage (top modal page, else MainPage down through NavigationPage.CurrentPage); ModalStack.
+//  Tree           Element.LogicalChildren (content, layout children, realized list rows/cells, header/footer, toolbar items),
+//                 Element.Parent, VisualElement.IsVisible, VisualElement.IsEffectivelyVisible (it and all parents visible),
+//                 View.GestureRecognizers, Page.ToolbarItems, Label.Text / FormattedText.ToString(), Image.Source (FileImageSource.File,
+//                 UriImageSource.Uri), WebView.Source (UrlWebViewSource.Url, HtmlWebViewSource.Html), Entry.Text/Placeholder.
+//  Lists          ListView.Cells (realized cells, group headers first in their group; Cell.IsGroupHeader), Header/FooterElement;
+//                 ItemsView.ItemViews (CollectionView/CarouselView realized views); BindableLayout fills Layout.Children.
+//  Actions        Button.SendClicked(), ImageButton.SendClicked(), TapGestureRecognizer.SendTapped(View), ListView.SendItemTapped(item),
+//                 Cell.OnTapped() via ListView, MenuItem.Activate() (ToolbarItem too), Entry/Editor/SearchBar: set Text then
+//                 SendCompleted(); SearchBar.OnSearchButtonPressed(); Picker.SelectedIndex, DatePicker.Date, TimePicker.Time,
+//                 Switch.IsToggled, CheckBox.IsChecked, CarouselView.Position, SelectableItemsView.SelectedItem (set them);
+//                 RefreshView/ListView: SendRefreshing(); WebView.SendNavigating(url); Page.SendBackButtonPressed() (the app's
+//                 VisiblePage: OnBackButtonPressed, else modal/NavigationPage pops; returns false when nothing was popped).
+//  Dialogs        PageDialog.Open (oldest first) / PageDialog.Current: Kind, Title, Message, Buttons; Answer(button), Dismiss().
+//  Opened URIs    OpenedUris.All and OpenedUris.Opened (Device.OpenUri records them).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Xamarin.Forms.Internals
+{
+    public interface INameScope
+    {
+        object FindByName(string name);
+        void RegisterName(string name, object scopedElement);
+        void UnregisterName(string name);
+    }
+
+    public partial class NameScope : INameScope
+    {
+        public static readonly BindableProperty NameScopeProperty = BindableProperty.CreateAttached("NameScope", typeof(INameScope), typeof(NameScope), null);
+
+        readonly Dictionary<string, object> _names = new Dictionary<string, object>();
+
+        public object FindByName(string name)
+        {
+            return _names.TryGetValue(name, out var o) ? o : null;
+        }
+
+        public void RegisterName(string name, object scopedElement)
+        {
+            if (_names.ContainsKey(name))
+            {
+                throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope");
+            }
+            _names[name] = scopedElement;
+            if (scopedElement is Element e && e.StyleId == null)
+            {
+                e.StyleId = name;
+            }
+        }
+
+        public void UnregisterName(string name)
+        {
+            _names.Remove(name);
+        }
+
+        public static INameScope GetNameScope(BindableObject bindable)
+        {
+            return (INameScope)bindable.GetValue(NameScopeProperty);
+        }
+
+        public static void SetNameScope(BindableObject bindable, INameScope value)
+        {
+            if (bindable.GetValue(NameScopeProperty) == null)
+            {
+                bindable.SetValue(NameScopeProperty, value);
+            }
+        }
+
+        // The x:Name an element was registered under (the phone shows it).
+        public static string GetName(Element element)
+        {
+            return element.StyleId;
+        }
+    }
+
+    public static partial class UiThread
+    {
+        sealed class Timer
+        {
+            public long Due;
+            public TimeSpan Interval;
+            public Func<bool> Callback;
+        }
+
+        sealed class Context : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                BeginInvoke(() => d(state));
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                Invoke(() => d(state));
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+
+            public override void OperationStarted()
+            {
+                Interlocked.Increment(ref _pendingAsync);
+            }
+
+            public override void OperationCompleted()
+            {
+                Interlocked.Decrement(ref _pendingAsync);
+                Touch();
+            }
+        }
+
+        static readonly object _lock = new object();
+        static readonly Queue<Action> _queue = new Queue<Action>();
+        static readonly List<Timer> _timers = new List<Timer>();
+        static readonly Stopwatch _clock = Stopwatch.StartNew();
+        static readonly ConcurrentQueue<Exception> _errors = new ConcurrentQueue<Exception>();
+        static Thread _thread;
+        static int _running;
+        static int _pendingAsync;
+        static long _lastActivity;
+
+        public static TimeSpan SettlePeriod { get; set; } = TimeSpan.FromMilliseconds(
+            int.TryParse(Environment.GetEnvironmentVariable("DALLATO_SETTLE_MS"), out var ms) ? ms : 400);
+
+        public static TimeSpan AsyncGrace { get; set; } = TimeSpan.FromSeconds(5);
+
+        public static SynchronizationContext SynchronizationContext { get; } = new Context();
+
+        public static Thread Thread
+        {
+            get
+            {
+                Start();
+                return _thread;
+            }
+        }
+
+        public static bool IsInvokeRequired => Thread.CurrentThread != Thread;
+
+        public static int PendingAsyncOperations => Volatile.Read(ref _pendingAsync);
+
+        public static IReadOnlyList<Exception> Errors => _errors.ToArray();
+
+        public static event Action<Exception> UnhandledException;
+
+        public static void Start()
+        {
+            lock (_lock)
+            {
+                if (_thread != null)
+                {
+                    return;
+                }
+                _thread = new Thread(Loop) { IsBackground = true, Name = "UI" };
+                _thread.Start();
+            }
+        }
+
+        static void Touch()
+        {
+            Interlocked.Exchange(ref _lastActivity, _clock.ElapsedMilliseconds);
+        }
+
+        public static void BeginInvoke(Action action)
+        {
+            Start();
+            lock (_lock)
+            {
+                _queue.Enqueue(action);
+                Touch();
+                Monitor.PulseAll(_lock);
+            }
+        }
+
+        public static void Invoke(Action action)
+        {
+            Invoke<object>(() =>
+            {
+                action();
+                return null;
+            });
+        }
+
+        public static T Invoke<T>(Func<T> func)
+        {
+            if (!IsInvokeRequired)
+            {
+                return func();
+            }
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            BeginInvoke(() =>
+            {
+                try
+                {
+                    done.SetResult(func());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task.GetAwaiter().GetResult();
+        }
+
+        public static void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Start();
+            lock (_lock)
+            {
+                _timers.Add(new Timer { Due = _clock.ElapsedMilliseconds + (long)interval.TotalMilliseconds, Interval = interval, Callback = callback });
+                Monitor.PulseAll(_lock);
+            }
+        }
+
+        public static void ReportError(Exception e)
+        {
+            _errors.Enqueue(e);
+            UnhandledException?.Invoke(e);
+        }
+
+        public static void ClearErrors()
+        {
+            while (_errors.TryDequeue(out _))
+            {
+            }
+        }
+
+        static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(SynchronizationContext);
+            while (true)
+            {
+                Action next = null;
+                Timer timer = null;
+                lock (_lock)
+                {
+                    while (true)
+                    {
+                        if (_queue.Count > 0)
+                        {
+                            next = _queue.Dequeue();
+                            break;
+                        }
+                        var now = _clock.ElapsedMilliseconds;
+                        timer = _timers.Where(t => t.Due <= now).OrderBy(t => t.Due).FirstOrDefault();
+                        if (timer != null)
+                        {
+                            _timers.Remove(timer);
+                            break;
+                        }
+                        var wait = _timers.Count == 0 ? 1000 : Math.Max(1, _timers.Min(t => t.Due) - now);
+                        Monitor.Wait(_lock, (int)Math.Min(wait, 1000));
+                    }
+                    _running++;
+                }
+                try
+                {
+                    if (next != null)
+                    {
+                        next();
+                    }
+                    else if (timer.Callback())
+                    {
+                        lock (_lock)
+                        {
+                            timer.Due = _clock.ElapsedMilliseconds + (long)timer.Interval.TotalMilliseconds;
+                            _timers.Add(timer);
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    ReportError(e);
+                }
+                finally
+                {
+                    lock (_lock)
+                    {
+                        _running--;
+                    }
+                    if (next != null)
+                    {
+                        Touch();
+                    }
+                }
+            }
+        }
+
+        // True once the UI thread is idle: nothing queued or running, quiet for the settle period, no async-void work still pending
+        // (unless quiet for AsyncGrace), and no timer (of an interval not shorter than the settle period) due within it. False if the timeout passes first.
+        public static bool WaitIdle(TimeSpan? settle = null, TimeSpan? timeout = null)
+        {
+            Start();
+            var quiet = (long)(settle ?? SettlePeriod).TotalMilliseconds;
+            var end = _clock.ElapsedMilliseconds + (long)(timeout ?? TimeSpan.FromSeconds(30)).TotalMilliseconds;
+            while (true)
+            {
+                var now = _clock.ElapsedMilliseconds;
+                lock (_lock)
+                {
+                    var since = now - Interlocked.Read(ref _lastActivity);
+                    var busy = _queue.Count > 0 || _running > 0 || since < quiet
+                        || (_pendingAsync > 0 && since < AsyncGrace.TotalMilliseconds)
+                        || _timers.Any(t => t.Due <= now + quiet && t.Interval.TotalMilliseconds >= quiet);
+                    if (!busy)
+                    {
+                        return true;
+                    }
+                }
+                if (now > end)
+                {
+                    return false;
+                }
+                Thread.Sleep(20);
+            }
+        }
+    }
+
+    public enum PageDialogKind
+    {
+        Alert,
+        ActionSheet
+    }
+
+    // An alert or action sheet the app opened and the user has not answered yet.
+    public partial class PageDialog
+    {
+        static readonly List<PageDialog> _open = new List<PageDialog>();
+        readonly TaskCompletionSource<string> _answer = new TaskCompletionSource<string>();
+
+        internal PageDialog(Page page, PageDialogKind kind, string title, string message, string accept, string cancel, string destruction,
+            IEnumerable<string> buttons)
+        {
+            Page = page;
+            Kind = kind;
+            Title = title;
+            Message = message;
+            Accept = accept;
+            Cancel = cancel;
+            Destruction = destruction;
+            var all = new List<string>();
+            if (kind == PageDialogKind.Alert)
+            {
+                if (accept != null)
+                {
+                    all.Add(accept);
+                }
+                if (cancel != null)
+                {
+                    all.Add(cancel);
+                }
+            }
+            else
+            {
+                if (destruction != null)
+                {
+                    all.Add(destruction);
+                }
+                all.AddRange(buttons?.Where(b => b != null) ?? Enumerable.Empty<string>());
+                if (cancel != null)
+                {
+                    all.Add(cancel);
+                }
+            }
+            Buttons = all;
+            lock (_open)
+            {
+                _open.Add(this);
+            }
+            Opened?.Invoke(this);
+        }
+
+        public static event Action<PageDialog> Opened;
+
+        public static IReadOnlyList<PageDialog> Open
+        {
+            get
+            {
+                lock (_open)
+                {
+                    return _open.ToList();
+                }
+            }
+        }
+
+        public static PageDialog Current => Open.LastOrDefault();
+
+        public Page Page { get; }
+        public PageDialogKind Kind { get; }
+        public string Title { get; }
+        public string Message { get; }
+        public string Accept { get; }
+        public string Cancel { get; }
+        public string Destruction { get; }
+        public IReadOnlyList<string> Buttons { get; }
+        internal Task<string> Result => _answer.Task;
+
+        // Presses a button (matched by text, case-insensitive). Returns false if there is no such button.
+        public bool Answer(string button)
+        {
+            var b = Buttons.FirstOrDefault(x => x == button) ?? Buttons.FirstOrDefault(x => string.Equals(x, button, StringComparison.OrdinalIgnoreCase));
+            if (b == null)
+            {
+                return false;
+            }
+            Close(b);
+            return true;
+        }
+
+        // Back button / tap outside: an alert answers its cancel button, an action sheet answers cancel (or null).
+        public void Dismiss()
+        {
+            Close(Cancel);
+        }
+
+        void Close(string button)
+        {
+            lock (_open)
+            {
+                if (!_open.Remove(this))
+                {
+                    return;
+                }
+            }
+            _answer.TrySetResult(button);
+        }
+    }
+
+    public static partial class OpenedUris
+    {
+        static readonly List<Uri> _all = new List<Uri>();
+
+        public static event Action<Uri> Opened;
+
+        public static IReadOnlyList<Uri> All
+        {
+            get
+            {
+                lock (_all)
+                {
+                    return _all.ToList();
+                }
+            }
+        }
+
+        internal static void Add(Uri uri)
+        {
+            lock (_all)
+            {
+                _all.Add(uri);
+            }
+            Opened?.Invoke(uri);
+        }
+    }
+}

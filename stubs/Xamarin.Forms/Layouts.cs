@@ -1,0 +1,535 @@
+// Stand-in for Xamarin.Forms: layouts and content holders (no measuring: only the tree, children and their attached values).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    public abstract partial class Layout : View
+    {
+        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Layout), default(Thickness));
+        public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Layout), false);
+        public static readonly BindableProperty CascadeInputTransparentProperty = BindableProperty.Create(nameof(CascadeInputTransparent), typeof(bool), typeof(Layout), true);
+
+        public event EventHandler LayoutChanged;
+
+        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
+        public bool IsClippedToBounds { get { return (bool)GetValue(IsClippedToBoundsProperty); } set { SetValue(IsClippedToBoundsProperty, value); } }
+        public bool CascadeInputTransparent { get { return (bool)GetValue(CascadeInputTransparentProperty); } set { SetValue(CascadeInputTransparentProperty, value); } }
+
+        public void ForceLayout()
+        {
+            LayoutChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void RaiseChild(View view)
+        {
+        }
+
+        public void LowerChild(View view)
+        {
+        }
+    }
+
+    [ContentProperty(nameof(Children))]
+    public abstract partial class Layout<T> : Layout where T : View
+    {
+        ElementCollection<T> _children;
+
+        public IList<T> Children => ChildList;
+
+        internal ElementCollection<T> ChildList
+        {
+            get
+            {
+                if (_children == null)
+                {
+                    _children = new ElementCollection<T>(this);
+                    _children.CollectionChanged += (s, e) =>
+                    {
+                        if (e.OldItems != null)
+                        {
+                            foreach (T v in e.OldItems)
+                            {
+                                OnRemoved(v);
+                            }
+                        }
+                        if (e.NewItems != null)
+                        {
+                            foreach (T v in e.NewItems)
+                            {
+                                OnAdded(v);
+                            }
+                        }
+                    };
+                }
+                return _children;
+            }
+        }
+
+        public override IReadOnlyList<Element> LogicalChildren => (IReadOnlyList<Element>)_children ?? Array.Empty<Element>();
+
+        protected virtual void OnAdded(T view)
+        {
+        }
+
+        protected virtual void OnRemoved(T view)
+        {
+        }
+    }
+
+    public partial class StackLayout : Layout<View>
+    {
+        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(StackOrientation), typeof(StackLayout), StackOrientation.Vertical);
+        public static readonly BindableProperty SpacingProperty = BindableProperty.Create(nameof(Spacing), typeof(double), typeof(StackLayout), 6d);
+
+        public StackOrientation Orientation { get { return (StackOrientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
+        public double Spacing { get { return (double)GetValue(SpacingProperty); } set { SetValue(SpacingProperty, value); } }
+    }
+
+    public abstract partial class DefinitionCollection<T> : ObservableCollection<T> where T : BindableObject
+    {
+        internal DefinitionCollection()
+        {
+        }
+    }
+
+    public sealed partial class RowDefinitionCollection : DefinitionCollection<RowDefinition>
+    {
+        public RowDefinitionCollection()
+        {
+        }
+
+        public RowDefinitionCollection(params RowDefinition[] definitions)
+        {
+            foreach (var d in definitions)
+            {
+                Add(d);
+            }
+        }
+    }
+
+    public sealed partial class ColumnDefinitionCollection : DefinitionCollection<ColumnDefinition>
+    {
+        public ColumnDefinitionCollection()
+        {
+        }
+
+        public ColumnDefinitionCollection(params ColumnDefinition[] definitions)
+        {
+            foreach (var d in definitions)
+            {
+                Add(d);
+            }
+        }
+    }
+
+    public sealed partial class RowDefinition : BindableObject
+    {
+        public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(GridLength), typeof(RowDefinition), GridLength.Star);
+
+        public RowDefinition()
+        {
+        }
+
+        public RowDefinition(GridLength height)
+        {
+            Height = height;
+        }
+
+        public GridLength Height { get { return (GridLength)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
+    }
+
+    public sealed partial class ColumnDefinition : BindableObject
+    {
+        public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(GridLength), typeof(ColumnDefinition), GridLength.Star);
+
+        public ColumnDefinition()
+        {
+        }
+
+        public ColumnDefinition(GridLength width)
+        {
+            Width = width;
+        }
+
+        public GridLength Width { get { return (GridLength)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
+    }
+
+    public partial class Grid : Layout<View>
+    {
+        public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0, validateValue: (b, v) => (int)v >= 0);
+        public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0, validateValue: (b, v) => (int)v >= 0);
+        public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
+        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
+        public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 6d);
+        public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 6d);
+        public static readonly BindableProperty RowDefinitionsProperty = BindableProperty.Create(nameof(RowDefinitions), typeof(RowDefinitionCollection), typeof(Grid), null,
+            defaultValueCreator: b => new RowDefinitionCollection());
+        public static readonly BindableProperty ColumnDefinitionsProperty = BindableProperty.Create(nameof(ColumnDefinitions), typeof(ColumnDefinitionCollection), typeof(Grid), null,
+            defaultValueCreator: b => new ColumnDefinitionCollection());
+
+        GridList _gridChildren;
+
+        public new IGridList<View> Children => _gridChildren ?? (_gridChildren = new GridList(this));
+
+        public RowDefinitionCollection RowDefinitions { get { return (RowDefinitionCollection)GetValue(RowDefinitionsProperty); } set { SetValue(RowDefinitionsProperty, value); } }
+        public ColumnDefinitionCollection ColumnDefinitions { get { return (ColumnDefinitionCollection)GetValue(ColumnDefinitionsProperty); } set { SetValue(ColumnDefinitionsProperty, value); } }
+        public double RowSpacing { get { return (double)GetValue(RowSpacingProperty); } set { SetValue(RowSpacingProperty, value); } }
+        public double ColumnSpacing { get { return (double)GetValue(ColumnSpacingProperty); } set { SetValue(ColumnSpacingProperty, value); } }
+
+        public static int GetRow(BindableObject bindable) => (int)bindable.GetValue(RowProperty);
+        public static int GetColumn(BindableObject bindable) => (int)bindable.GetValue(ColumnProperty);
+        public static int GetRowSpan(BindableObject bindable) => (int)bindable.GetValue(RowSpanProperty);
+        public static int GetColumnSpan(BindableObject bindable) => (int)bindable.GetValue(ColumnSpanProperty);
+        public static void SetRow(BindableObject bindable, int value) => bindable.SetValue(RowProperty, value);
+        public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue(ColumnProperty, value);
+        public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue(RowSpanProperty, value);
+        public static void SetColumnSpan(BindableObject bindable, int value) => bindable.SetValue(ColumnSpanProperty, value);
+
+        public interface IGridList<T> : IList<T> where T : View
+        {
+            void Add(View view, int left, int top);
+            void Add(View view, int left, int right, int top, int bottom);
+            void AddHorizontal(IEnumerable<View> views);
+            void AddHorizontal(View view);
+            void AddVertical(IEnumerable<View> views);
+            void AddVertical(View view);
+        }
+
+        sealed class GridList : IGridList<View>
+        {
+            readonly Grid _grid;
+
+            public GridList(Grid grid)
+            {
+                _grid = grid;
+            }
+
+            IList<View> L => _grid.ChildList;
+
+            public View this[int index] { get { return L[index]; } set { L[index] = value; } }
+            public int Count => L.Count;
+            public bool IsReadOnly => false;
+
+            public void Add(View item) => L.Add(item);
+            public void Clear() => L.Clear();
+            public bool Contains(View item) => L.Contains(item);
+            public void CopyTo(View[] array, int arrayIndex) => L.CopyTo(array, arrayIndex);
+            public IEnumerator<View> GetEnumerator() => L.GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
+            public int IndexOf(View item) => L.IndexOf(item);
+            public void Insert(int index, View item) => L.Insert(index, item);
+            public bool Remove(View item) => L.Remove(item);
+            public void RemoveAt(int index) => L.RemoveAt(index);
+
+            public void Add(View view, int left, int top)
+            {
+                Add(view, left, left + 1, top, top + 1);
+            }
+
+            public void Add(View view, int left, int right, int top, int bottom)
+            {
+                SetColumn(view, left);
+                SetRow(view, top);
+                SetColumnSpan(view, right - left);
+                SetRowSpan(view, bottom - top);
+                L.Add(view);
+            }
+
+            public void AddHorizontal(IEnumerable<View> views)
+            {
+                foreach (var v in views)
+                {
+                    AddHorizontal(v);
+                }
+            }
+
+            public void AddHorizontal(View view)
+            {
+                var col = L.Count == 0 ? 0 : L.Max(v => GetColumn(v) + GetColumnSpan(v));
+                Add(view, col, 0);
+            }
+
+            public void AddVertical(IEnumerable<View> views)
+            {
+                foreach (var v in views)
+                {
+                    AddVertical(v);
+                }
+            }
+
+            public void AddVertical(View view)
+            {
+                var row = L.Count == 0 ? 0 : L.Max(v => GetRow(v) + GetRowSpan(v));
+                Add(view, 0, row);
+            }
+        }
+    }
+
+    [Flags]
+    public enum AbsoluteLayoutFlags
+    {
+        None = 0,
+        XProportional = 1 << 0,
+        YProportional = 1 << 1,
+        WidthProportional = 1 << 2,
+        HeightProportional = 1 << 3,
+        PositionProportional = XProportional | YProportional,
+        SizeProportional = WidthProportional | HeightProportional,
+        All = ~0
+    }
+
+    public partial class AbsoluteLayout : Layout<View>
+    {
+        public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
+        public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, -1, -1));
+
+        public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
+        public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
+        public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);
+        public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
+    }
+
+    public partial class TemplatedView : Layout
+    {
+        public static readonly BindableProperty ControlTemplateProperty = BindableProperty.Create(nameof(ControlTemplate), typeof(ControlTemplate), typeof(TemplatedView), null);
+
+        public ControlTemplate ControlTemplate { get { return (ControlTemplate)GetValue(ControlTemplateProperty); } set { SetValue(ControlTemplateProperty, value); } }
+    }
+
+    [ContentProperty(nameof(Content))]
+    public partial class ContentView : TemplatedView
+    {
+        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView), null,
+            propertyChanged: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
+
+        public View Content { get { return (View)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+
+        public override IReadOnlyList<Element> LogicalChildren => Content == null ? Array.Empty<Element>() : new Element[] { Content };
+    }
+
+    public partial class Frame : ContentView
+    {
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame), Color.Default);
+        public static readonly BindableProperty HasShadowProperty = BindableProperty.Create(nameof(HasShadow), typeof(bool), typeof(Frame), true);
+        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(Frame), -1.0f);
+
+        public Frame()
+        {
+            Padding = new Thickness(20);
+        }
+
+        public Color BorderColor { get { return (Color)GetValue(BorderColorProperty); } set { SetValue(BorderColorProperty, value); } }
+        public bool HasShadow { get { return (bool)GetValue(HasShadowProperty); } set { SetValue(HasShadowProperty, value); } }
+        public float CornerRadius { get { return (float)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
+    }
+
+    public partial class RefreshView : ContentView
+    {
+        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(RefreshView), false, BindingMode.TwoWay);
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(RefreshView), null);
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(RefreshView), null);
+        public static readonly BindableProperty RefreshColorProperty = BindableProperty.Create(nameof(RefreshColor), typeof(Color), typeof(RefreshView), Color.Default);
+
+        public event EventHandler Refreshing;
+
+        public bool IsRefreshing { get { return (bool)GetValue(IsRefreshingProperty); } set { SetValue(IsRefreshingProperty, value); } }
+        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
+        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+        public Color RefreshColor { get { return (Color)GetValue(RefreshColorProperty); } set { SetValue(RefreshColorProperty, value); } }
+
+        // The user pulled to refresh.
+        public void SendRefreshing()
+        {
+            IsRefreshing = true;
+            if (Command != null && Command.CanExecute(CommandParameter))
+            {
+                Command.Execute(CommandParameter);
+            }
+            Refreshing?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public partial class ScrolledEventArgs : EventArgs
+    {
+        public ScrolledEventArgs(double x, double y)
+        {
+            ScrollX = x;
+            ScrollY = y;
+        }
+
+        public double ScrollX { get; }
+        public double ScrollY { get; }
+    }
+
+    [ContentProperty(nameof(Content))]
+    public partial class ScrollView : Layout
+    {
+        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView), null,
+            propertyChanged: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
+        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
+        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
+        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
+
+        public event EventHandler<ScrolledEventArgs> Scrolled;
+
+        public View Content { get { return (View)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+        public ScrollOrientation Orientation { get { return (ScrollOrientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
+        public ScrollBarVisibility HorizontalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); } set { SetValue(HorizontalScrollBarVisibilityProperty, value); } }
+        public ScrollBarVisibility VerticalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); } set { SetValue(VerticalScrollBarVisibilityProperty, value); } }
+        public double ScrollX { get; private set; }
+        public double ScrollY { get; private set; }
+
+        public override IReadOnlyList<Element> LogicalChildren => Content == null ? Array.Empty<Element>() : new Element[] { Content };
+
+        public Task ScrollToAsync(double x, double y, bool animated)
+        {
+            ScrollX = x;
+            ScrollY = y;
+            Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
+            return Task.CompletedTask;
+        }
+
+        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
+        {
+            Scrolled?.Invoke(this, new ScrolledEventArgs(ScrollX, ScrollY));
+            return Task.CompletedTask;
+        }
+    }
+
+    public abstract partial class Element
+    {
+        // A content property changed from 'old' to 'now': move the parent link.
+        internal void Swap(Element old, Element now)
+        {
+            Release(old);
+            Adopt(now);
+        }
+    }
+
+    // ItemsSource/ItemTemplate on any Layout<View>: one child per item with BindingContext = item, kept in step with the collection.
+    public static partial class BindableLayout
+    {
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.CreateAttached("ItemsSource", typeof(IEnumerable), typeof(Layout<View>), null,
+            propertyChanged: (b, o, n) => Controller(b).SetSource((IEnumerable)n));
+        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.CreateAttached("ItemTemplate", typeof(DataTemplate), typeof(Layout<View>), null,
+            propertyChanged: (b, o, n) => Controller(b).Rebuild());
+        public static readonly BindableProperty ItemTemplateSelectorProperty = BindableProperty.CreateAttached("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(Layout<View>), null,
+            propertyChanged: (b, o, n) => Controller(b).Rebuild());
+        public static readonly BindableProperty EmptyViewProperty = BindableProperty.CreateAttached("EmptyView", typeof(object), typeof(Layout<View>), null,
+            propertyChanged: (b, o, n) => Controller(b).Rebuild());
+        public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.CreateAttached("EmptyViewTemplate", typeof(DataTemplate), typeof(Layout<View>), null,
+            propertyChanged: (b, o, n) => Controller(b).Rebuild());
+        static readonly BindableProperty ControllerProperty = BindableProperty.CreateAttached("BindableLayoutController", typeof(LayoutController), typeof(Layout<View>), null);
+
+        public static IEnumerable GetItemsSource(BindableObject b) => (IEnumerable)b.GetValue(ItemsSourceProperty);
+        public static void SetItemsSource(BindableObject b, IEnumerable value) => b.SetValue(ItemsSourceProperty, value);
+        public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
+        public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
+        public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
+        public static void SetItemTemplateSelector(BindableObject b, DataTemplateSelector value) => b.SetValue(ItemTemplateSelectorProperty, value);
+        public static object GetEmptyView(BindableObject b) => b.GetValue(EmptyViewProperty);
+        public static void SetEmptyView(BindableObject b, object value) => b.SetValue(EmptyViewProperty, value);
+        public static DataTemplate GetEmptyViewTemplate(BindableObject b) => (DataTemplate)b.GetValue(EmptyViewTemplateProperty);
+        public static void SetEmptyViewTemplate(BindableObject b, DataTemplate value) => b.SetValue(EmptyViewTemplateProperty, value);
+
+        static LayoutController Controller(BindableObject b)
+        {
+            var c = (LayoutController)b.GetValue(ControllerProperty);
+            if (c == null)
+            {
+                c = new LayoutController((Layout<View>)b);
+                b.SetValue(ControllerProperty, c);
+            }
+            return c;
+        }
+
+        sealed class LayoutController
+        {
+            readonly Layout<View> _layout;
+            IEnumerable _source;
+
+            public LayoutController(Layout<View> layout)
+            {
+                _layout = layout;
+            }
+
+            public void SetSource(IEnumerable source)
+            {
+                if (_source is INotifyCollectionChanged old)
+                {
+                    old.CollectionChanged -= OnChanged;
+                }
+                _source = source;
+                if (_source is INotifyCollectionChanged now)
+                {
+                    now.CollectionChanged += OnChanged;
+                }
+                Rebuild();
+            }
+
+            void OnChanged(object sender, NotifyCollectionChangedEventArgs e)
+            {
+                if (UiThread.IsInvokeRequired)
+                {
+                    UiThread.BeginInvoke(Rebuild);
+                }
+                else
+                {
+                    Rebuild();
+                }
+            }
+
+            public void Rebuild()
+            {
+                if (_source == null)
+                {
+                    return;
+                }
+                var template = (DataTemplate)GetItemTemplateSelector(_layout) ?? GetItemTemplate(_layout);
+                var old = _layout.Children.ToList();
+                var views = new List<View>();
+                foreach (var item in _source.Cast<object>().ToList())
+                {
+                    var existing = old.FirstOrDefault(v => ReferenceEquals(v.BindingContext, item) && v.IsSet(BindableObject.BindingContextProperty));
+                    if (existing != null)
+                    {
+                        old.Remove(existing);
+                        views.Add(existing);
+                        continue;
+                    }
+                    views.Add(ItemsView.CreateView(template, item, _layout));
+                }
+                if (views.Count == 0)
+                {
+                    var empty = GetEmptyView(_layout);
+                    var et = GetEmptyViewTemplate(_layout);
+                    if (et != null)
+                    {
+                        views.Add(ItemsView.CreateView(et, empty, _layout));
+                    }
+                    else if (empty is View ev)
+                    {
+                        views.Add(ev);
+                    }
+                    else if (empty != null)
+                    {
+                        views.Add(new Label { Text = empty.ToString() });
+                    }
+                }
+                _layout.Children.Clear();
+                foreach (var v in views)
+                {
+                    _layout.Children.Add(v);
+                }
+            }
+        }
+    }
+}
