@@ -34,7 +34,7 @@ namespace MobileApi
         public int TripId, Vehicle;
         public DateTime[] Times;
         public bool Live;
-        public string Headsign => P.Last.Name;
+        public string Headsign => P.Mode == "Mover" ? P.Dir : P.Last.Name;
     }
 
     public class Transit

@@ -79,31 +79,10 @@ namespace Xamarin.Forms
                 propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true);
         }
 
-        public static BindablePropertyKey CreateReadOnly(string propertyName, Type returnType, Type declaringType, object defaultValue,
-            BindingMode defaultBindingMode = BindingMode.OneWayToSource, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-        {
-            var p = Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged,
-                propertyChanging, coerceValue, defaultValueCreator);
-            p.IsReadOnly = true;
-            return new BindablePropertyKey(p);
-        }
-
         public override string ToString()
         {
             return DeclaringType?.Name + "." + PropertyName;
         }
-    }
-
-    public sealed partial class BindablePropertyKey
-    {
-        internal BindablePropertyKey(BindableProperty property)
-        {
-            BindableProperty = property;
-        }
-
-        public BindableProperty BindableProperty { get; }
     }
 
     public abstract partial class BindableObject : INotifyPropertyChanged
@@ -123,6 +102,14 @@ namespace Xamarin.Forms
             public BindingExpression Binding;
             public string DynamicKey;
             public bool Changing;
+        }
+
+        // Shorthand for the stand-in's own properties: Bp<Owner, Type>(name, default, mode, changed, coerce).
+        internal static BindableProperty Bp<TOwner, T>(string name, object defaultValue = null, BindingMode mode = BindingMode.OneWay,
+            BindableProperty.BindingPropertyChangedDelegate changed = null, BindableProperty.CoerceValueDelegate coerce = null,
+            BindableProperty.CreateDefaultValueDelegate creator = null, BindableProperty.ValidateValueDelegate validate = null)
+        {
+            return BindableProperty.Create(name, typeof(T), typeof(TOwner), defaultValue, mode, validate, changed, null, coerce, creator);
         }
 
         readonly Dictionary<BindableProperty, Slot> _slots = new Dictionary<BindableProperty, Slot>();
@@ -215,11 +202,6 @@ namespace Xamarin.Forms
                 throw new InvalidOperationException($"The BindableProperty \"{property.PropertyName}\" is readonly.");
             }
             SetLocal(property, value, true);
-        }
-
-        public void SetValue(BindablePropertyKey propertyKey, object value)
-        {
-            SetLocal(propertyKey.BindableProperty, value, true);
         }
 
         // Sets the local value; fromUser=true means it is not the binding writing, so a OneWay binding is dropped (as in Xamarin.Forms).
@@ -382,11 +364,6 @@ namespace Xamarin.Forms
             });
         }
 
-        public void ClearValue(BindablePropertyKey propertyKey)
-        {
-            ClearValue(propertyKey.BindableProperty);
-        }
-
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
         {
             if (binding == null)
@@ -480,21 +457,6 @@ namespace Xamarin.Forms
             PropertyChanging?.Invoke(this, new Xamarin.Forms.PropertyChangingEventArgs(propertyName));
         }
 
-        protected void UnapplyBindings()
-        {
-            foreach (var pair in Slots)
-            {
-                pair.Value.Binding?.Detach();
-            }
-        }
-
-        protected void ApplyBindings()
-        {
-            foreach (var pair in Slots)
-            {
-                pair.Value.Binding?.Apply(true);
-            }
-        }
     }
 
     public delegate void PropertyChangingEventHandler(object sender, PropertyChangingEventArgs e);

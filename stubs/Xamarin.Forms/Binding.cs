@@ -48,27 +48,6 @@ namespace Xamarin.Forms
         public string UpdateSourceEventName { get; set; }
     }
 
-    public sealed partial class TemplateBinding : BindingBase
-    {
-        public TemplateBinding()
-        {
-        }
-
-        public TemplateBinding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null,
-            object converterParameter = null, string stringFormat = null)
-        {
-            Path = path;
-            Mode = mode;
-            Converter = converter;
-            ConverterParameter = converterParameter;
-            StringFormat = stringFormat;
-        }
-
-        public string Path { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
-    }
-
     // A live binding of one target property: walks the path, listens at every step, writes back for TwoWay/OneWayToSource.
     internal sealed partial class BindingExpression
     {
@@ -87,7 +66,7 @@ namespace Xamarin.Forms
             _target = target;
             _property = property;
             Binding = binding;
-            var path = (binding as Binding)?.Path ?? (binding as TemplateBinding)?.Path;
+            var path = (binding as Binding)?.Path;
             path = string.IsNullOrWhiteSpace(path) ? "." : path.Trim();
             var parts = new List<string>();
             foreach (var p in path.Split('.'))
@@ -153,11 +132,10 @@ namespace Xamarin.Forms
             else
             {
                 result = value;
-                var conv = (Binding as Binding)?.Converter ?? (Binding as TemplateBinding)?.Converter;
-                if (conv != null)
+                var bd = Binding as Binding;
+                if (bd?.Converter != null)
                 {
-                    result = conv.Convert(result, _property.ReturnType, (Binding as Binding)?.ConverterParameter ?? (Binding as TemplateBinding)?.ConverterParameter,
-                        CultureInfo.CurrentUICulture);
+                    result = bd.Converter.Convert(result, _property.ReturnType, bd.ConverterParameter, CultureInfo.CurrentUICulture);
                 }
                 if (result == null && Binding.TargetNullValue != null)
                 {

@@ -8,18 +8,13 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-    public abstract partial class Element : BindableObject, IElementController
+    public abstract partial class Element : BindableObject
     {
         public static readonly BindableProperty AutomationIdProperty = BindableProperty.Create(nameof(AutomationId), typeof(string), typeof(Element), null);
         public static readonly BindableProperty ClassIdProperty = BindableProperty.Create(nameof(ClassId), typeof(string), typeof(Element), null);
 
         Element _parent;
         Dictionary<BindableProperty, string> _dynamicResources;
-
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
-        public event EventHandler<ElementEventArgs> DescendantAdded;
-        public event EventHandler<ElementEventArgs> DescendantRemoved;
 
         public string AutomationId
         {
@@ -34,8 +29,6 @@ namespace Xamarin.Forms
         }
 
         public string StyleId { get; set; }
-
-        public Guid Id { get; } = Guid.NewGuid();
 
         public Element Parent
         {
@@ -53,12 +46,8 @@ namespace Xamarin.Forms
             }
         }
 
-        public Element RealParent => _parent;
-
         // The children a user sees in the tree, in order (content, layout children, list rows, header/footer, toolbar items).
         public virtual IReadOnlyList<Element> LogicalChildren => Array.Empty<Element>();
-
-        IReadOnlyList<Element> IElementController.LogicalChildren => LogicalChildren;
 
         internal override IEnumerable<BindableObject> InheritingChildren()
         {
@@ -78,8 +67,6 @@ namespace Xamarin.Forms
         protected virtual void OnChildAdded(Element child)
         {
             child.Parent = this;
-            ChildAdded?.Invoke(this, new ElementEventArgs(child));
-            RaiseDescendant(child, true);
         }
 
         protected virtual void OnChildRemoved(Element child)
@@ -87,16 +74,6 @@ namespace Xamarin.Forms
             if (child.Parent == this)
             {
                 child.Parent = null;
-            }
-            ChildRemoved?.Invoke(this, new ElementEventArgs(child));
-            RaiseDescendant(child, false);
-        }
-
-        void RaiseDescendant(Element child, bool added)
-        {
-            for (var e = this; e != null; e = e.Parent)
-            {
-                (added ? e.DescendantAdded : e.DescendantRemoved)?.Invoke(e, new ElementEventArgs(child));
             }
         }
 
@@ -230,37 +207,18 @@ namespace Xamarin.Forms
         internal virtual ResourceDictionary ResourcesIfCreated => null;
     }
 
-    public interface IElementController
-    {
-        IReadOnlyList<Element> LogicalChildren { get; }
-    }
-
-    public partial class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element)
-        {
-            Element = element;
-        }
-
-        public Element Element { get; }
-    }
-
-    public partial class ResourceDictionary : IDictionary<string, object>, IResourceDictionary
+    public partial class ResourceDictionary : IEnumerable<KeyValuePair<string, object>>
     {
         readonly Dictionary<string, object> _inner = new Dictionary<string, object>();
         readonly ObservableCollection<ResourceDictionary> _merged = new ObservableCollection<ResourceDictionary>();
-        ResourceDictionary _mergedInstance;
 
         public ResourceDictionary()
         {
             _merged.CollectionChanged += (s, e) =>
             {
-                if (e.NewItems != null)
+                foreach (ResourceDictionary d in e.NewItems ?? new ResourceDictionary[0])
                 {
-                    foreach (ResourceDictionary d in e.NewItems)
-                    {
-                        d.ValuesChanged += (o, a) => OnValuesChanged();
-                    }
+                    d.ValuesChanged += (o, a) => OnValuesChanged();
                 }
                 OnValuesChanged();
             };
@@ -269,44 +227,19 @@ namespace Xamarin.Forms
         public event EventHandler ValuesChanged;
 
         public ICollection<ResourceDictionary> MergedDictionaries => _merged;
-
-        public ResourceDictionary MergedWith
-        {
-            get { return _mergedInstance; }
-            set
-            {
-                _mergedInstance = value;
-                if (value != null)
-                {
-                    value.ValuesChanged += (o, a) => OnValuesChanged();
-                }
-                OnValuesChanged();
-            }
-        }
-
-        public Uri Source { get; set; }
+        public ICollection<string> Keys => _inner.Keys;
+        public ICollection<object> Values => _inner.Values;
+        public int Count => _inner.Count;
 
         public object this[string key]
         {
-            get
-            {
-                if (TryGetValue(key, out var value))
-                {
-                    return value;
-                }
-                throw new KeyNotFoundException($"The resource '{key}' is not present in the dictionary.");
-            }
+            get => TryGetValue(key, out var value) ? value : throw new KeyNotFoundException($"The resource '{key}' is not present in the dictionary.");
             set
             {
                 _inner[key] = value;
                 OnValuesChanged();
             }
         }
-
-        public ICollection<string> Keys => _inner.Keys;
-        public ICollection<object> Values => _inner.Values;
-        public int Count => _inner.Count;
-        public bool IsReadOnly => false;
 
         public void Add(string key, object value)
         {
@@ -318,31 +251,23 @@ namespace Xamarin.Forms
             OnValuesChanged();
         }
 
-        // Implicit style: keyed by the target type's full name (as Xamarin.Forms does).
+        // An implicit style is keyed by its target type's full name; a class style joins the list under its class.
         public void Add(Style style)
         {
             if (string.IsNullOrEmpty(style.Class))
             {
                 this[style.TargetType.FullName] = style;
+                return;
             }
-            else
-            {
-                var key = Style.StyleClassPrefix + style.Class;
-                var list = _inner.TryGetValue(key, out var old) ? (List<Style>)old : new List<Style>();
-                list.Add(style);
-                this[key] = list;
-            }
+            var key = Style.StyleClassPrefix + style.Class;
+            var list = _inner.TryGetValue(key, out var old) ? (List<Style>)old : new List<Style>();
+            list.Add(style);
+            this[key] = list;
         }
 
-        public void Add(ResourceDictionary mergedResourceDictionary)
-        {
-            MergedDictionaries.Add(mergedResourceDictionary);
-        }
+        public void Add(ResourceDictionary mergedResourceDictionary) => MergedDictionaries.Add(mergedResourceDictionary);
 
-        public bool ContainsKey(string key)
-        {
-            return _inner.ContainsKey(key);
-        }
+        public bool ContainsKey(string key) => _inner.ContainsKey(key);
 
         public bool Remove(string key)
         {
@@ -363,10 +288,6 @@ namespace Xamarin.Forms
             {
                 return true;
             }
-            if (_mergedInstance != null && _mergedInstance.TryGetValue(key, out value))
-            {
-                return true;
-            }
             foreach (var d in _merged.Reverse())
             {
                 if (d.TryGetValue(key, out value))
@@ -377,46 +298,11 @@ namespace Xamarin.Forms
             return false;
         }
 
-        void OnValuesChanged()
-        {
-            ValuesChanged?.Invoke(this, EventArgs.Empty);
-        }
+        void OnValuesChanged() => ValuesChanged?.Invoke(this, EventArgs.Empty);
 
-        void ICollection<KeyValuePair<string, object>>.Add(KeyValuePair<string, object> item)
-        {
-            Add(item.Key, item.Value);
-        }
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _inner.GetEnumerator();
 
-        bool ICollection<KeyValuePair<string, object>>.Contains(KeyValuePair<string, object> item)
-        {
-            return ((ICollection<KeyValuePair<string, object>>)_inner).Contains(item);
-        }
-
-        void ICollection<KeyValuePair<string, object>>.CopyTo(KeyValuePair<string, object>[] array, int arrayIndex)
-        {
-            ((ICollection<KeyValuePair<string, object>>)_inner).CopyTo(array, arrayIndex);
-        }
-
-        bool ICollection<KeyValuePair<string, object>>.Remove(KeyValuePair<string, object> item)
-        {
-            return Remove(item.Key);
-        }
-
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
-        {
-            return _inner.GetEnumerator();
-        }
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-    }
-
-    public interface IResourceDictionary : IEnumerable<KeyValuePair<string, object>>
-    {
-        bool TryGetValue(string key, out object value);
-        event EventHandler ValuesChanged;
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]

@@ -188,6 +188,19 @@ namespace Xamarin.Forms.Internals
             }
         }
 
+        // Runs 'action' now when on the UI thread, else posts it there.
+        public static void Run(Action action)
+        {
+            if (IsInvokeRequired)
+            {
+                BeginInvoke(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
         public static void Invoke(Action action)
         {
             Invoke<object>(() =>

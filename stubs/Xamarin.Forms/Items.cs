@@ -11,52 +11,22 @@ namespace Xamarin.Forms
 {
     public abstract partial class Cell : Element
     {
-        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(Cell), true);
+        public static readonly BindableProperty IsEnabledProperty = Bp<Cell, bool>(nameof(IsEnabled), true);
 
         ElementCollection<MenuItem> _contextActions;
 
         public event EventHandler Tapped;
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
 
-        public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
+        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
         public double Height { get; set; } = -1;
-        public double RenderHeight => Height;
-        public bool HasContextActions => _contextActions != null && _contextActions.Count > 0;
         public IList<MenuItem> ContextActions => _contextActions ?? (_contextActions = new ElementCollection<MenuItem>(this));
 
         // Set on the cells a ListView made for group headers.
         public bool IsGroupHeader { get; internal set; }
 
-        internal override IEnumerable<BindableObject> InheritingChildren()
-        {
-            return _contextActions == null ? base.InheritingChildren() : base.InheritingChildren().Concat(_contextActions);
-        }
+        internal override IEnumerable<BindableObject> InheritingChildren() => base.InheritingChildren().Concat(_contextActions ?? Enumerable.Empty<BindableObject>());
 
-        protected internal virtual void OnTapped()
-        {
-            Tapped?.Invoke(this, EventArgs.Empty);
-        }
-
-        protected virtual void OnAppearing()
-        {
-            Appearing?.Invoke(this, EventArgs.Empty);
-        }
-
-        protected virtual void OnDisappearing()
-        {
-            Disappearing?.Invoke(this, EventArgs.Empty);
-        }
-
-        internal void SendAppearing()
-        {
-            OnAppearing();
-        }
-
-        internal void SendDisappearing()
-        {
-            OnDisappearing();
-        }
+        protected internal virtual void OnTapped() => Tapped?.Invoke(this, EventArgs.Empty);
 
         public void ForceUpdateSize()
         {
@@ -70,18 +40,14 @@ namespace Xamarin.Forms
 
         public View View
         {
-            get { return _view; }
+            get => _view;
             set
             {
-                if (_view == value)
+                if (_view != value)
                 {
-                    return;
+                    Swap(_view, _view = value);
+                    OnPropertyChanged();
                 }
-                OnPropertyChanging();
-                Release(_view);
-                _view = value;
-                Adopt(value);
-                OnPropertyChanged();
             }
         }
 
@@ -90,19 +56,17 @@ namespace Xamarin.Forms
 
     public partial class TextCell : Cell
     {
-        public static readonly BindableProperty TextProperty = Props.Text<TextCell>();
-        public static readonly BindableProperty DetailProperty = Props.Text<TextCell>(nameof(Detail));
-        public static readonly BindableProperty TextColorProperty = Props.Color<TextCell>(nameof(TextColor));
-        public static readonly BindableProperty DetailColorProperty = Props.Color<TextCell>(nameof(DetailColor));
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TextCell), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TextCell), null);
+        public static readonly BindableProperty TextProperty = Bp<TextCell, string>(nameof(Text));
+        public static readonly BindableProperty DetailProperty = Bp<TextCell, string>(nameof(Detail));
+        public static readonly BindableProperty TextColorProperty = Bp<TextCell, Color>(nameof(TextColor), Color.Default);
+        public static readonly BindableProperty CommandProperty = Bp<TextCell, ICommand>(nameof(Command));
+        public static readonly BindableProperty CommandParameterProperty = Bp<TextCell, object>(nameof(CommandParameter));
 
-        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
-        public string Detail { get { return (string)GetValue(DetailProperty); } set { SetValue(DetailProperty, value); } }
-        public Color TextColor { get { return (Color)GetValue(TextColorProperty); } set { SetValue(TextColorProperty, value); } }
-        public Color DetailColor { get { return (Color)GetValue(DetailColorProperty); } set { SetValue(DetailColorProperty, value); } }
-        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
-        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+        public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
+        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
+        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
 
         protected internal override void OnTapped()
         {
@@ -116,9 +80,9 @@ namespace Xamarin.Forms
 
     public partial class ImageCell : TextCell
     {
-        public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(ImageSource), typeof(ImageCell), null);
+        public static readonly BindableProperty ImageSourceProperty = Bp<ImageCell, ImageSource>(nameof(ImageSource));
 
-        public ImageSource ImageSource { get { return (ImageSource)GetValue(ImageSourceProperty); } set { SetValue(ImageSourceProperty, value); } }
+        public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
     }
 
     public abstract partial class BaseMenuItem : Element
@@ -127,43 +91,28 @@ namespace Xamarin.Forms
 
     public partial class MenuItem : BaseMenuItem
     {
-        public static readonly BindableProperty TextProperty = Props.Text<MenuItem>();
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(MenuItem), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(MenuItem), null);
-        public static readonly BindableProperty IsDestructiveProperty = BindableProperty.Create(nameof(IsDestructive), typeof(bool), typeof(MenuItem), false);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(MenuItem), null);
-        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(MenuItem), true);
+        public static readonly BindableProperty TextProperty = Bp<MenuItem, string>(nameof(Text));
+        public static readonly BindableProperty CommandProperty = Bp<MenuItem, ICommand>(nameof(Command));
+        public static readonly BindableProperty CommandParameterProperty = Bp<MenuItem, object>(nameof(CommandParameter));
+        public static readonly BindableProperty IconImageSourceProperty = Bp<MenuItem, ImageSource>(nameof(IconImageSource));
+        public static readonly BindableProperty IsEnabledProperty = Bp<MenuItem, bool>(nameof(IsEnabled), true);
 
         public event EventHandler Clicked;
 
-        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
-        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
-        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
-        public bool IsDestructive { get { return (bool)GetValue(IsDestructiveProperty); } set { SetValue(IsDestructiveProperty, value); } }
-        public ImageSource IconImageSource { get { return (ImageSource)GetValue(IconImageSourceProperty); } set { SetValue(IconImageSourceProperty, value); } }
-        public FileImageSource Icon { get { return IconImageSource as FileImageSource; } set { IconImageSource = value; } }
-        public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
+        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
+        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
 
         // The user chose this menu or toolbar item.
         public void Activate()
         {
-            if (!IsEnabled)
+            if (!IsEnabled || (Command != null && !Command.CanExecute(CommandParameter)))
             {
                 return;
             }
-            if (Command != null)
-            {
-                if (!Command.CanExecute(CommandParameter))
-                {
-                    return;
-                }
-                Command.Execute(CommandParameter);
-            }
-            OnClicked();
-        }
-
-        protected virtual void OnClicked()
-        {
+            Command?.Execute(CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -177,28 +126,8 @@ namespace Xamarin.Forms
 
     public partial class ToolbarItem : MenuItem
     {
-        public ToolbarItem()
-        {
-        }
-
-        public ToolbarItem(string name, string icon, Action activated, ToolbarItemOrder order = ToolbarItemOrder.Default, int priority = 0)
-        {
-            Text = name;
-            if (!string.IsNullOrEmpty(icon))
-            {
-                IconImageSource = ImageSource.FromFile(icon);
-            }
-            if (activated != null)
-            {
-                Clicked += (s, e) => activated();
-            }
-            Order = order;
-            Priority = priority;
-        }
-
         public ToolbarItemOrder Order { get; set; }
         public int Priority { get; set; }
-        public string Name { get { return Text; } set { Text = value; } }
     }
 
     public partial class ItemTappedEventArgs : EventArgs
@@ -227,19 +156,7 @@ namespace Xamarin.Forms
         public int SelectedItemIndex { get; }
     }
 
-    public partial class ItemVisibilityEventArgs : EventArgs
-    {
-        public ItemVisibilityEventArgs(object item, int itemIndex)
-        {
-            Item = item;
-            ItemIndex = itemIndex;
-        }
-
-        public object Item { get; }
-        public int ItemIndex { get; }
-    }
-
-    // Follows a collection and, when it is observable, its changes (marshalled to the UI thread).
+    // Follows a collection (and, when grouped, each group) that is observable; changes come to the UI thread.
     internal sealed partial class SourceWatcher
     {
         readonly Action _changed;
@@ -250,95 +167,74 @@ namespace Xamarin.Forms
             _changed = changed;
         }
 
-        public void Watch(IEnumerable source, bool groups)
+        public List<object> Watch(IEnumerable source, bool groups)
         {
             foreach (var w in _watched)
             {
                 w.CollectionChanged -= OnChanged;
             }
             _watched.Clear();
-            Add(source);
-            if (groups && source != null)
+            var items = source?.Cast<object>().ToList() ?? new List<object>();
+            foreach (var e in groups ? items.Prepend(source) : new object[] { source })
             {
-                foreach (var g in source)
+                if (e is INotifyCollectionChanged n)
                 {
-                    if (!(g is string))
-                    {
-                        Add(g as IEnumerable);
-                    }
+                    n.CollectionChanged += OnChanged;
+                    _watched.Add(n);
                 }
             }
+            return items;
         }
 
-        void Add(IEnumerable e)
-        {
-            if (e is INotifyCollectionChanged n)
-            {
-                n.CollectionChanged += OnChanged;
-                _watched.Add(n);
-            }
-        }
+        void OnChanged(object sender, NotifyCollectionChangedEventArgs e) => UiThread.Run(_changed);
 
-        void OnChanged(object sender, NotifyCollectionChangedEventArgs e)
+        // Keeps the element already made for an item (same object, or equal value), else makes one.
+        public static T Reuse<T>(List<T> old, object item, Func<object, T> make) where T : BindableObject
         {
-            if (UiThread.IsInvokeRequired)
+            var found = old.FirstOrDefault(x => ReferenceEquals(x.BindingContext, item) || (item is ValueType || item is string) && Equals(x.BindingContext, item));
+            if (found == null)
             {
-                UiThread.BeginInvoke(_changed);
+                return make(item);
             }
-            else
-            {
-                _changed();
-            }
+            old.Remove(found);
+            return found;
         }
     }
 
     public abstract partial class ItemsView<TVisual> : View where TVisual : BindableObject
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView<TVisual>), null,
-            propertyChanged: (b, o, n) => ((ItemsView<TVisual>)b).ItemsChanged());
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView<TVisual>), null,
-            propertyChanged: (b, o, n) => ((ItemsView<TVisual>)b).ItemsChanged());
+        public static readonly BindableProperty ItemsSourceProperty = Bp<ItemsView<TVisual>, IEnumerable>(nameof(ItemsSource), changed: (b, o, n) => ((ItemsView<TVisual>)b).Realize());
+        public static readonly BindableProperty ItemTemplateProperty = Bp<ItemsView<TVisual>, DataTemplate>(nameof(ItemTemplate), changed: (b, o, n) => ((ItemsView<TVisual>)b).Realize());
 
-        public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
-        public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
 
-        internal abstract void ItemsChanged();
+        internal abstract void Realize();
     }
 
     public partial class ListView : ItemsView<Cell>
     {
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource,
-            propertyChanged: (b, o, n) => ((ListView)b).ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n, ((ListView)b).IndexOf(n))));
-        public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(ListViewSelectionMode), typeof(ListView), ListViewSelectionMode.Single);
-        public static readonly BindableProperty IsGroupingEnabledProperty = BindableProperty.Create(nameof(IsGroupingEnabled), typeof(bool), typeof(ListView), false,
-            propertyChanged: (b, o, n) => ((ListView)b).ItemsChanged());
-        public static readonly BindableProperty GroupHeaderTemplateProperty = BindableProperty.Create(nameof(GroupHeaderTemplate), typeof(DataTemplate), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).ItemsChanged());
-        public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(object), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
-        public static readonly BindableProperty HeaderTemplateProperty = BindableProperty.Create(nameof(HeaderTemplate), typeof(DataTemplate), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
-        public static readonly BindableProperty FooterProperty = BindableProperty.Create(nameof(Footer), typeof(object), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
-        public static readonly BindableProperty FooterTemplateProperty = BindableProperty.Create(nameof(FooterTemplate), typeof(DataTemplate), typeof(ListView), null,
-            propertyChanged: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
-        public static readonly BindableProperty IsPullToRefreshEnabledProperty = BindableProperty.Create(nameof(IsPullToRefreshEnabled), typeof(bool), typeof(ListView), false);
-        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
-        public static readonly BindableProperty RefreshCommandProperty = BindableProperty.Create(nameof(RefreshCommand), typeof(ICommand), typeof(ListView), null);
-        public static readonly BindableProperty RefreshControlColorProperty = Props.Color<ListView>(nameof(RefreshControlColor));
-        public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
-        public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
-        public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create(nameof(SeparatorVisibility), typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
-        public static readonly BindableProperty SeparatorColorProperty = Props.Color<ListView>(nameof(SeparatorColor));
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
+        public static readonly BindableProperty SelectedItemProperty = Bp<ListView, object>(nameof(SelectedItem), null, BindingMode.OneWayToSource,
+            (b, o, n) => ((ListView)b).ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n, ((ListView)b).IndexOf(n))));
+        public static readonly BindableProperty SelectionModeProperty = Bp<ListView, ListViewSelectionMode>(nameof(SelectionMode), ListViewSelectionMode.Single);
+        public static readonly BindableProperty IsGroupingEnabledProperty = Bp<ListView, bool>(nameof(IsGroupingEnabled), changed: (b, o, n) => ((ListView)b).Realize());
+        public static readonly BindableProperty GroupHeaderTemplateProperty = Bp<ListView, DataTemplate>(nameof(GroupHeaderTemplate), changed: (b, o, n) => ((ListView)b).Realize());
+        public static readonly BindableProperty HeaderProperty = Bp<ListView, object>(nameof(Header), changed: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
+        public static readonly BindableProperty HeaderTemplateProperty = Bp<ListView, DataTemplate>(nameof(HeaderTemplate), changed: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
+        public static readonly BindableProperty FooterProperty = Bp<ListView, object>(nameof(Footer), changed: (b, o, n) => ((ListView)b).UpdateHeaderFooter());
+        public static readonly BindableProperty IsPullToRefreshEnabledProperty = Bp<ListView, bool>(nameof(IsPullToRefreshEnabled));
+        public static readonly BindableProperty IsRefreshingProperty = Bp<ListView, bool>(nameof(IsRefreshing), false, BindingMode.TwoWay);
+        public static readonly BindableProperty RefreshCommandProperty = Bp<ListView, ICommand>(nameof(RefreshCommand));
+        public static readonly BindableProperty RefreshControlColorProperty = Bp<ListView, Color>(nameof(RefreshControlColor), Color.Default);
+        public static readonly BindableProperty HasUnevenRowsProperty = Bp<ListView, bool>(nameof(HasUnevenRows));
+        public static readonly BindableProperty RowHeightProperty = Bp<ListView, int>(nameof(RowHeight), -1);
+        public static readonly BindableProperty SeparatorVisibilityProperty = Bp<ListView, SeparatorVisibility>(nameof(SeparatorVisibility));
 
         readonly SourceWatcher _watcher;
         List<Cell> _cells = new List<Cell>();
         Element _header;
         Element _footer;
         BindingBase _groupDisplay;
-        BindingBase _groupShortName;
 
         public ListView() : this(ListViewCachingStrategy.RetainElement)
         {
@@ -352,97 +248,60 @@ namespace Xamarin.Forms
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-        public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
-        public event EventHandler<ItemVisibilityEventArgs> ItemDisappearing;
         public event EventHandler Refreshing;
-        public event EventHandler<ScrolledEventArgs> Scrolled;
 
         public ListViewCachingStrategy CachingStrategy { get; private set; }
-        public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
-        public ListViewSelectionMode SelectionMode { get { return (ListViewSelectionMode)GetValue(SelectionModeProperty); } set { SetValue(SelectionModeProperty, value); } }
-        public bool IsGroupingEnabled { get { return (bool)GetValue(IsGroupingEnabledProperty); } set { SetValue(IsGroupingEnabledProperty, value); } }
-        public DataTemplate GroupHeaderTemplate { get { return (DataTemplate)GetValue(GroupHeaderTemplateProperty); } set { SetValue(GroupHeaderTemplateProperty, value); } }
-        public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
-        public DataTemplate HeaderTemplate { get { return (DataTemplate)GetValue(HeaderTemplateProperty); } set { SetValue(HeaderTemplateProperty, value); } }
-        public object Footer { get { return GetValue(FooterProperty); } set { SetValue(FooterProperty, value); } }
-        public DataTemplate FooterTemplate { get { return (DataTemplate)GetValue(FooterTemplateProperty); } set { SetValue(FooterTemplateProperty, value); } }
-        public bool IsPullToRefreshEnabled { get { return (bool)GetValue(IsPullToRefreshEnabledProperty); } set { SetValue(IsPullToRefreshEnabledProperty, value); } }
-        public bool IsRefreshing { get { return (bool)GetValue(IsRefreshingProperty); } set { SetValue(IsRefreshingProperty, value); } }
-        public ICommand RefreshCommand { get { return (ICommand)GetValue(RefreshCommandProperty); } set { SetValue(RefreshCommandProperty, value); } }
-        public Color RefreshControlColor { get { return (Color)GetValue(RefreshControlColorProperty); } set { SetValue(RefreshControlColorProperty, value); } }
-        public bool HasUnevenRows { get { return (bool)GetValue(HasUnevenRowsProperty); } set { SetValue(HasUnevenRowsProperty, value); } }
-        public int RowHeight { get { return (int)GetValue(RowHeightProperty); } set { SetValue(RowHeightProperty, value); } }
-        public SeparatorVisibility SeparatorVisibility { get { return (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); } set { SetValue(SeparatorVisibilityProperty, value); } }
-        public Color SeparatorColor { get { return (Color)GetValue(SeparatorColorProperty); } set { SetValue(SeparatorColorProperty, value); } }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); } set { SetValue(HorizontalScrollBarVisibilityProperty, value); } }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); } set { SetValue(VerticalScrollBarVisibilityProperty, value); } }
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+        public ListViewSelectionMode SelectionMode { get => (ListViewSelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
+        public bool IsGroupingEnabled { get => (bool)GetValue(IsGroupingEnabledProperty); set => SetValue(IsGroupingEnabledProperty, value); }
+        public DataTemplate GroupHeaderTemplate { get => (DataTemplate)GetValue(GroupHeaderTemplateProperty); set => SetValue(GroupHeaderTemplateProperty, value); }
+        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
+        public DataTemplate HeaderTemplate { get => (DataTemplate)GetValue(HeaderTemplateProperty); set => SetValue(HeaderTemplateProperty, value); }
+        public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
+        public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
+        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
+        public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
+        public Color RefreshControlColor { get => (Color)GetValue(RefreshControlColorProperty); set => SetValue(RefreshControlColorProperty, value); }
+        public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
+        public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
+        public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
 
         public BindingBase GroupDisplayBinding
         {
-            get { return _groupDisplay; }
+            get => _groupDisplay;
             set
             {
                 _groupDisplay = value;
-                ItemsChanged();
+                Realize();
             }
         }
 
-        public BindingBase GroupShortNameBinding
-        {
-            get { return _groupShortName; }
-            set { _groupShortName = value; }
-        }
-
-        // The realized rows in order (with grouping: each group's header cell, when there is one, then its items).
+        // The realized rows in order (when grouped: each group's header cell, if any, then its items).
         public IReadOnlyList<Cell> Cells => _cells;
 
-        // The header and footer as elements (a view given directly, or made from the template), or null.
+        // The header and footer as elements (the view given, or one made from the template), or null.
         public Element HeaderElement => _header;
         public Element FooterElement => _footer;
 
-        public override IReadOnlyList<Element> LogicalChildren
-        {
-            get
-            {
-                var all = new List<Element>();
-                if (_header != null)
-                {
-                    all.Add(_header);
-                }
-                all.AddRange(_cells);
-                if (_footer != null)
-                {
-                    all.Add(_footer);
-                }
-                return all;
-            }
-        }
+        public override IReadOnlyList<Element> LogicalChildren =>
+            new[] { _header }.Concat(_cells).Append(_footer).Where(e => e != null).ToList();
 
-        internal override void ItemsChanged()
-        {
-            _watcher?.Watch(ItemsSource, IsGroupingEnabled);
-            Realize();
-        }
-
-        void Realize()
+        internal override void Realize()
         {
             if (_watcher == null)
             {
                 return;
             }
-            _watcher.Watch(ItemsSource, IsGroupingEnabled);
-            var old = _cells;
+            var old = _cells.Where(c => !c.IsGroupHeader).ToList();
             var now = new List<Cell>();
-            var source = ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            foreach (var entry in source)
+            foreach (var entry in _watcher.Watch(ItemsSource, IsGroupingEnabled))
             {
                 if (!IsGroupingEnabled)
                 {
-                    now.Add(Reuse(old, entry) ?? MakeCell(ItemTemplate, entry));
+                    now.Add(SourceWatcher.Reuse(old, entry, i => MakeCell(ItemTemplate, i)));
                     continue;
                 }
-                var header = GroupHeaderTemplate != null ? MakeCell(GroupHeaderTemplate, entry)
-                    : _groupDisplay != null ? MakeTextCell(entry, _groupDisplay) : null;
+                var header = GroupHeaderTemplate != null ? MakeCell(GroupHeaderTemplate, entry) : _groupDisplay != null ? MakeTextCell(entry, _groupDisplay) : null;
                 if (header != null)
                 {
                     header.IsGroupHeader = true;
@@ -450,56 +309,21 @@ namespace Xamarin.Forms
                 }
                 foreach (var item in (entry as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
                 {
-                    now.Add(Reuse(old, item) ?? MakeCell(ItemTemplate, item));
+                    now.Add(SourceWatcher.Reuse(old, item, i => MakeCell(ItemTemplate, i)));
                 }
             }
+            var gone = _cells.Where(c => !now.Contains(c)).ToList();
+            var added = now.Where(c => !_cells.Contains(c)).ToList();
             _cells = now;
-            foreach (var c in old.Where(c => !now.Contains(c)))
-            {
-                c.SendDisappearing();
-                Release(c);
-                ItemDisappearing?.Invoke(this, new ItemVisibilityEventArgs(c.BindingContext, -1));
-            }
-            var index = 0;
-            foreach (var c in now)
-            {
-                if (!old.Contains(c))
-                {
-                    Adopt(c);
-                    c.SendAppearing();
-                    if (!c.IsGroupHeader)
-                    {
-                        ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(c.BindingContext, index));
-                    }
-                }
-                if (!c.IsGroupHeader)
-                {
-                    index++;
-                }
-            }
+            gone.ForEach(Release);
+            added.ForEach(Adopt);
             OnPropertyChanged(nameof(Cells));
-        }
-
-        static Cell Reuse(List<Cell> old, object item)
-        {
-            var c = old.FirstOrDefault(x => !x.IsGroupHeader && (ReferenceEquals(x.BindingContext, item) || (item is ValueType || item is string) && Equals(x.BindingContext, item)));
-            if (c != null)
-            {
-                old.Remove(c);
-                old.Add(c);
-            }
-            return c;
         }
 
         Cell MakeCell(DataTemplate template, object item)
         {
-            var t = DataTemplate.For(template, item, this);
-            var content = t?.CreateContent();
-            var cell = content as Cell ?? (content is View v ? new ViewCell { View = v } : null);
-            if (cell == null)
-            {
-                cell = new TextCell { Text = item?.ToString() };
-            }
+            var content = DataTemplate.For(template, item, this)?.CreateContent();
+            var cell = content as Cell ?? (content is View v ? new ViewCell { View = v } : new TextCell { Text = item?.ToString() });
             cell.BindingContext = item;
             return cell;
         }
@@ -515,26 +339,17 @@ namespace Xamarin.Forms
         {
             Release(_header);
             Release(_footer);
-            _header = ItemsView.MakeSupplement(Header, HeaderTemplate, this);
-            _footer = ItemsView.MakeSupplement(Footer, FooterTemplate, this);
-            Adopt(_header);
-            Adopt(_footer);
+            Adopt(_header = ItemsView.MakeSupplement(Header, HeaderTemplate, this));
+            Adopt(_footer = ItemsView.MakeSupplement(Footer, null, this));
         }
 
-        int IndexOf(object item)
-        {
-            var items = _cells.Where(c => !c.IsGroupHeader).Select(c => c.BindingContext).ToList();
-            return items.IndexOf(item);
-        }
+        int IndexOf(object item) => _cells.Where(c => !c.IsGroupHeader).Select(c => c.BindingContext).ToList().IndexOf(item);
 
         // The user tapped the row showing 'item' (or the given cell): selection, then Cell.Tapped and ItemTapped.
         public void SendItemTapped(object item)
         {
             var cell = item as Cell ?? _cells.FirstOrDefault(c => !c.IsGroupHeader && Equals(c.BindingContext, item));
-            if (cell != null)
-            {
-                item = cell.BindingContext;
-            }
+            item = cell?.BindingContext ?? item;
             if (cell != null && !cell.IsEnabled)
             {
                 return;
@@ -544,22 +359,17 @@ namespace Xamarin.Forms
                 SetLocal(SelectedItemProperty, item, true, true);
             }
             cell?.OnTapped();
-            object group = null;
-            if (IsGroupingEnabled && ItemsSource != null)
-            {
-                group = ItemsSource.Cast<object>().FirstOrDefault(g => g is IEnumerable e && e.Cast<object>().Contains(item));
-            }
+            var group = IsGroupingEnabled ? ItemsSource?.Cast<object>().FirstOrDefault(g => g is IEnumerable e && e.Cast<object>().Contains(item)) : null;
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(group, item, IndexOf(item)));
         }
 
         // The user pulled to refresh.
         public void SendRefreshing()
         {
-            if (!IsPullToRefreshEnabled || !IsEnabled)
+            if (IsPullToRefreshEnabled && IsEnabled)
             {
-                return;
+                BeginRefresh();
             }
-            BeginRefresh();
         }
 
         public void BeginRefresh()
@@ -572,10 +382,7 @@ namespace Xamarin.Forms
             Refreshing?.Invoke(this, EventArgs.Empty);
         }
 
-        public void EndRefresh()
-        {
-            IsRefreshing = false;
-        }
+        public void EndRefresh() => IsRefreshing = false;
 
         public void ScrollTo(object item, ScrollToPosition position, bool animated)
         {
@@ -598,30 +405,12 @@ namespace Xamarin.Forms
         }
 
         public ItemsLayoutOrientation Orientation { get; }
-        public SnapPointsAlignment SnapPointsAlignment { get; set; }
-        public SnapPointsType SnapPointsType { get; set; }
-    }
-
-    public enum SnapPointsAlignment
-    {
-        Start,
-        Center,
-        End
-    }
-
-    public enum SnapPointsType
-    {
-        None,
-        Mandatory,
-        MandatorySingle
     }
 
     public partial class LinearItemsLayout : ItemsLayout
     {
         public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
         public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-        public static readonly IItemsLayout CarouselVertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
-        public static readonly IItemsLayout CarouselDefault = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
 
         public LinearItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
         {
@@ -630,47 +419,12 @@ namespace Xamarin.Forms
         public double ItemSpacing { get; set; }
     }
 
-    public partial class GridItemsLayout : ItemsLayout
-    {
-        public GridItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
-        {
-        }
-
-        public GridItemsLayout(int span, ItemsLayoutOrientation orientation) : base(orientation)
-        {
-            Span = span;
-        }
-
-        public int Span { get; set; } = 1;
-        public double VerticalItemSpacing { get; set; }
-        public double HorizontalItemSpacing { get; set; }
-    }
-
-    public partial class ItemsViewScrolledEventArgs : EventArgs
-    {
-        public double HorizontalDelta { get; set; }
-        public double VerticalDelta { get; set; }
-        public double HorizontalOffset { get; set; }
-        public double VerticalOffset { get; set; }
-        public int FirstVisibleItemIndex { get; set; }
-        public int CenterItemIndex { get; set; }
-        public int LastVisibleItemIndex { get; set; }
-    }
-
     public abstract partial class ItemsView : View
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.Create(nameof(EmptyView), typeof(object), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.Create(nameof(EmptyViewTemplate), typeof(DataTemplate), typeof(ItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty RemainingItemsThresholdProperty = BindableProperty.Create(nameof(RemainingItemsThreshold), typeof(int), typeof(ItemsView), -1);
-        public static readonly BindableProperty RemainingItemsThresholdReachedCommandProperty = BindableProperty.Create(nameof(RemainingItemsThresholdReachedCommand), typeof(ICommand), typeof(ItemsView), null);
+        public static readonly BindableProperty ItemsSourceProperty = Bp<ItemsView, IEnumerable>(nameof(ItemsSource), changed: (b, o, n) => ((ItemsView)b).Realize());
+        public static readonly BindableProperty ItemTemplateProperty = Bp<ItemsView, DataTemplate>(nameof(ItemTemplate), changed: (b, o, n) => ((ItemsView)b).Realize());
+        public static readonly BindableProperty EmptyViewProperty = Bp<ItemsView, object>(nameof(EmptyView), changed: (b, o, n) => ((ItemsView)b).Realize());
+        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = Bp<ItemsView, ScrollBarVisibility>(nameof(VerticalScrollBarVisibility));
 
         readonly SourceWatcher _watcher;
         List<View> _views = new List<View>();
@@ -681,44 +435,23 @@ namespace Xamarin.Forms
             _watcher = new SourceWatcher(Realize);
         }
 
-        public event EventHandler<ItemsViewScrolledEventArgs> Scrolled;
-        public event EventHandler RemainingItemsThresholdReached;
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
+        public object EmptyView { get => GetValue(EmptyViewProperty); set => SetValue(EmptyViewProperty, value); }
+        public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
 
-        public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
-        public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
-        public object EmptyView { get { return GetValue(EmptyViewProperty); } set { SetValue(EmptyViewProperty, value); } }
-        public DataTemplate EmptyViewTemplate { get { return (DataTemplate)GetValue(EmptyViewTemplateProperty); } set { SetValue(EmptyViewTemplateProperty, value); } }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); } set { SetValue(HorizontalScrollBarVisibilityProperty, value); } }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); } set { SetValue(VerticalScrollBarVisibilityProperty, value); } }
-        public int RemainingItemsThreshold { get { return (int)GetValue(RemainingItemsThresholdProperty); } set { SetValue(RemainingItemsThresholdProperty, value); } }
-        public ICommand RemainingItemsThresholdReachedCommand { get { return (ICommand)GetValue(RemainingItemsThresholdReachedCommandProperty); } set { SetValue(RemainingItemsThresholdReachedCommandProperty, value); } }
-
-        // The realized item views in order (each with BindingContext = its item; group headers too when grouped).
+        // The realized item views in order (BindingContext = item; group headers too when grouped).
         public IReadOnlyList<View> ItemViews => _views;
 
         // The empty view in use (when there are no items), or null.
         public Element EmptyViewElement => _empty;
 
-        internal virtual IEnumerable<Element> Before => Enumerable.Empty<Element>();
-        internal virtual IEnumerable<Element> After => Enumerable.Empty<Element>();
-
-        public override IReadOnlyList<Element> LogicalChildren
-        {
-            get
-            {
-                var all = Before.ToList();
-                all.AddRange(_views);
-                if (_empty != null)
-                {
-                    all.Add(_empty);
-                }
-                all.AddRange(After);
-                return all;
-            }
-        }
-
+        internal virtual Element[] Supplements => new Element[2];
         internal virtual bool Grouped => false;
         internal virtual DataTemplate GroupHeader => null;
+
+        public override IReadOnlyList<Element> LogicalChildren =>
+            new[] { Supplements[0] }.Concat(_views).Append(_empty).Append(Supplements[1]).Where(e => e != null).ToList();
 
         internal void Realize()
         {
@@ -726,37 +459,31 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            _watcher.Watch(ItemsSource, Grouped);
-            var old = _views;
+            var old = _views.ToList();
             var now = new List<View>();
-            foreach (var entry in ItemsSource?.Cast<object>().ToList() ?? new List<object>())
+            foreach (var entry in _watcher.Watch(ItemsSource, Grouped))
             {
-                if (Grouped)
+                if (!Grouped)
                 {
-                    if (GroupHeader != null)
-                    {
-                        now.Add(CreateView(GroupHeader, entry, this));
-                    }
-                    foreach (var item in (entry as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
-                    {
-                        now.Add(Reuse(old, item) ?? CreateView(ItemTemplate, item, this));
-                    }
+                    now.Add(SourceWatcher.Reuse(old, entry, i => CreateView(ItemTemplate, i, this)));
                     continue;
                 }
-                now.Add(Reuse(old, entry) ?? CreateView(ItemTemplate, entry, this));
+                if (GroupHeader != null)
+                {
+                    now.Add(CreateView(GroupHeader, entry, this));
+                }
+                foreach (var item in (entry as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                {
+                    now.Add(SourceWatcher.Reuse(old, item, i => CreateView(ItemTemplate, i, this)));
+                }
             }
+            var gone = _views.Where(v => !now.Contains(v)).ToList();
+            var added = now.Where(v => !_views.Contains(v)).ToList();
             _views = now;
-            foreach (var v in old.Where(v => !now.Contains(v)))
-            {
-                Release(v);
-            }
-            foreach (var v in now.Where(v => !old.Contains(v)))
-            {
-                Adopt(v);
-            }
+            gone.ForEach(Release);
+            added.ForEach(Adopt);
             Release(_empty);
-            _empty = now.Count == 0 ? MakeSupplement(EmptyView, EmptyViewTemplate, this) : null;
-            Adopt(_empty);
+            Adopt(_empty = now.Count == 0 ? MakeSupplement(EmptyView, null, this) : null);
             OnItemsRealized();
             OnPropertyChanged(nameof(ItemViews));
         }
@@ -765,24 +492,14 @@ namespace Xamarin.Forms
         {
         }
 
-        static View Reuse(List<View> old, object item)
-        {
-            var v = old.FirstOrDefault(x => ReferenceEquals(x.BindingContext, item) || (item is ValueType || item is string) && Equals(x.BindingContext, item));
-            if (v != null)
-            {
-                old.Remove(v);
-                old.Add(v);
-            }
-            return v;
-        }
-
-        // Makes the view for one item: the template's content (a ViewCell gives its View), else a label with the item's text.
+        // The view for one item: the template's content (a ViewCell gives its View), else a label with the item's text.
         internal static View CreateView(DataTemplate template, object item, BindableObject container)
         {
             var content = DataTemplate.For(template, item, container)?.CreateContent();
-            var view = content as View ?? (content as ViewCell)?.View;
+            var view = content as View;
             if (content is ViewCell vc)
             {
+                view = vc.View;
                 vc.View = null;
             }
             view = view ?? new Label { Text = item?.ToString() };
@@ -793,78 +510,44 @@ namespace Xamarin.Forms
         // Header/footer/empty view: a view as is, an object through its template, or a label with its text.
         internal static Element MakeSupplement(object value, DataTemplate template, BindableObject container)
         {
-            if (value == null && template == null)
-            {
-                return null;
-            }
             if (template != null)
             {
                 return CreateView(template, value, container);
             }
-            if (value is View v)
-            {
-                return v;
-            }
-            return value is string s && s.Length == 0 ? null : new Label { Text = value.ToString() };
+            return value == null || value as string == "" ? null : value as View ?? new Label { Text = value.ToString() };
         }
 
         public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
         {
-            Scrolled?.Invoke(this, new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index, CenterItemIndex = index, LastVisibleItemIndex = index });
         }
 
         public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
         {
-            var list = ItemsSource?.Cast<object>().ToList();
-            ScrollTo(list?.IndexOf(item) ?? -1, -1, position, animate);
-        }
-
-        public void SendRemainingItemsThresholdReached()
-        {
-            RemainingItemsThresholdReached?.Invoke(this, EventArgs.Empty);
-            if (RemainingItemsThresholdReachedCommand != null && RemainingItemsThresholdReachedCommand.CanExecute(null))
-            {
-                RemainingItemsThresholdReachedCommand.Execute(null);
-            }
         }
     }
 
     public partial class StructuredItemsView : ItemsView
     {
-        public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(object), typeof(StructuredItemsView), null,
-            propertyChanged: (b, o, n) => ((StructuredItemsView)b).UpdateSupplements());
-        public static readonly BindableProperty HeaderTemplateProperty = BindableProperty.Create(nameof(HeaderTemplate), typeof(DataTemplate), typeof(StructuredItemsView), null,
-            propertyChanged: (b, o, n) => ((StructuredItemsView)b).UpdateSupplements());
-        public static readonly BindableProperty FooterProperty = BindableProperty.Create(nameof(Footer), typeof(object), typeof(StructuredItemsView), null,
-            propertyChanged: (b, o, n) => ((StructuredItemsView)b).UpdateSupplements());
-        public static readonly BindableProperty FooterTemplateProperty = BindableProperty.Create(nameof(FooterTemplate), typeof(DataTemplate), typeof(StructuredItemsView), null,
-            propertyChanged: (b, o, n) => ((StructuredItemsView)b).UpdateSupplements());
-        public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create(nameof(ItemsLayout), typeof(IItemsLayout), typeof(StructuredItemsView), LinearItemsLayout.Vertical);
-        public static readonly BindableProperty ItemSizingStrategyProperty = BindableProperty.Create(nameof(ItemSizingStrategy), typeof(ItemSizingStrategy), typeof(StructuredItemsView), ItemSizingStrategy.MeasureAllItems);
+        public static readonly BindableProperty HeaderProperty = Bp<StructuredItemsView, object>(nameof(Header), changed: (b, o, n) => ((StructuredItemsView)b).Update());
+        public static readonly BindableProperty FooterProperty = Bp<StructuredItemsView, object>(nameof(Footer), changed: (b, o, n) => ((StructuredItemsView)b).Update());
+        public static readonly BindableProperty ItemsLayoutProperty = Bp<StructuredItemsView, IItemsLayout>(nameof(ItemsLayout), LinearItemsLayout.Vertical);
 
-        Element _header;
-        Element _footer;
+        readonly Element[] _supplements = new Element[2];
 
-        public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
-        public DataTemplate HeaderTemplate { get { return (DataTemplate)GetValue(HeaderTemplateProperty); } set { SetValue(HeaderTemplateProperty, value); } }
-        public object Footer { get { return GetValue(FooterProperty); } set { SetValue(FooterProperty, value); } }
-        public DataTemplate FooterTemplate { get { return (DataTemplate)GetValue(FooterTemplateProperty); } set { SetValue(FooterTemplateProperty, value); } }
-        public IItemsLayout ItemsLayout { get { return (IItemsLayout)GetValue(ItemsLayoutProperty); } set { SetValue(ItemsLayoutProperty, value); } }
-        public ItemSizingStrategy ItemSizingStrategy { get { return (ItemSizingStrategy)GetValue(ItemSizingStrategyProperty); } set { SetValue(ItemSizingStrategyProperty, value); } }
-        public Element HeaderElement => _header;
-        public Element FooterElement => _footer;
+        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
+        public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
+        public IItemsLayout ItemsLayout { get => (IItemsLayout)GetValue(ItemsLayoutProperty); set => SetValue(ItemsLayoutProperty, value); }
+        public Element HeaderElement => _supplements[0];
+        public Element FooterElement => _supplements[1];
 
-        internal override IEnumerable<Element> Before => _header == null ? Enumerable.Empty<Element>() : new[] { _header };
-        internal override IEnumerable<Element> After => _footer == null ? Enumerable.Empty<Element>() : new[] { _footer };
+        internal override Element[] Supplements => _supplements;
 
-        void UpdateSupplements()
+        void Update()
         {
-            Release(_header);
-            Release(_footer);
-            _header = MakeSupplement(Header, HeaderTemplate, this);
-            _footer = MakeSupplement(Footer, FooterTemplate, this);
-            Adopt(_header);
-            Adopt(_footer);
+            Release(_supplements[0]);
+            Release(_supplements[1]);
+            Adopt(_supplements[0] = MakeSupplement(Header, null, this));
+            Adopt(_supplements[1] = MakeSupplement(Footer, null, this));
         }
     }
 
@@ -882,29 +565,23 @@ namespace Xamarin.Forms
 
     public partial class SelectableItemsView : StructuredItemsView
     {
-        public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(SelectableItemsView), SelectionMode.None);
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SelectableItemsView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((SelectableItemsView)b).OnSelected(o, n));
-        public static readonly BindableProperty SelectedItemsProperty = BindableProperty.Create(nameof(SelectedItems), typeof(IList<object>), typeof(SelectableItemsView), null,
-            BindingMode.OneWay, defaultValueCreator: b => new List<object>());
-        public static readonly BindableProperty SelectionChangedCommandProperty = BindableProperty.Create(nameof(SelectionChangedCommand), typeof(ICommand), typeof(SelectableItemsView), null);
-        public static readonly BindableProperty SelectionChangedCommandParameterProperty = BindableProperty.Create(nameof(SelectionChangedCommandParameter), typeof(object), typeof(SelectableItemsView), null);
+        public static readonly BindableProperty SelectionModeProperty = Bp<SelectableItemsView, SelectionMode>(nameof(SelectionMode));
+        public static readonly BindableProperty SelectedItemProperty = Bp<SelectableItemsView, object>(nameof(SelectedItem), null, BindingMode.TwoWay,
+            (b, o, n) => ((SelectableItemsView)b).OnSelected(o, n));
+        public static readonly BindableProperty SelectionChangedCommandProperty = Bp<SelectableItemsView, ICommand>(nameof(SelectionChangedCommand));
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
-        public SelectionMode SelectionMode { get { return (SelectionMode)GetValue(SelectionModeProperty); } set { SetValue(SelectionModeProperty, value); } }
-        public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
-        public IList<object> SelectedItems { get { return (IList<object>)GetValue(SelectedItemsProperty); } set { SetValue(SelectedItemsProperty, value); } }
-        public ICommand SelectionChangedCommand { get { return (ICommand)GetValue(SelectionChangedCommandProperty); } set { SetValue(SelectionChangedCommandProperty, value); } }
-        public object SelectionChangedCommandParameter { get { return GetValue(SelectionChangedCommandParameterProperty); } set { SetValue(SelectionChangedCommandParameterProperty, value); } }
+        public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+        public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
 
         void OnSelected(object old, object now)
         {
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }));
-            var cmd = SelectionChangedCommand;
-            if (cmd != null && cmd.CanExecute(SelectionChangedCommandParameter))
+            if (SelectionChangedCommand?.CanExecute(null) == true)
             {
-                cmd.Execute(SelectionChangedCommandParameter);
+                SelectionChangedCommand.Execute(null);
             }
         }
 
@@ -920,15 +597,11 @@ namespace Xamarin.Forms
 
     public partial class GroupableItemsView : SelectableItemsView
     {
-        public static readonly BindableProperty IsGroupedProperty = BindableProperty.Create(nameof(IsGrouped), typeof(bool), typeof(GroupableItemsView), false,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty GroupHeaderTemplateProperty = BindableProperty.Create(nameof(GroupHeaderTemplate), typeof(DataTemplate), typeof(GroupableItemsView), null,
-            propertyChanged: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty GroupFooterTemplateProperty = BindableProperty.Create(nameof(GroupFooterTemplate), typeof(DataTemplate), typeof(GroupableItemsView), null);
+        public static readonly BindableProperty IsGroupedProperty = Bp<GroupableItemsView, bool>(nameof(IsGrouped), changed: (b, o, n) => ((ItemsView)b).Realize());
+        public static readonly BindableProperty GroupHeaderTemplateProperty = Bp<GroupableItemsView, DataTemplate>(nameof(GroupHeaderTemplate), changed: (b, o, n) => ((ItemsView)b).Realize());
 
-        public bool IsGrouped { get { return (bool)GetValue(IsGroupedProperty); } set { SetValue(IsGroupedProperty, value); } }
-        public DataTemplate GroupHeaderTemplate { get { return (DataTemplate)GetValue(GroupHeaderTemplateProperty); } set { SetValue(GroupHeaderTemplateProperty, value); } }
-        public DataTemplate GroupFooterTemplate { get { return (DataTemplate)GetValue(GroupFooterTemplateProperty); } set { SetValue(GroupFooterTemplateProperty, value); } }
+        public bool IsGrouped { get => (bool)GetValue(IsGroupedProperty); set => SetValue(IsGroupedProperty, value); }
+        public DataTemplate GroupHeaderTemplate { get => (DataTemplate)GetValue(GroupHeaderTemplateProperty); set => SetValue(GroupHeaderTemplateProperty, value); }
 
         internal override bool Grouped => IsGrouped;
         internal override DataTemplate GroupHeader => GroupHeaderTemplate;
@@ -962,58 +635,41 @@ namespace Xamarin.Forms
         public object CurrentItem { get; }
     }
 
-    // Xamarin.Forms' own CarouselView: Position and CurrentItem follow each other; the phone "picks" a position.
+    // Xamarin.Forms' own CarouselView: Position and CurrentItem follow each other; the phone sets Position.
     public partial class CarouselView : ItemsView
     {
-        public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselView), 0, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CarouselView)b).OnPosition((int)o, (int)n));
-        public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create(nameof(CurrentItem), typeof(object), typeof(CarouselView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CarouselView)b).OnCurrentItem(o, n));
-        public static readonly BindableProperty LoopProperty = BindableProperty.Create(nameof(Loop), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty IsSwipeEnabledProperty = BindableProperty.Create(nameof(IsSwipeEnabled), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty PeekAreaInsetsProperty = BindableProperty.Create(nameof(PeekAreaInsets), typeof(Thickness), typeof(CarouselView), default(Thickness));
-        public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create(nameof(ItemsLayout), typeof(LinearItemsLayout), typeof(CarouselView), LinearItemsLayout.CarouselDefault);
+        public static readonly BindableProperty PositionProperty = Bp<CarouselView, int>(nameof(Position), 0, BindingMode.TwoWay, (b, o, n) => ((CarouselView)b).OnPosition((int)o, (int)n));
+        public static readonly BindableProperty CurrentItemProperty = Bp<CarouselView, object>(nameof(CurrentItem), null, BindingMode.TwoWay, (b, o, n) => ((CarouselView)b).OnCurrentItem(o, n));
 
         bool _syncing;
 
         public event EventHandler<PositionChangedEventArgs> PositionChanged;
         public event EventHandler<CurrentItemChangedEventArgs> CurrentItemChanged;
 
-        public int Position { get { return (int)GetValue(PositionProperty); } set { SetValue(PositionProperty, value); } }
-        public object CurrentItem { get { return GetValue(CurrentItemProperty); } set { SetValue(CurrentItemProperty, value); } }
-        public bool Loop { get { return (bool)GetValue(LoopProperty); } set { SetValue(LoopProperty, value); } }
-        public bool IsSwipeEnabled { get { return (bool)GetValue(IsSwipeEnabledProperty); } set { SetValue(IsSwipeEnabledProperty, value); } }
-        public Thickness PeekAreaInsets { get { return (Thickness)GetValue(PeekAreaInsetsProperty); } set { SetValue(PeekAreaInsetsProperty, value); } }
-        public LinearItemsLayout ItemsLayout { get { return (LinearItemsLayout)GetValue(ItemsLayoutProperty); } set { SetValue(ItemsLayoutProperty, value); } }
-        public bool IsBounceEnabled { get; set; } = true;
-        public bool IsScrollAnimated { get; set; } = true;
-        public bool IsDragging { get; private set; }
-        public IndicatorView IndicatorView { get; set; }
+        public int Position { get => (int)GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
+        public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
+        public bool Loop { get; set; } = true;
 
         List<object> Items => ItemsSource?.Cast<object>().ToList() ?? new List<object>();
 
         internal override void OnItemsRealized()
         {
             var items = Items;
-            _syncing = true;
-            if (items.Count > 0 && (CurrentItem == null || !items.Contains(CurrentItem)))
+            if (items.Count > 0 && !items.Contains(CurrentItem))
             {
+                _syncing = true;
                 var p = Math.Min(Math.Max(0, Position), items.Count - 1);
                 SetLocal(PositionProperty, p, false, true);
                 SetLocal(CurrentItemProperty, items[p], false, true);
+                _syncing = false;
             }
-            _syncing = false;
         }
 
         void OnPosition(int old, int now)
         {
             PositionChanged?.Invoke(this, new PositionChangedEventArgs(old, now));
-            if (_syncing)
-            {
-                return;
-            }
             var items = Items;
-            if (now >= 0 && now < items.Count)
+            if (!_syncing && now >= 0 && now < items.Count)
             {
                 _syncing = true;
                 CurrentItem = items[now];
@@ -1024,25 +680,13 @@ namespace Xamarin.Forms
         void OnCurrentItem(object old, object now)
         {
             CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(old, now));
-            if (_syncing)
-            {
-                return;
-            }
             var i = Items.IndexOf(now);
-            if (i >= 0)
+            if (!_syncing && i >= 0)
             {
                 _syncing = true;
                 Position = i;
                 _syncing = false;
             }
         }
-    }
-
-    public partial class IndicatorView : View
-    {
-        public Color IndicatorColor { get; set; }
-        public Color SelectedIndicatorColor { get; set; }
-        public int Position { get; set; }
-        public int Count { get; set; }
     }
 }

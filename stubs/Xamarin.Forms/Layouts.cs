@@ -13,26 +13,13 @@ namespace Xamarin.Forms
 {
     public abstract partial class Layout : View
     {
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Layout), default(Thickness));
-        public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Layout), false);
-        public static readonly BindableProperty CascadeInputTransparentProperty = BindableProperty.Create(nameof(CascadeInputTransparent), typeof(bool), typeof(Layout), true);
+        public static readonly BindableProperty PaddingProperty = Bp<Layout, Thickness>(nameof(Padding));
+        public static readonly BindableProperty IsClippedToBoundsProperty = Bp<Layout, bool>(nameof(IsClippedToBounds));
 
-        public event EventHandler LayoutChanged;
-
-        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
-        public bool IsClippedToBounds { get { return (bool)GetValue(IsClippedToBoundsProperty); } set { SetValue(IsClippedToBoundsProperty, value); } }
-        public bool CascadeInputTransparent { get { return (bool)GetValue(CascadeInputTransparentProperty); } set { SetValue(CascadeInputTransparentProperty, value); } }
+        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
+        public bool IsClippedToBounds { get => (bool)GetValue(IsClippedToBoundsProperty); set => SetValue(IsClippedToBoundsProperty, value); }
 
         public void ForceLayout()
-        {
-            LayoutChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void RaiseChild(View view)
-        {
-        }
-
-        public void LowerChild(View view)
         {
         }
     }
@@ -53,20 +40,8 @@ namespace Xamarin.Forms
                     _children = new ElementCollection<T>(this);
                     _children.CollectionChanged += (s, e) =>
                     {
-                        if (e.OldItems != null)
-                        {
-                            foreach (T v in e.OldItems)
-                            {
-                                OnRemoved(v);
-                            }
-                        }
-                        if (e.NewItems != null)
-                        {
-                            foreach (T v in e.NewItems)
-                            {
-                                OnAdded(v);
-                            }
-                        }
+                        e.OldItems?.Cast<T>().ToList().ForEach(OnRemoved);
+                        e.NewItems?.Cast<T>().ToList().ForEach(OnAdded);
                     };
                 }
                 return _children;
@@ -86,11 +61,11 @@ namespace Xamarin.Forms
 
     public partial class StackLayout : Layout<View>
     {
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(StackOrientation), typeof(StackLayout), StackOrientation.Vertical);
-        public static readonly BindableProperty SpacingProperty = BindableProperty.Create(nameof(Spacing), typeof(double), typeof(StackLayout), 6d);
+        public static readonly BindableProperty OrientationProperty = Bp<StackLayout, StackOrientation>(nameof(Orientation), StackOrientation.Vertical);
+        public static readonly BindableProperty SpacingProperty = Bp<StackLayout, double>(nameof(Spacing), 6d);
 
-        public StackOrientation Orientation { get { return (StackOrientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
-        public double Spacing { get { return (double)GetValue(SpacingProperty); } set { SetValue(SpacingProperty, value); } }
+        public StackOrientation Orientation { get => (StackOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
+        public double Spacing { get => (double)GetValue(SpacingProperty); set => SetValue(SpacingProperty, value); }
     }
 
     public abstract partial class DefinitionCollection<T> : ObservableCollection<T> where T : BindableObject
@@ -132,7 +107,7 @@ namespace Xamarin.Forms
 
     public sealed partial class RowDefinition : BindableObject
     {
-        public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(GridLength), typeof(RowDefinition), GridLength.Star);
+        public static readonly BindableProperty HeightProperty = Bp<RowDefinition, GridLength>(nameof(Height), GridLength.Star);
 
         public RowDefinition()
         {
@@ -143,12 +118,12 @@ namespace Xamarin.Forms
             Height = height;
         }
 
-        public GridLength Height { get { return (GridLength)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
+        public GridLength Height { get => (GridLength)GetValue(HeightProperty); set => SetValue(HeightProperty, value); }
     }
 
     public sealed partial class ColumnDefinition : BindableObject
     {
-        public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(GridLength), typeof(ColumnDefinition), GridLength.Star);
+        public static readonly BindableProperty WidthProperty = Bp<ColumnDefinition, GridLength>(nameof(Width), GridLength.Star);
 
         public ColumnDefinition()
         {
@@ -159,7 +134,7 @@ namespace Xamarin.Forms
             Width = width;
         }
 
-        public GridLength Width { get { return (GridLength)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
+        public GridLength Width { get => (GridLength)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
     }
 
     public partial class Grid : Layout<View>
@@ -168,21 +143,19 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0, validateValue: (b, v) => (int)v >= 0);
         public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
         public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
-        public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 6d);
-        public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 6d);
-        public static readonly BindableProperty RowDefinitionsProperty = BindableProperty.Create(nameof(RowDefinitions), typeof(RowDefinitionCollection), typeof(Grid), null,
-            defaultValueCreator: b => new RowDefinitionCollection());
-        public static readonly BindableProperty ColumnDefinitionsProperty = BindableProperty.Create(nameof(ColumnDefinitions), typeof(ColumnDefinitionCollection), typeof(Grid), null,
-            defaultValueCreator: b => new ColumnDefinitionCollection());
+        public static readonly BindableProperty RowSpacingProperty = Bp<Grid, double>(nameof(RowSpacing), 6d);
+        public static readonly BindableProperty ColumnSpacingProperty = Bp<Grid, double>(nameof(ColumnSpacing), 6d);
+        public static readonly BindableProperty RowDefinitionsProperty = Bp<Grid, RowDefinitionCollection>(nameof(RowDefinitions), creator: b => new RowDefinitionCollection());
+        public static readonly BindableProperty ColumnDefinitionsProperty = Bp<Grid, ColumnDefinitionCollection>(nameof(ColumnDefinitions), creator: b => new ColumnDefinitionCollection());
 
         GridList _gridChildren;
 
         public new IGridList<View> Children => _gridChildren ?? (_gridChildren = new GridList(this));
 
-        public RowDefinitionCollection RowDefinitions { get { return (RowDefinitionCollection)GetValue(RowDefinitionsProperty); } set { SetValue(RowDefinitionsProperty, value); } }
-        public ColumnDefinitionCollection ColumnDefinitions { get { return (ColumnDefinitionCollection)GetValue(ColumnDefinitionsProperty); } set { SetValue(ColumnDefinitionsProperty, value); } }
-        public double RowSpacing { get { return (double)GetValue(RowSpacingProperty); } set { SetValue(RowSpacingProperty, value); } }
-        public double ColumnSpacing { get { return (double)GetValue(ColumnSpacingProperty); } set { SetValue(ColumnSpacingProperty, value); } }
+        public RowDefinitionCollection RowDefinitions { get => (RowDefinitionCollection)GetValue(RowDefinitionsProperty); set => SetValue(RowDefinitionsProperty, value); }
+        public ColumnDefinitionCollection ColumnDefinitions { get => (ColumnDefinitionCollection)GetValue(ColumnDefinitionsProperty); set => SetValue(ColumnDefinitionsProperty, value); }
+        public double RowSpacing { get => (double)GetValue(RowSpacingProperty); set => SetValue(RowSpacingProperty, value); }
+        public double ColumnSpacing { get => (double)GetValue(ColumnSpacingProperty); set => SetValue(ColumnSpacingProperty, value); }
 
         public static int GetRow(BindableObject bindable) => (int)bindable.GetValue(RowProperty);
         public static int GetColumn(BindableObject bindable) => (int)bindable.GetValue(ColumnProperty);
@@ -214,7 +187,7 @@ namespace Xamarin.Forms
 
             IList<View> L => _grid.ChildList;
 
-            public View this[int index] { get { return L[index]; } set { L[index] = value; } }
+            public View this[int index] { get => L[index]; set => L[index] = value; }
             public int Count => L.Count;
             public bool IsReadOnly => false;
 
@@ -299,51 +272,40 @@ namespace Xamarin.Forms
 
     public partial class TemplatedView : Layout
     {
-        public static readonly BindableProperty ControlTemplateProperty = BindableProperty.Create(nameof(ControlTemplate), typeof(ControlTemplate), typeof(TemplatedView), null);
-
-        public ControlTemplate ControlTemplate { get { return (ControlTemplate)GetValue(ControlTemplateProperty); } set { SetValue(ControlTemplateProperty, value); } }
     }
 
     [ContentProperty(nameof(Content))]
     public partial class ContentView : TemplatedView
     {
-        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView), null,
-            propertyChanged: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
+        public static readonly BindableProperty ContentProperty = Bp<ContentView, View>(nameof(Content), changed: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
 
-        public View Content { get { return (View)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+        public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 
         public override IReadOnlyList<Element> LogicalChildren => Content == null ? Array.Empty<Element>() : new Element[] { Content };
     }
 
     public partial class Frame : ContentView
     {
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame), Color.Default);
-        public static readonly BindableProperty HasShadowProperty = BindableProperty.Create(nameof(HasShadow), typeof(bool), typeof(Frame), true);
-        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(Frame), -1.0f);
+        public static readonly BindableProperty BorderColorProperty = Bp<Frame, Color>(nameof(BorderColor), Color.Default);
+        public static readonly BindableProperty HasShadowProperty = Bp<Frame, bool>(nameof(HasShadow), true);
+        public static readonly BindableProperty CornerRadiusProperty = Bp<Frame, float>(nameof(CornerRadius), -1.0f);
 
-        public Frame()
-        {
-            Padding = new Thickness(20);
-        }
-
-        public Color BorderColor { get { return (Color)GetValue(BorderColorProperty); } set { SetValue(BorderColorProperty, value); } }
-        public bool HasShadow { get { return (bool)GetValue(HasShadowProperty); } set { SetValue(HasShadowProperty, value); } }
-        public float CornerRadius { get { return (float)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
+        public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
+        public bool HasShadow { get => (bool)GetValue(HasShadowProperty); set => SetValue(HasShadowProperty, value); }
+        public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
     }
 
     public partial class RefreshView : ContentView
     {
-        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(RefreshView), false, BindingMode.TwoWay);
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(RefreshView), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(RefreshView), null);
-        public static readonly BindableProperty RefreshColorProperty = BindableProperty.Create(nameof(RefreshColor), typeof(Color), typeof(RefreshView), Color.Default);
+        public static readonly BindableProperty IsRefreshingProperty = Bp<RefreshView, bool>(nameof(IsRefreshing), false, BindingMode.TwoWay);
+        public static readonly BindableProperty CommandProperty = Bp<RefreshView, ICommand>(nameof(Command));
+        public static readonly BindableProperty CommandParameterProperty = Bp<RefreshView, object>(nameof(CommandParameter));
 
         public event EventHandler Refreshing;
 
-        public bool IsRefreshing { get { return (bool)GetValue(IsRefreshingProperty); } set { SetValue(IsRefreshingProperty, value); } }
-        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
-        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
-        public Color RefreshColor { get { return (Color)GetValue(RefreshColorProperty); } set { SetValue(RefreshColorProperty, value); } }
+        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
+        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
 
         // The user pulled to refresh.
         public void SendRefreshing()
@@ -372,18 +334,13 @@ namespace Xamarin.Forms
     [ContentProperty(nameof(Content))]
     public partial class ScrollView : Layout
     {
-        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView), null,
-            propertyChanged: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
+        public static readonly BindableProperty ContentProperty = Bp<ScrollView, View>(nameof(Content), changed: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
+        public static readonly BindableProperty OrientationProperty = Bp<ScrollView, ScrollOrientation>(nameof(Orientation), ScrollOrientation.Vertical);
 
         public event EventHandler<ScrolledEventArgs> Scrolled;
 
-        public View Content { get { return (View)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
-        public ScrollOrientation Orientation { get { return (ScrollOrientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); } set { SetValue(HorizontalScrollBarVisibilityProperty, value); } }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); } set { SetValue(VerticalScrollBarVisibilityProperty, value); } }
+        public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
+        public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public double ScrollX { get; private set; }
         public double ScrollY { get; private set; }
 
@@ -423,10 +380,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => Controller(b).Rebuild());
         public static readonly BindableProperty ItemTemplateSelectorProperty = BindableProperty.CreateAttached("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(Layout<View>), null,
             propertyChanged: (b, o, n) => Controller(b).Rebuild());
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.CreateAttached("EmptyView", typeof(object), typeof(Layout<View>), null,
-            propertyChanged: (b, o, n) => Controller(b).Rebuild());
-        public static readonly BindableProperty EmptyViewTemplateProperty = BindableProperty.CreateAttached("EmptyViewTemplate", typeof(DataTemplate), typeof(Layout<View>), null,
-            propertyChanged: (b, o, n) => Controller(b).Rebuild());
         static readonly BindableProperty ControllerProperty = BindableProperty.CreateAttached("BindableLayoutController", typeof(LayoutController), typeof(Layout<View>), null);
 
         public static IEnumerable GetItemsSource(BindableObject b) => (IEnumerable)b.GetValue(ItemsSourceProperty);
@@ -435,10 +388,6 @@ namespace Xamarin.Forms
         public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
         public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
         public static void SetItemTemplateSelector(BindableObject b, DataTemplateSelector value) => b.SetValue(ItemTemplateSelectorProperty, value);
-        public static object GetEmptyView(BindableObject b) => b.GetValue(EmptyViewProperty);
-        public static void SetEmptyView(BindableObject b, object value) => b.SetValue(EmptyViewProperty, value);
-        public static DataTemplate GetEmptyViewTemplate(BindableObject b) => (DataTemplate)b.GetValue(EmptyViewTemplateProperty);
-        public static void SetEmptyViewTemplate(BindableObject b, DataTemplate value) => b.SetValue(EmptyViewTemplateProperty, value);
 
         static LayoutController Controller(BindableObject b)
         {
@@ -506,23 +455,6 @@ namespace Xamarin.Forms
                         continue;
                     }
                     views.Add(ItemsView.CreateView(template, item, _layout));
-                }
-                if (views.Count == 0)
-                {
-                    var empty = GetEmptyView(_layout);
-                    var et = GetEmptyViewTemplate(_layout);
-                    if (et != null)
-                    {
-                        views.Add(ItemsView.CreateView(et, empty, _layout));
-                    }
-                    else if (empty is View ev)
-                    {
-                        views.Add(ev);
-                    }
-                    else if (empty != null)
-                    {
-                        views.Add(new Label { Text = empty.ToString() });
-                    }
                 }
                 _layout.Children.Clear();
                 foreach (var v in views)

@@ -11,26 +11,22 @@ namespace Xamarin.Forms
 {
     public partial class Page : VisualElement
     {
-        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page), null);
+        public static readonly BindableProperty TitleProperty = Bp<Page, string>(nameof(Title));
+        public static readonly BindableProperty IsBusyProperty = Bp<Page, bool>(nameof(IsBusy));
+        public static readonly BindableProperty PaddingProperty = Bp<Page, Thickness>(nameof(Padding));
+        public static readonly BindableProperty BackgroundImageSourceProperty = Bp<Page, ImageSource>(nameof(BackgroundImageSource));
 
         ElementCollection<ToolbarItem> _toolbarItems;
         bool _appeared;
 
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
-        public event EventHandler LayoutChanged;
 
-        public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
-        public bool IsBusy { get { return (bool)GetValue(IsBusyProperty); } set { SetValue(IsBusyProperty, value); } }
-        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
-        public ImageSource IconImageSource { get { return (ImageSource)GetValue(IconImageSourceProperty); } set { SetValue(IconImageSourceProperty, value); } }
-        public FileImageSource Icon { get { return IconImageSource as FileImageSource; } set { IconImageSource = value; } }
-        public ImageSource BackgroundImageSource { get { return (ImageSource)GetValue(BackgroundImageSourceProperty); } set { SetValue(BackgroundImageSourceProperty, value); } }
-        public string BackgroundImage { get { return (BackgroundImageSource as FileImageSource)?.File; } set { BackgroundImageSource = value; } }
+        public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
+        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
+        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
+        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
+        public string BackgroundImage { get => (BackgroundImageSource as FileImageSource)?.File; set => BackgroundImageSource = value; }
         public IList<ToolbarItem> ToolbarItems => _toolbarItems ?? (_toolbarItems = new ElementCollection<ToolbarItem>(this));
 
         // True between Appearing and Disappearing.
@@ -48,19 +44,13 @@ namespace Xamarin.Forms
 
         protected virtual bool OnBackButtonPressed()
         {
-            var app = RealParent as Application;
+            var app = Parent as Application;
             if (app != null && app.ModalStack.LastOrDefault() == this)
             {
                 app.PopModal();
                 return true;
             }
             return false;
-        }
-
-        protected override void OnSizeAllocated(double width, double height)
-        {
-            base.OnSizeAllocated(width, height);
-            LayoutChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void ForceLayout()
@@ -77,7 +67,6 @@ namespace Xamarin.Forms
             AllocateSize(Application.ScreenWidth, Application.ScreenHeight);
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.OnPageAppearing(this, true);
         }
 
         public void SendDisappearing()
@@ -89,7 +78,6 @@ namespace Xamarin.Forms
             _appeared = false;
             OnDisappearing();
             Disappearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.OnPageAppearing(this, false);
         }
 
         // The system back button reached this page: true when something handled it (a pop, or the page's own override).
@@ -117,18 +105,14 @@ namespace Xamarin.Forms
 
     public partial class TemplatedPage : Page
     {
-        public static readonly BindableProperty ControlTemplateProperty = BindableProperty.Create(nameof(ControlTemplate), typeof(ControlTemplate), typeof(TemplatedPage), null);
-
-        public ControlTemplate ControlTemplate { get { return (ControlTemplate)GetValue(ControlTemplateProperty); } set { SetValue(ControlTemplateProperty, value); } }
     }
 
     [ContentProperty(nameof(Content))]
     public partial class ContentPage : TemplatedPage
     {
-        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
-            propertyChanged: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
+        public static readonly BindableProperty ContentProperty = Bp<ContentPage, View>(nameof(Content), changed: (b, o, n) => ((Element)b).Swap((Element)o, (Element)n));
 
-        public View Content { get { return (View)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+        public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 
         public override IReadOnlyList<Element> LogicalChildren => Content == null ? base.LogicalChildren : base.LogicalChildren.Append(Content).ToList();
     }
@@ -148,11 +132,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(Page), true);
         public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(Page), true);
         public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(Page), null);
-        public static readonly BindableProperty TitleIconImageSourceProperty = BindableProperty.CreateAttached("TitleIconImageSource", typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(Page), null);
-        public static readonly BindableProperty IconColorProperty = BindableProperty.CreateAttached("IconColor", typeof(Color), typeof(Page), Color.Default);
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
+        public static readonly BindableProperty BarBackgroundColorProperty = Bp<NavigationPage, Color>(nameof(BarBackgroundColor), Color.Default);
+        public static readonly BindableProperty BarTextColorProperty = Bp<NavigationPage, Color>(nameof(BarTextColor), Color.Default);
 
         readonly List<Page> _stack = new List<Page>();
 
@@ -169,8 +150,8 @@ namespace Xamarin.Forms
         public event EventHandler<NavigationEventArgs> Popped;
         public event EventHandler<NavigationEventArgs> PoppedToRoot;
 
-        public Color BarBackgroundColor { get { return (Color)GetValue(BarBackgroundColorProperty); } set { SetValue(BarBackgroundColorProperty, value); } }
-        public Color BarTextColor { get { return (Color)GetValue(BarTextColorProperty); } set { SetValue(BarTextColorProperty, value); } }
+        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
+        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
         public Page CurrentPage => _stack.LastOrDefault();
         public Page RootPage => _stack.FirstOrDefault();
         public IEnumerable<Page> Pages => _stack.ToList();
@@ -185,12 +166,6 @@ namespace Xamarin.Forms
         public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
         public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
         public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-        public static ImageSource GetTitleIconImageSource(BindableObject bindable) => (ImageSource)bindable.GetValue(TitleIconImageSourceProperty);
-        public static void SetTitleIconImageSource(BindableObject bindable, ImageSource value) => bindable.SetValue(TitleIconImageSourceProperty, value);
-        public static View GetTitleView(BindableObject bindable) => (View)bindable.GetValue(TitleViewProperty);
-        public static void SetTitleView(BindableObject bindable, View value) => bindable.SetValue(TitleViewProperty, value);
-        public static Color GetIconColor(BindableObject bindable) => (Color)bindable.GetValue(IconColorProperty);
-        public static void SetIconColor(BindableObject bindable, Color value) => bindable.SetValue(IconColorProperty, value);
 
         void Push(Page page)
         {
@@ -373,46 +348,6 @@ namespace Xamarin.Forms
         public void RemovePage(Page page) => Required.RemovePage(page);
     }
 
-    public partial class ModalEventArgs : EventArgs
-    {
-        public ModalEventArgs(Page modal)
-        {
-            Modal = modal;
-        }
-
-        public Page Modal { get; }
-    }
-
-    public partial class ModalPushingEventArgs : ModalEventArgs
-    {
-        public ModalPushingEventArgs(Page modal) : base(modal)
-        {
-        }
-    }
-
-    public partial class ModalPushedEventArgs : ModalEventArgs
-    {
-        public ModalPushedEventArgs(Page modal) : base(modal)
-        {
-        }
-    }
-
-    public partial class ModalPoppingEventArgs : ModalEventArgs
-    {
-        public ModalPoppingEventArgs(Page modal) : base(modal)
-        {
-        }
-
-        public bool Cancel { get; set; }
-    }
-
-    public partial class ModalPoppedEventArgs : ModalEventArgs
-    {
-        public ModalPoppedEventArgs(Page modal) : base(modal)
-        {
-        }
-    }
-
     public partial class Application : Element
     {
         static Application _current;
@@ -439,12 +374,6 @@ namespace Xamarin.Forms
         public static double ScreenWidth { get; set; } = 360;
         public static double ScreenHeight { get; set; } = 640;
 
-        public event EventHandler<ModalPushingEventArgs> ModalPushing;
-        public event EventHandler<ModalPushedEventArgs> ModalPushed;
-        public event EventHandler<ModalPoppingEventArgs> ModalPopping;
-        public event EventHandler<ModalPoppedEventArgs> ModalPopped;
-        public event EventHandler<Page> PageAppearing;
-        public event EventHandler<Page> PageDisappearing;
 
         public INavigation Navigation { get; }
 
@@ -464,9 +393,9 @@ namespace Xamarin.Forms
                 OnPropertyChanging();
                 var old = _mainPage;
                 _mainPage = value;
-                UpdateVisiblePages();
                 Release(old);
                 Adopt(value);
+                UpdateVisiblePages();
                 OnPropertyChanged();
             }
         }
@@ -564,7 +493,7 @@ namespace Xamarin.Forms
             {
                 if (pair.Value != null)
                 {
-                    data[pair.Key] = new Dictionary<string, object> { ["type"] = pair.Value.GetType().AssemblyQualifiedName, ["value"] = pair.Value };
+                    data[pair.Key] = new Dictionary<string, object> { ["type"] = TypeName(pair.Value.GetType()), ["value"] = pair.Value };
                 }
             }
             lock (PropertiesFile)
@@ -572,6 +501,11 @@ namespace Xamarin.Forms
                 File.WriteAllText(PropertiesFile, JsonSerializer.Serialize(data));
             }
             return Task.CompletedTask;
+        }
+
+        static string TypeName(Type t)
+        {
+            return t.Assembly == typeof(object).Assembly ? t.FullName : t.AssemblyQualifiedName;
         }
 
         protected virtual void OnStart()
@@ -583,10 +517,6 @@ namespace Xamarin.Forms
         }
 
         protected virtual void OnResume()
-        {
-        }
-
-        protected virtual void OnAppLinkRequestReceived(Uri uri)
         {
         }
 
@@ -628,11 +558,9 @@ namespace Xamarin.Forms
 
         internal Task PushModal(Page page)
         {
-            ModalPushing?.Invoke(this, new ModalPushingEventArgs(page));
             _modal.Add(page);
             Adopt(page);
             UpdateVisiblePages();
-            ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
             return Task.CompletedTask;
         }
 
@@ -643,16 +571,9 @@ namespace Xamarin.Forms
                 throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
             }
             var page = _modal[_modal.Count - 1];
-            var args = new ModalPoppingEventArgs(page);
-            ModalPopping?.Invoke(this, args);
-            if (args.Cancel)
-            {
-                return null;
-            }
             _modal.RemoveAt(_modal.Count - 1);
             UpdateVisiblePages();
             Release(page);
-            ModalPopped?.Invoke(this, new ModalPoppedEventArgs(page));
             return page;
         }
 
@@ -680,13 +601,11 @@ namespace Xamarin.Forms
             }
             foreach (var p in now.Where(p => !old.Contains(p)))
             {
-                p.SendAppearing();
+                if (_visible.Contains(p))
+                {
+                    p.SendAppearing();
+                }
             }
-        }
-
-        internal void OnPageAppearing(Page page, bool appearing)
-        {
-            (appearing ? PageAppearing : PageDisappearing)?.Invoke(this, page);
         }
     }
 }

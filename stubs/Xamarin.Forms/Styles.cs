@@ -51,7 +51,6 @@ namespace Xamarin.Forms
         public Type TargetType { get; }
         public IList<Setter> Setters { get; } = new List<Setter>();
         public IList<TriggerBase> Triggers { get; } = new List<TriggerBase>();
-        public IList<Behavior> Behaviors { get; } = new List<Behavior>();
         public Style BasedOn { get; set; }
         public string BaseResourceKey { get; set; }
         public bool ApplyToDerivedTypes { get; set; }
@@ -123,8 +122,6 @@ namespace Xamarin.Forms
         }
 
         public Type TargetType { get; }
-        public IList<TriggerAction> EnterActions { get; } = new List<TriggerAction>();
-        public IList<TriggerAction> ExitActions { get; } = new List<TriggerAction>();
         public bool IsSealed { get; internal set; }
         internal virtual IList<Setter> SetterList => Array.Empty<Setter>();
 
@@ -171,10 +168,6 @@ namespace Xamarin.Forms
                 {
                     target.SetTriggerValue(s.Property, s, s.ValueFor(target), true);
                 }
-                foreach (var a in EnterActions)
-                {
-                    a.DoInvoke(target);
-                }
             }
             else
             {
@@ -182,10 +175,6 @@ namespace Xamarin.Forms
                 foreach (var s in SetterList)
                 {
                     target.SetTriggerValue(s.Property, s, null, false);
-                }
-                foreach (var a in ExitActions)
-                {
-                    a.DoInvoke(target);
                 }
             }
         }
@@ -321,90 +310,6 @@ namespace Xamarin.Forms
         {
             return Conditions.All(c => c.IsTrue(target));
         }
-    }
-
-    [ContentProperty(nameof(Actions))]
-    public sealed partial class EventTrigger : TriggerBase
-    {
-        readonly Dictionary<BindableObject, Delegate> _handlers = new Dictionary<BindableObject, Delegate>();
-
-        public EventTrigger() : base(typeof(BindableObject))
-        {
-        }
-
-        public string Event { get; set; }
-        public IList<TriggerAction> Actions { get; } = new List<TriggerAction>();
-
-        internal override void OnAttached(BindableObject target)
-        {
-            var ev = target.GetType().GetEvent(Event);
-            if (ev == null)
-            {
-                return;
-            }
-            var invoke = ev.EventHandlerType.GetMethod("Invoke").GetParameters();
-            var ps = invoke.Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType)).ToArray();
-            Action run = () =>
-            {
-                foreach (var a in Actions)
-                {
-                    a.DoInvoke(target);
-                }
-            };
-            var body = System.Linq.Expressions.Expression.Invoke(System.Linq.Expressions.Expression.Constant(run));
-            var d = System.Linq.Expressions.Expression.Lambda(ev.EventHandlerType, body, ps).Compile();
-            ev.AddEventHandler(target, d);
-            _handlers[target] = d;
-        }
-
-        internal override void OnDetached(BindableObject target)
-        {
-            if (_handlers.TryGetValue(target, out var d))
-            {
-                target.GetType().GetEvent(Event).RemoveEventHandler(target, d);
-                _handlers.Remove(target);
-            }
-        }
-
-        internal override bool IsTrue(BindableObject target)
-        {
-            return false;
-        }
-    }
-
-    public abstract partial class TriggerAction
-    {
-        protected TriggerAction(Type associatedType)
-        {
-            AssociatedType = associatedType;
-        }
-
-        protected Type AssociatedType { get; }
-
-        protected abstract void Invoke(object sender);
-
-        internal void DoInvoke(object sender)
-        {
-            Invoke(sender);
-        }
-    }
-
-    public abstract partial class TriggerAction<T> : TriggerAction where T : BindableObject
-    {
-        protected TriggerAction() : base(typeof(T))
-        {
-        }
-
-        protected override void Invoke(object sender)
-        {
-            Invoke((T)sender);
-        }
-
-        protected abstract void Invoke(T sender);
-    }
-
-    public abstract partial class Behavior : BindableObject
-    {
     }
 
     public abstract partial class Condition

@@ -95,15 +95,4 @@ namespace Xamarin.Forms
 
         protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
     }
-
-    public partial class ControlTemplate : ElementTemplate
-    {
-        public ControlTemplate(Type type) : base(type)
-        {
-        }
-
-        public ControlTemplate(Func<object> createTemplate) : base(createTemplate)
-        {
-        }
-    }
 }

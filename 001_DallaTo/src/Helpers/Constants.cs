@@ -7,8 +7,10 @@ namespace DallaTo.Data
     {
         public const string APPVERSION = "6.0.8";
         public const string TransitStoreBaseUrl = "https://transitstore.example";
-        public const string baseUrl = "https://mobileapi.example/v1";
-        public const string tokenUrl = "https://mobileapi.example/token";
+        static string apiRoot => (System.Environment.GetEnvironmentVariable("DALLATO_API_URL") ?? "https://mobileapi.example").TrimEnd('/');
+        public static string baseUrl => apiRoot + "/v1";
+        public static string tokenUrl => apiRoot + "/token";
+        public static string transitWatchUrl => apiRoot + "/transitwatch";
         public const bool isTest= false;
 
         public static Dictionary<string, string> PassAndCardsDicttionary = new Dictionary<string, string>

@@ -18,6 +18,7 @@ namespace DallaTo.Views
 
             vm = new FacilitiesViewModel();
             BindingContext = vm;
+            RailEleList.ItemTemplate = RailEscList.ItemTemplate = MoverEleList.ItemTemplate = MoverEscList.ItemTemplate = CreateLocationTemplate();
 
             Button_Rail.GestureRecognizers.Add(new TapGestureRecognizer()
             {

@@ -9,6 +9,7 @@ using Xamarin.Forms.Xaml;
 using DallaTo.ViewModels;
 using DallaTo.Services;
 using DallaTo.Models;
+using DallaTo.Helpers;
 
 using Esri.ArcGISRuntime.Mapping;
 using Esri.ArcGISRuntime.UI.Controls;
@@ -185,6 +186,16 @@ namespace DallaTo.Views
         void Favorites_Tapped(object sender, EventArgs e)
         {
             showtab("2");
+        }
+
+        void FilterLoad(object sender, EventArgs e)
+        {
+            ((Picker)sender).ItemsSource = new[] { "NEARBY".Translate(), "HISTORY".Translate(), "FAVORITES".Translate() };
+        }
+
+        void Filter_ActivateFilter(object sender, EventArgs e)
+        {
+            showtab(((Picker)sender).SelectedIndex.ToString());
         }
 
         void View_Please_Tapped(object sender, EventArgs e)

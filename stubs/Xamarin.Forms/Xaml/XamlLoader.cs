@@ -24,7 +24,8 @@ namespace Xamarin.Forms.Xaml
 
         public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
         {
-            new XamlLoader(view.GetType().Name + ".xaml", view, view.GetType().Assembly).Load(XDocument.Parse(xaml, LoadOptions.SetLineInfo).Root);
+            var file = view.GetType().Name + ".xaml";
+            new XamlLoader(file, view, view.GetType().Assembly).Load(XamlLoader.Parse(file, () => XDocument.Parse(xaml, LoadOptions.SetLineInfo)).Root);
             return view;
         }
     }
@@ -90,9 +91,21 @@ namespace Xamarin.Forms.Xaml
             {
                 using (var s = asm.GetManifestResourceStream(name))
                 {
-                    return XDocument.Load(s, LoadOptions.SetLineInfo);
+                    return Parse(name, () => XDocument.Load(s, LoadOptions.SetLineInfo));
                 }
             }));
+        }
+
+        internal static XDocument Parse(string file, Func<XDocument> parse)
+        {
+            try
+            {
+                return parse();
+            }
+            catch (XmlException e)
+            {
+                throw new XamlParseException($"{file}:{e.LineNumber}:{e.LinePosition}: {e.Message}");
+            }
         }
 
         internal void Load(XElement root)
@@ -119,7 +132,9 @@ namespace Xamarin.Forms.Xaml
         internal XamlParseException Error(IXmlLineInfo li, string message, Exception inner = null)
         {
             var at = li != null && li.HasLineInfo() ? $"{_file}:{li.LineNumber}:{li.LinePosition}" : _file;
-            return new XamlParseException($"{at}: {message}", null, inner);
+            var e = new XamlParseException($"{at}: {message}", null, inner);
+            e.Data["XamlFile"] = _file;
+            return e;
         }
 
         // Runs f, turning foreign exceptions into a XamlParseException at li (a nested file's XamlParseException passes unchanged).
@@ -129,17 +144,14 @@ namespace Xamarin.Forms.Xaml
             {
                 return f();
             }
-            catch (TargetInvocationException e) when (e.InnerException != null)
+            catch (Exception e) when (!(e is PendingReference) && !(e is XamlParseException && e.Data.Contains("XamlFile")))
             {
-                if (e.InnerException is XamlParseException || e.InnerException is PendingReference)
+                var inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                if (inner is PendingReference || inner is XamlParseException && inner.Data.Contains("XamlFile"))
                 {
-                    throw e.InnerException;
+                    throw inner;
                 }
-                throw Error(li, e.InnerException.Message, e.InnerException);
-            }
-            catch (Exception e) when (!(e is XamlParseException) && !(e is PendingReference))
-            {
-                throw Error(li, e.Message, e);
+                throw Error(li, inner.Message, inner);
             }
         }
 
@@ -150,7 +162,10 @@ namespace Xamarin.Forms.Xaml
 
         object Build(XElement e, Scope s, object instance = null)
         {
-            var type = instance?.GetType() ?? TypeOf(e.Name, e);
+            var ta = e.Attribute(XName.Get("TypeArguments", X));
+            var args = ta?.Value.Split(',').Select(n => TypeOf(Qualified(n, e, ta), ta)).ToArray();
+            // <OnPlatform x:TypeArguments="x:Double">: the generic type Name`N closed over the listed types.
+            var type = instance?.GetType() ?? (ta == null ? TypeOf(e.Name, e) : Guard(ta, () => TypeOf(e.Name, e, false, args.Length).MakeGenericType(args)));
             var content = e.Elements().Where(c => !IsPropertyElement(c)).ToList();
             var text = string.Concat(e.Nodes().OfType<XText>().Select(t => t.Value)).Trim();
             if (instance == null && type.GetConstructor(new[] { typeof(Func<object>) }) is ConstructorInfo tc)
@@ -193,13 +208,30 @@ namespace Xamarin.Forms.Xaml
                 {
                     if (IsPropertyElement(c))
                     {
-                        var values = c.Elements().Select(v => (Build(v, s), v)).ToList();
+                        var m = Member(o, c.Name.LocalName, c.Name.NamespaceName, c, c);
+                        var kids = c.Elements().ToList();
+                        if (typeof(ResourceDictionary).IsAssignableFrom(m.Type) && !(kids.Count == 1 && typeof(ResourceDictionary).IsAssignableFrom(TypeOf(kids[0].Name, kids[0]))))
+                        {
+                            // <X.Resources> holding entries directly: they go into the element's dictionary, each visible to the next.
+                            var rd = Get(o, m) as ResourceDictionary;
+                            if (rd == null)
+                            {
+                                Assign(o, m, rd = new ResourceDictionary(), c, s);
+                            }
+                            AddEach(rd, kids, s);
+                            continue;
+                        }
+                        var values = kids.Select(v => (Build(v, s), v)).ToList();
                         var t = string.Concat(c.Nodes().OfType<XText>().Select(x => x.Value)).Trim();
                         if (values.Count == 0 && t.Length > 0)
                         {
                             values.Add((t, c));
                         }
-                        SetMany(o, Member(o, c.Name.LocalName, c.Name.NamespaceName, c, c), values, c, s);
+                        SetMany(o, m, values, c, s);
+                    }
+                    else if (o is ResourceDictionary rd)
+                    {
+                        AddEach(rd, new List<XElement> { c }, s);
                     }
                     else
                     {
@@ -224,6 +256,22 @@ namespace Xamarin.Forms.Xaml
                 return Provide(me, e, s, s.Parents.LastOrDefault(), null);
             }
             return o;
+        }
+
+        void AddEach(ResourceDictionary rd, List<XElement> entries, Scope s)
+        {
+            s.Parents.Add(rd);
+            try
+            {
+                foreach (var c in entries)
+                {
+                    Add(rd, Build(c, s), c);
+                }
+            }
+            finally
+            {
+                s.Parents.RemoveAt(s.Parents.Count - 1);
+            }
         }
 
         object BuildTemplate(XElement body, Scope outer, List<object> parents)
@@ -371,11 +419,16 @@ namespace Xamarin.Forms.Xaml
         }
 
         // The type a value for m must have: a Setter's or Trigger's Value takes the type of its Property.
-        static Type TypeFor(object o, MemberRef m)
+        static Type TypeFor(object o, MemberRef m, Scope s)
         {
             if (m.Name == "Value" && o.GetType().GetProperty("Property")?.GetValue(o) is BindableProperty bp)
             {
                 return bp.ReturnType;
+            }
+            // <On Platform="Android" Value="..."/> inside an OnPlatform<T>: a T.
+            if (o is On && m.Name == "Value" && s.Parents.Count > 1 && s.Parents[s.Parents.Count - 2].GetType() is Type op && op.IsGenericType && op.Name == "OnPlatform`1")
+            {
+                return op.GetGenericArguments()[0];
             }
             return m.Type;
         }
@@ -396,7 +449,7 @@ namespace Xamarin.Forms.Xaml
                 el.SetDynamicResource(m.Property, dr.Key);
                 return;
             }
-            var value = Convert(v, TypeFor(o, m), li as XElement ?? (li as XAttribute)?.Parent, li, s);
+            var value = Convert(v, TypeFor(o, m, s), li as XElement ?? (li as XAttribute)?.Parent, li, s);
             if (!m.Writable || (m.Property != null && !(o is BindableObject) && m.Clr == null))
             {
                 throw Error(li, $"Property {m.Name} of {o.GetType().FullName} is read-only");
@@ -423,7 +476,7 @@ namespace Xamarin.Forms.Xaml
         // A property element or the content: one value that fits is set, else the values are added to the collection the property holds.
         void SetMany(object o, MemberRef m, List<(object Value, XElement Source)> values, XElement li, Scope s)
         {
-            var type = TypeFor(o, m);
+            var type = TypeFor(o, m, s);
             if (values.Count == 1 && m.Writable && (values[0].Value == null || values[0].Value is string || type.IsInstanceOfType(values[0].Value)))
             {
                 Assign(o, m, values[0].Value, values[0].Source, s);
@@ -527,13 +580,14 @@ namespace Xamarin.Forms.Xaml
 
         // The type of an element or markup name: the Forms xmlns and x: look in Xamarin.Forms(.Xaml), clr-namespace in its assembly,
         // the loading assembly, then every loaded or referenced one (the stand-ins' assembly names differ from the real ones).
-        internal Type TypeOf(XName name, IXmlLineInfo li, bool markup = false)
+        internal Type TypeOf(XName name, IXmlLineInfo li, bool markup = false, int arity = 0)
         {
             var ns = name.NamespaceName;
-            var key = _assembly.FullName + "|" + ns + "|" + name.LocalName + "|" + markup;
+            var key = _assembly.FullName + "|" + ns + "|" + name.LocalName + "|" + markup + arity;
             var found = _types.GetOrAdd(key, _ =>
             {
-                var names = markup ? new[] { name.LocalName + "Extension", name.LocalName } : new[] { name.LocalName, name.LocalName + "Extension" };
+                var names = arity > 0 ? new[] { name.LocalName + "`" + arity } : markup ? new[] { name.LocalName + "Extension", name.LocalName }
+                    : new[] { name.LocalName, name.LocalName + "Extension" };
                 if (ns == XF || ns == X)
                 {
                     if (ns == X && _primitives.Contains(name.LocalName))

@@ -197,7 +197,14 @@ namespace Xamarin.Forms.Xaml
             }
             if (v is string str)
             {
-                return Guard(li, () => FromString(str, t, scope, li, s));
+                try
+                {
+                    return FromString(str, t, scope, li, s);
+                }
+                catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
+                {
+                    throw Error(li, $"Cannot convert \"{str}\" into {t.FullName}", e);
+                }
             }
             if (TypeConversion.TryConvert(v, t, out var r))
             {
@@ -294,6 +301,10 @@ namespace Xamarin.Forms.Xaml
                     cols.Add(new ColumnDefinition { Width = Length(p) });
                 }
                 return cols;
+            }
+            if (u.IsAssignableFrom(typeof(List<string>)))
+            {
+                return v.Split(',').Select(p => p.Trim()).ToList();
             }
             if (u == typeof(Uri))
             {

@@ -45,7 +45,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(() => {
 
-                    Navigation.PushAsync(new HtmlPage(hasFooter: true, pageTitle: "TERMS AND CONDITIONS", accessCode: "Terms and Conditions"));
+                    Navigation.PushAsync(new HtmlPage(true, "TERMS AND CONDITIONS", "Terms and Conditions"));
 
                 })
             });
@@ -54,7 +54,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(() => {
 
-                    Navigation.PushAsync(new HtmlPage(hasFooter: true, pageTitle: "PRIVACY POLICY", accessCode: "Privacy Policy"));
+                    Navigation.PushAsync(new HtmlPage(true, "PRIVACY POLICY", "Privacy Policy"));
 
                 })
             });
@@ -91,7 +91,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(() => {
 
-                    Navigation.PushAsync(new HtmlPage(hasFooter: true, pageTitle: "RIDER ALERTS", accessCode: "Rider Alerts Registration"));
+                    Navigation.PushAsync(new HtmlPage(true, "RIDER ALERTS", "Rider Alerts Registration"));
 
                 })
             });

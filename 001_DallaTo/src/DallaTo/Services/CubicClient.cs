@@ -1,4 +1,5 @@
 using ICSharpCode.SharpZipLib.Core;
+using DallaTo.Data;
 using DallaTo.Models;
 using Newtonsoft.Json;
 using System;
@@ -20,7 +21,7 @@ namespace DallaTo.Services
                 {                  
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                    string requestUri = $"https://mobileapi.transitapp.example/v1/cubicinteractive/getadinsertion?routeID={""}&device={data.device}&oS={data.os}&uniqueID={data.uniqueId}&osVer={data.osver}&appVer={data.appver}&city={data.city}&state={data.state}&zip={data.zip}&country={data.country}&lang={AppResources.Culture.TwoLetterISOLanguageName}";
+                    string requestUri = $"{Constants.baseUrl}/cubicinteractive/getadinsertion?routeID={""}&device={data.device}&oS={data.os}&uniqueID={data.uniqueId}&osVer={data.osver}&appVer={data.appver}&city={data.city}&state={data.state}&zip={data.zip}&country={data.country}&lang={AppResources.Culture.TwoLetterISOLanguageName}";
                     HttpResponseMessage response = await client.PostAsync(requestUri, new StringContent(JsonConvert.SerializeObject(ad), System.Text.Encoding.UTF8, "application/json"));
                     if (response.IsSuccessStatusCode)
                     {                      
@@ -56,7 +57,7 @@ namespace DallaTo.Services
                 using (var client = await ApiClient.getClient())
                 {
                     string postBody = JsonConvert.SerializeObject(response);
-                    string url = $"https://mobileapi.transitapp.example/v1/cubicinteractive/adresponse/{response.adInsertionId}";
+                    string url = $"{Constants.baseUrl}/cubicinteractive/adresponse/{response.adInsertionId}";
 
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     HttpResponseMessage result = await client.PostAsync(url, new StringContent(postBody, System.Text.Encoding.UTF8, "application/json"));
@@ -80,7 +81,7 @@ namespace DallaTo.Services
                 using (var client = await ApiClient.getClient())
                 {
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    string requestUri = $"https://mobileapi.transitapp.example/v1/cubicinteractive/consumer?customeruniqueid=" + custid;
+                    string requestUri = $"{Constants.baseUrl}/cubicinteractive/consumer?customeruniqueid=" + custid;
                     HttpResponseMessage response = await client.GetAsync(requestUri);
                     if (response.IsSuccessStatusCode)
                         return JsonConvert.DeserializeObject<CubicCustomer>(await response.Content.ReadAsStringAsync());

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using DallaTo.Models;
 using DallaTo.Services;
 using DallaTo.Helpers;
-using DallaTo.Pages;
 using Xamarin.Essentials;
 
 namespace DallaTo.ViewModels

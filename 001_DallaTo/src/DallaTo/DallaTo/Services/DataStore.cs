@@ -114,7 +114,7 @@ namespace DallaTo.Services
                         {
                             try
                             {
-                                var directoryPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                                var directoryPath = FileSystem.AppDataDirectory;
                                 var downloadpath = System.IO.Path.Combine(directoryPath, slotid + ".zip");
                                 System.IO.File.Delete(downloadpath);
 

@@ -58,7 +58,7 @@ namespace DallaTo.Views
             {
                 Command = new Command(() =>
                 {
-                    Navigation.PushAsync(new MoverMap(showMover: -1));
+                    Navigation.PushAsync(new MoverMap(-1));
                 })
             });
 
@@ -106,13 +106,13 @@ namespace DallaTo.Views
         async void RouteTapped(object sender, ItemTappedEventArgs e)
         {
             Models.MoverStation tappedItem = (Models.MoverStation)e.Item;
-            if (showinfo) await Navigation.PushAsync(new RouteInformation("Mover", stationID: tappedItem.StationID));
+            if (showinfo) await Navigation.PushAsync(new RouteInformation("Mover", -1, tappedItem.StationID));
             else await Navigation.PushAsync(new MoverStation(tappedItem.StationID, tappedItem.Station));
         }
         async void NearByTapped(object sender, ItemTappedEventArgs e)
         {
             Models.MoverStation tappedItem = (Models.MoverStation)e.Item;
-            if (showinfo) await Navigation.PushAsync(new RouteInformation("Mover", stationID: tappedItem.StationID));
+            if (showinfo) await Navigation.PushAsync(new RouteInformation("Mover", -1, tappedItem.StationID));
             else await Navigation.PushAsync(new MoverStation(tappedItem.StationID, tappedItem.Station));
         }
     }
