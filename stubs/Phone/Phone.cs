@@ -108,7 +108,8 @@ namespace StandIns
 
         Application app;
         Screen shown;
-        int errors, uris, launched;
+        int errors, uris, launched, asked;
+        string started;
 
         public bool Quit { get; private set; }
 
@@ -127,7 +128,8 @@ namespace StandIns
             errors = UiThread.Errors.Count;
             uris = OpenedUris.All.Count;
             launched = Launched().Count;
-            string said = Act(() =>
+            asked = Asked().Count;
+            started = Act(() =>
             {
                 CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = culture;
                 Assembly head = AssemblyLoadContext.GetLoadContext(typeof(Device).Assembly).LoadFromAssemblyName(new AssemblyName(Head));
@@ -136,10 +138,6 @@ namespace StandIns
                 app = FormsAppCompatActivity.LoadedApplication;
                 app.SendStart();
             });
-            if (said != null)
-            {
-                Console.Error.WriteLine(said);
-            }
         }
 
         // Android takes the language from the device; here from LANG (e.g. fr_FR.UTF-8), else English (United States).
@@ -225,10 +223,11 @@ namespace StandIns
                 }
             }
             var text = new StringBuilder();
-            if (said != null)
+            foreach (string message in new[] { started, said }.Where(m => m != null))
             {
-                text.Append(said).Append('\n');
+                text.Append(message).Append('\n');
             }
+            started = null;
             shown = UiThread.Invoke(() => StandIns.Screen.Read(app));
             text.Append(shown.Show());
             foreach (PageDialog d in PageDialog.Open)
@@ -244,6 +243,12 @@ namespace StandIns
             }
             uris = all.Count;
             launched = outside.Count;
+            List<string> permissions = Asked();
+            foreach (string permission in permissions.Skip(asked))
+            {
+                text.Append("Permission asked: ").Append(permission).Append(" (granted)").Append('\n');
+            }
+            asked = permissions.Count;
             IReadOnlyList<Exception> crashes = UiThread.Errors;
             foreach (Exception e in crashes.Skip(errors))
             {
@@ -258,6 +263,14 @@ namespace StandIns
             lock (Xamarin.Essentials.Launcher.Opened)
             {
                 return Xamarin.Essentials.Launcher.Opened.ToList();
+            }
+        }
+
+        static List<string> Asked()
+        {
+            lock (Xamarin.Essentials.Permissions.Asked)
+            {
+                return Xamarin.Essentials.Permissions.Asked.ToList();
             }
         }
 
@@ -312,6 +325,16 @@ namespace StandIns
                     if (line != null)
                     {
                         break;
+                    }
+                    if (way == ways[1])
+                    {
+                        // A named element without a line of its own (a layout whose texts are shown): found in the visible tree.
+                        Element named = UiThread.Invoke(() => app?.VisiblePage?.Descendants().FirstOrDefault(x => x.StyleId == what && Up(x).All(u => !(u is VisualElement v) || v.IsVisible)));
+                        line = named == null ? null : new Line { Target = named, Name = what };
+                        if (line != null)
+                        {
+                            break;
+                        }
                     }
                 }
             }

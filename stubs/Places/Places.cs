@@ -34,7 +34,7 @@ namespace StandIns
                 {
                     using (Stream s = typeof(Places).Assembly.GetManifestResourceStream("places.json"))
                     {
-                        all = JsonSerializer.Deserialize<List<Place>>(s);
+                        all = JsonSerializer.Deserialize<List<Place>>(s, new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip });
                     }
                 }
                 return all;

@@ -16,6 +16,12 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
+        public static Task<bool> TryOpenAsync(string uri)
+        {
+            Record(uri);
+            return Task.FromResult(true);
+        }
+
         internal static void Record(string target)
         {
             lock (Opened)
