@@ -149,7 +149,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextProperty = Bp<Button, string>(nameof(Text));
         public static readonly BindableProperty TextColorProperty = Bp<Button, Color>(nameof(TextColor), Color.Default);
         public static readonly BindableProperty FontSizeProperty = Bp<Button, double>(nameof(FontSize), 14d);
+        public static readonly BindableProperty FontFamilyProperty = Bp<Button, string>(nameof(FontFamily));
         public static readonly BindableProperty BorderColorProperty = Bp<Button, Color>(nameof(BorderColor), Color.Default);
+        public static readonly BindableProperty BorderWidthProperty = Bp<Button, double>(nameof(BorderWidth), -1d);
         public static readonly BindableProperty CornerRadiusProperty = Bp<Button, int>(nameof(CornerRadius), -1);
         public static readonly BindableProperty CommandProperty = CommandState.Command<Button>();
         public static readonly BindableProperty CommandParameterProperty = CommandState.Parameter<Button>();
@@ -160,7 +162,9 @@ namespace Xamarin.Forms
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
+        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
+        public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
         public int CornerRadius { get => (int)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
@@ -528,11 +532,13 @@ namespace Xamarin.Forms
         public static readonly BindableProperty DateProperty = Bp<DatePicker, DateTime>(nameof(Date), null, BindingMode.TwoWay,
             (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)), (b, v) => ((DateTime)v).Date, b => DateTime.Today);
         public static readonly BindableProperty FormatProperty = Bp<DatePicker, string>(nameof(Format), "d");
+        public static readonly BindableProperty TextColorProperty = Bp<DatePicker, Color>(nameof(TextColor), Color.Default);
 
         public event EventHandler<DateChangedEventArgs> DateSelected;
 
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
         public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
+        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     }
 
     public partial class TimePicker : View
@@ -540,9 +546,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TimeProperty = Bp<TimePicker, TimeSpan>(nameof(Time), null, BindingMode.TwoWay,
             validate: (b, v) => (TimeSpan)v >= TimeSpan.Zero && (TimeSpan)v < TimeSpan.FromDays(1));
         public static readonly BindableProperty FormatProperty = Bp<TimePicker, string>(nameof(Format), "t");
+        public static readonly BindableProperty TextColorProperty = Bp<TimePicker, Color>(nameof(TextColor), Color.Default);
 
         public TimeSpan Time { get => (TimeSpan)GetValue(TimeProperty); set => SetValue(TimeProperty, value); }
         public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
+        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     }
 
     public partial class ToggledEventArgs : EventArgs
