@@ -87,7 +87,7 @@ namespace DallaTo.ViewModels
         public string passindicator;
         public string timeupdated;
 
-        public Command LoadActivePassesCommand;
+        public Command LoadActivePassesCommand { get; set; }
         public string PassIndicator { get { return passindicator; } set { SetProperty(ref passindicator, value); } }
         public string TimeUpdated { get { return timeupdated; } set { SetProperty(ref timeupdated, value); } }
         public bool HasActive

@@ -40,7 +40,7 @@ namespace DallaTo.ViewModels
 
         public Command LoadListsCommand;
 
-        public Command RefreshCommand;
+        public Command RefreshCommand { get; set; }
 
         public Command CheckForRouteCommand;
 

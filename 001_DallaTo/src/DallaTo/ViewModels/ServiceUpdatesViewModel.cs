@@ -54,7 +54,7 @@ namespace DallaTo.ViewModels
 
         public Command LoadListsCommand;
 
-        public Command RefreshCommand;
+        public Command RefreshCommand { get; set; }
 
 
         public bool IsUpdateVisible

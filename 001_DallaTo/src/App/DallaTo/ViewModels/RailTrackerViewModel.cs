@@ -69,6 +69,7 @@ namespace DallaTo.ViewModels
         {
             get; set;
         }
+        public Command RefreshAllCommand => LoadAllCommand;
 
         public Command SortByDistance
         {
