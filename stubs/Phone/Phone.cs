@@ -232,7 +232,7 @@ namespace StandIns
             text.Append(shown.Show());
             foreach (PageDialog d in PageDialog.Open)
             {
-                text.Append(d.Kind).Append(d.Title == null ? "" : " \"" + d.Title + "\"").Append(d.Message == null ? "" : " \"" + d.Message + "\"").Append('\n')
+                text.Append(d.Kind).Append(string.IsNullOrEmpty(d.Title) ? "" : " \"" + d.Title + "\"").Append(string.IsNullOrEmpty(d.Message) ? "" : " \"" + d.Message + "\"").Append('\n')
                     .Append("  answer: ").Append(string.Join(" | ", d.Buttons)).Append('\n');
             }
             IReadOnlyList<Uri> all = OpenedUris.All;

@@ -181,7 +181,7 @@ namespace StandIns
                     }
                     if (map.CurrentCallout != null)
                     {
-                        Add(map, depth + 1, map.CurrentCallout.Text + (string.IsNullOrEmpty(map.CurrentCallout.DetailText) ? "" : " | " + map.CurrentCallout.DetailText), null, "Callout");
+                        Add(map, depth + 1, map.CurrentCallout.Text + (string.IsNullOrEmpty(map.CurrentCallout.DetailText) ? "" : " | " + map.CurrentCallout.DetailText), null, "Callout").Name = null;
                     }
                     return;
             }

@@ -100,8 +100,10 @@ namespace Xamarin.Forms
             public object Default;
             public bool HasDefault;
             public BindingExpression Binding;
-            public string DynamicKey;
-            public bool Changing;
+
+            public (object, bool, object, bool, List<KeyValuePair<object, object>>) Save() => (Local, HasLocal, Style, HasStyle, Triggers?.ToList());
+
+            public void Restore((object, bool, object, bool, List<KeyValuePair<object, object>>) v) => (Local, HasLocal, Style, HasStyle, Triggers) = v;
         }
 
         // Shorthand for the stand-in's own properties: Bp<Owner, Type>(name, default, mode, changed, coerce).
@@ -217,9 +219,9 @@ namespace Xamarin.Forms
                     RemoveBinding(property);
                 }
             }
-            if (fromUser && s.DynamicKey != null && !keepBinding)
+            if (fromUser && !keepBinding)
             {
-                s.DynamicKey = null;
+                OnValueSetByUser(property);
             }
             ChangeLayer(property, s, () =>
             {
@@ -230,6 +232,10 @@ namespace Xamarin.Forms
             {
                 s.Binding.TargetChanged();
             }
+        }
+
+        internal virtual void OnValueSetByUser(BindableProperty property)
+        {
         }
 
         internal void SetStyleValue(BindableProperty property, object value, bool set)
@@ -272,11 +278,7 @@ namespace Xamarin.Forms
         {
             var old = Effective(property, s);
             var wasContext = property == BindingContextProperty;
-            var oldLocal = s.Local;
-            var oldHas = s.HasLocal;
-            var oldStyle = s.Style;
-            var oldHasStyle = s.HasStyle;
-            var oldTriggers = s.Triggers?.ToList();
+            var saved = s.Save();
             change();
             var now = Effective(property, s);
             if (property.CoerceValue != null)
@@ -302,20 +304,19 @@ namespace Xamarin.Forms
             }
             if (property.ValidateValue != null && !property.ValidateValue(this, now))
             {
-                s.Local = oldLocal;
-                s.HasLocal = oldHas;
-                s.Style = oldStyle;
-                s.HasStyle = oldHasStyle;
-                s.Triggers = oldTriggers;
+                s.Restore(saved);
                 throw new ArgumentException($"Value is an invalid value for {property.PropertyName}", "value");
             }
             if (SameValue(old, now))
             {
                 return;
             }
-            // Xamarin.Forms raises the "changing" notifications before the value is visible; here they see the old value as 'oldValue'.
+            // The "changing" notifications still see the old value.
+            var after = s.Save();
+            s.Restore(saved);
             property.PropertyChanging?.Invoke(this, old, now);
             OnPropertyChanging(property.PropertyName);
+            s.Restore(after);
             if (!wasContext)
             {
                 OnPropertyChanged(property.PropertyName);
@@ -356,7 +357,7 @@ namespace Xamarin.Forms
             {
                 RemoveBinding(property);
             }
-            s.DynamicKey = null;
+            OnValueSetByUser(property);
             ChangeLayer(property, s, () =>
             {
                 s.Local = null;
@@ -371,8 +372,8 @@ namespace Xamarin.Forms
                 throw new ArgumentNullException(nameof(binding));
             }
             RemoveBinding(targetProperty);
+            OnValueSetByUser(targetProperty);
             var s = GetSlot(targetProperty);
-            s.DynamicKey = null;
             s.Binding = new BindingExpression(this, targetProperty, binding);
             s.Binding.Apply();
         }
@@ -456,7 +457,6 @@ namespace Xamarin.Forms
         {
             PropertyChanging?.Invoke(this, new Xamarin.Forms.PropertyChangingEventArgs(propertyName));
         }
-
     }
 
     public delegate void PropertyChangingEventHandler(object sender, PropertyChangingEventArgs e);

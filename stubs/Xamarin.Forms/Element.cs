@@ -154,14 +154,20 @@ namespace Xamarin.Forms
         public void SetDynamicResource(BindableProperty property, string key)
         {
             _dynamicResources = _dynamicResources ?? new Dictionary<BindableProperty, string>();
-            _dynamicResources[property] = key;
             RemoveBinding(property);
+            _dynamicResources[property] = key;
             ApplyDynamic(property, key);
         }
 
         public void RemoveDynamicResource(BindableProperty property)
         {
             _dynamicResources?.Remove(property);
+        }
+
+        // A value set by code or a binding replaces the dynamic resource, as in Xamarin.Forms.
+        internal override void OnValueSetByUser(BindableProperty property)
+        {
+            RemoveDynamicResource(property);
         }
 
         public IReadOnlyDictionary<BindableProperty, string> DynamicResources =>

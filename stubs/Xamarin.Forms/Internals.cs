@@ -3,8 +3,9 @@
 // PHONE-FACING API (what a device driver uses; everything else is ordinary Xamarin.Forms surface):
 //  UI thread      UiThread.Start(); UiThread.Invoke(Action) / Invoke<T>(Func<T>) run on it and wait; UiThread.BeginInvoke(Action);
 //                 UiThread.WaitIdle(settle, timeout) -> true once nothing is queued/running and it stayed quiet for the settle period
-//                 (UiThread.SettlePeriod, default 400 ms or env DALLATO_SETTLE_MS; async-void work pending counts as busy up to
-//                 UiThread.AsyncGrace); UiThread.Errors / UnhandledException: exceptions thrown on it (the app would crash).
+//                 (UiThread.SettlePeriod: 400 ms or env DALLATO_SETTLE_MS). Also busy: HTTP requests in flight, Task.Run code
+//                 running (up to 10 s), async-void work pending (up to UiThread.AsyncGrace, 1 s of quiet), a timer due soon.
+//                 UiThread.Errors / UnhandledException: exceptions thrown on it (the app would crash).
 //  Application    Application.Current; SendStart() (shows MainPage: Appearing), SendSleep() (saves Properties), SendResume();
 //                 VisiblePage (top modal page, else MainPage down through NavigationPage.CurrentPage); ModalStack.
 //  Tree           Element.LogicalChildren (content, layout children, realized list rows/cells, header/footer, toolbar items),
@@ -17,14 +18,16 @@
 //                 Cell.OnTapped() via ListView, MenuItem.Activate() (ToolbarItem too), Entry/Editor/SearchBar: set Text then
 //                 SendCompleted(); SearchBar.OnSearchButtonPressed(); Picker.SelectedIndex, DatePicker.Date, TimePicker.Time,
 //                 Switch.IsToggled, CheckBox.IsChecked, CarouselView.Position, SelectableItemsView.SelectedItem (set them);
-//                 RefreshView/ListView: SendRefreshing(); WebView.SendNavigating(url); Page.SendBackButtonPressed() (the app's
-//                 VisiblePage: OnBackButtonPressed, else modal/NavigationPage pops; returns false when nothing was popped).
+//                 RefreshView/ListView: SendRefreshing(); WebView.SendNavigating(url); Page.SendBackButtonPressed() and
+//                 Application.SendBackButtonPressed() (top page: its OnBackButtonPressed, else NavigationPage/modal pops; false
+//                 when nothing handled it).
 //  Dialogs        PageDialog.Open (oldest first) / PageDialog.Current: Kind, Title, Message, Buttons; Answer(button), Dismiss().
 //  Opened URIs    OpenedUris.All and OpenedUris.Opened (Device.OpenUri records them).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -125,6 +128,73 @@ namespace Xamarin.Forms.Internals
             }
         }
 
+        // Counts the HTTP requests in flight (HttpClient reports them through its diagnostic listener).
+        sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key.EndsWith(".Start"))
+                {
+                    Interlocked.Increment(ref _http);
+                }
+                else if (e.Key.EndsWith(".Stop"))
+                {
+                    Interlocked.Decrement(ref _http);
+                    Touch();
+                }
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+
+            public void OnCompleted()
+            {
+            }
+        }
+
+        // Follows the tasks run on the thread pool (Task.Run and the like) while their code runs, from the runtime's task events.
+        sealed class TaskWatch : EventListener
+        {
+            protected override void OnEventSourceCreated(EventSource source)
+            {
+                if (source.Name == "System.Threading.Tasks.TplEventSource")
+                {
+                    EnableEvents(source, EventLevel.Informational, (EventKeywords)0x42);
+                }
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventId != 8 && e.EventId != 9)
+                {
+                    return;
+                }
+                var id = (int)e.Payload[e.PayloadNames.IndexOf("TaskID")];
+                lock (_tasks)
+                {
+                    if (e.EventId == 8)
+                    {
+                        _tasks[id] = _clock.ElapsedMilliseconds;
+                    }
+                    else if (_tasks.Remove(id))
+                    {
+                        Touch();
+                    }
+                }
+            }
+        }
+
+        static readonly Dictionary<int, long> _tasks = new Dictionary<int, long>();
+        static TaskWatch _taskWatch;
         static readonly object _lock = new object();
         static readonly Queue<Action> _queue = new Queue<Action>();
         static readonly List<Timer> _timers = new List<Timer>();
@@ -133,12 +203,13 @@ namespace Xamarin.Forms.Internals
         static Thread _thread;
         static int _running;
         static int _pendingAsync;
+        static int _http;
         static long _lastActivity;
 
         public static TimeSpan SettlePeriod { get; set; } = TimeSpan.FromMilliseconds(
             int.TryParse(Environment.GetEnvironmentVariable("DALLATO_SETTLE_MS"), out var ms) ? ms : 400);
 
-        public static TimeSpan AsyncGrace { get; set; } = TimeSpan.FromSeconds(5);
+        public static TimeSpan AsyncGrace { get; set; } = TimeSpan.FromSeconds(1);
 
         public static SynchronizationContext SynchronizationContext { get; } = new Context();
 
@@ -154,6 +225,7 @@ namespace Xamarin.Forms.Internals
         public static bool IsInvokeRequired => Thread.CurrentThread != Thread;
 
         public static int PendingAsyncOperations => Volatile.Read(ref _pendingAsync);
+        public static int HttpRequestsInFlight => Volatile.Read(ref _http);
 
         public static IReadOnlyList<Exception> Errors => _errors.ToArray();
 
@@ -167,6 +239,8 @@ namespace Xamarin.Forms.Internals
                 {
                     return;
                 }
+                DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+                _taskWatch = new TaskWatch();
                 _thread = new Thread(Loop) { IsBackground = true, Name = "UI" };
                 _thread.Start();
             }
@@ -315,8 +389,18 @@ namespace Xamarin.Forms.Internals
             }
         }
 
-        // True once the UI thread is idle: nothing queued or running, quiet for the settle period, no async-void work still pending
-        // (unless quiet for AsyncGrace), and no timer (of an interval not shorter than the settle period) due within it. False if the timeout passes first.
+        // A task's code has been running on the thread pool for less than 10 s (one that blocks longer is not waited for).
+        static bool BackgroundTaskRunning(long now)
+        {
+            lock (_tasks)
+            {
+                return _tasks.Values.Any(start => now - start < 10000);
+            }
+        }
+
+        // True once the UI thread is idle: nothing queued or running, no HTTP request in flight, no Task.Run code running (up
+        // to 10 s), quiet for the settle period, no async-void work pending (unless quiet for AsyncGrace: it may be a loop on
+        // Task.Delay), and no timer (of an interval not shorter than the settle period) due within it. False after the timeout.
         public static bool WaitIdle(TimeSpan? settle = null, TimeSpan? timeout = null)
         {
             Start();
@@ -328,7 +412,7 @@ namespace Xamarin.Forms.Internals
                 lock (_lock)
                 {
                     var since = now - Interlocked.Read(ref _lastActivity);
-                    var busy = _queue.Count > 0 || _running > 0 || since < quiet
+                    var busy = _queue.Count > 0 || _running > 0 || since < quiet || _http > 0 || BackgroundTaskRunning(now)
                         || (_pendingAsync > 0 && since < AsyncGrace.TotalMilliseconds)
                         || _timers.Any(t => t.Due <= now + quiet && t.Interval.TotalMilliseconds >= quiet);
                     if (!busy)

@@ -37,7 +37,7 @@ namespace Xamarin.Forms
             {
                 if (_children == null)
                 {
-                    _children = new ElementCollection<T>(this);
+                    _children = CreateChildren();
                     _children.CollectionChanged += (s, e) =>
                     {
                         e.OldItems?.Cast<T>().ToList().ForEach(OnRemoved);
@@ -49,6 +49,8 @@ namespace Xamarin.Forms
         }
 
         public override IReadOnlyList<Element> LogicalChildren => (IReadOnlyList<Element>)_children ?? Array.Empty<Element>();
+
+        internal virtual ElementCollection<T> CreateChildren() => new ElementCollection<T>(this);
 
         protected virtual void OnAdded(T view)
         {
@@ -148,9 +150,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty RowDefinitionsProperty = Bp<Grid, RowDefinitionCollection>(nameof(RowDefinitions), creator: b => new RowDefinitionCollection());
         public static readonly BindableProperty ColumnDefinitionsProperty = Bp<Grid, ColumnDefinitionCollection>(nameof(ColumnDefinitions), creator: b => new ColumnDefinitionCollection());
 
-        GridList _gridChildren;
-
-        public new IGridList<View> Children => _gridChildren ?? (_gridChildren = new GridList(this));
+        public new IGridList<View> Children => (IGridList<View>)ChildList;
 
         public RowDefinitionCollection RowDefinitions { get => (RowDefinitionCollection)GetValue(RowDefinitionsProperty); set => SetValue(RowDefinitionsProperty, value); }
         public ColumnDefinitionCollection ColumnDefinitions { get => (ColumnDefinitionCollection)GetValue(ColumnDefinitionsProperty); set => SetValue(ColumnDefinitionsProperty, value); }
@@ -176,31 +176,13 @@ namespace Xamarin.Forms
             void AddVertical(View view);
         }
 
-        sealed class GridList : IGridList<View>
+        internal override ElementCollection<View> CreateChildren() => new GridList(this);
+
+        sealed class GridList : ElementCollection<View>, IGridList<View>
         {
-            readonly Grid _grid;
-
-            public GridList(Grid grid)
+            public GridList(Grid grid) : base(grid)
             {
-                _grid = grid;
             }
-
-            IList<View> L => _grid.ChildList;
-
-            public View this[int index] { get => L[index]; set => L[index] = value; }
-            public int Count => L.Count;
-            public bool IsReadOnly => false;
-
-            public void Add(View item) => L.Add(item);
-            public void Clear() => L.Clear();
-            public bool Contains(View item) => L.Contains(item);
-            public void CopyTo(View[] array, int arrayIndex) => L.CopyTo(array, arrayIndex);
-            public IEnumerator<View> GetEnumerator() => L.GetEnumerator();
-            IEnumerator IEnumerable.GetEnumerator() => L.GetEnumerator();
-            public int IndexOf(View item) => L.IndexOf(item);
-            public void Insert(int index, View item) => L.Insert(index, item);
-            public bool Remove(View item) => L.Remove(item);
-            public void RemoveAt(int index) => L.RemoveAt(index);
 
             public void Add(View view, int left, int top)
             {
@@ -213,7 +195,7 @@ namespace Xamarin.Forms
                 SetRow(view, top);
                 SetColumnSpan(view, right - left);
                 SetRowSpan(view, bottom - top);
-                L.Add(view);
+                Add(view);
             }
 
             public void AddHorizontal(IEnumerable<View> views)
@@ -226,7 +208,7 @@ namespace Xamarin.Forms
 
             public void AddHorizontal(View view)
             {
-                var col = L.Count == 0 ? 0 : L.Max(v => GetColumn(v) + GetColumnSpan(v));
+                var col = Count == 0 ? 0 : this.Max(v => GetColumn(v) + GetColumnSpan(v));
                 Add(view, col, 0);
             }
 
@@ -240,7 +222,7 @@ namespace Xamarin.Forms
 
             public void AddVertical(View view)
             {
-                var row = L.Count == 0 ? 0 : L.Max(v => GetRow(v) + GetRowSpan(v));
+                var row = Count == 0 ? 0 : this.Max(v => GetRow(v) + GetRowSpan(v));
                 Add(view, 0, row);
             }
         }

@@ -179,6 +179,12 @@ namespace Xamarin.Forms
             }
             _stack.Add(page);
             Adopt(page);
+            if (page.Navigation is NavigationProxy proxy && proxy.Pending.Count > 0)
+            {
+                var waiting = proxy.Pending.ToList();
+                proxy.Pending.Clear();
+                waiting.ForEach(Push);
+            }
         }
 
         public Task PushAsync(Page page)
@@ -341,8 +347,21 @@ namespace Xamarin.Forms
         public Task<Page> PopModalAsync(bool animated) => PopModalAsync();
         public Task PopToRootAsync() => Required.PopToRootAsync(true);
         public Task PopToRootAsync(bool animated) => Required.PopToRootAsync(animated);
-        public Task PushAsync(Page page) => Required.PushAsync(page, true);
-        public Task PushAsync(Page page, bool animated) => Required.PushAsync(page, animated);
+        public Task PushAsync(Page page) => PushAsync(page, true);
+
+        // As in Xamarin.Forms: a page pushed before its owner page is in a NavigationPage waits, and is pushed when the owner gets there.
+        internal readonly List<Page> Pending = new List<Page>();
+
+        public Task PushAsync(Page page, bool animated)
+        {
+            if (Nav == null && _owner is Page)
+            {
+                Pending.Add(page);
+                return Task.CompletedTask;
+            }
+            return Required.PushAsync(page, animated);
+        }
+
         public Task PushModalAsync(Page page) => App.PushModal(page);
         public Task PushModalAsync(Page page, bool animated) => App.PushModal(page);
         public void RemovePage(Page page) => Required.RemovePage(page);
@@ -373,7 +392,6 @@ namespace Xamarin.Forms
         // The screen size pages get when they appear (no layout is computed).
         public static double ScreenWidth { get; set; } = 360;
         public static double ScreenHeight { get; set; } = 640;
-
 
         public INavigation Navigation { get; }
 

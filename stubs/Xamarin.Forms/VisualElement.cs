@@ -10,7 +10,7 @@ using Xamarin.Forms.Internals;
 namespace Xamarin.Forms
 {
     // A list whose items become children of its owner (Parent set, BindingContext inherited).
-    public partial class ElementCollection<T> : ObservableCollection<T> where T : class
+    internal partial class ElementCollection<T> : ObservableCollection<T> where T : class
     {
         readonly Element _owner;
 
