@@ -1,9 +1,11 @@
 // Stand-in for the Android device: starts the head's MainLauncher activity on one UI thread, prints the screen and takes the user's commands.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text;
@@ -14,6 +16,8 @@ using Esri.ArcGISRuntime.Xamarin.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
+using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace StandIns
 {
@@ -129,6 +133,7 @@ namespace StandIns
             uris = OpenedUris.All.Count;
             launched = Launched().Count;
             asked = Asked().Count;
+            Requests.Watch(Environment.GetEnvironmentVariable("DALLATO_API_URL"));
             started = Act(() =>
             {
                 CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = culture;
@@ -187,7 +192,7 @@ namespace StandIns
                     break;
                 case "back":
                     bool handled = true;
-                    said = PageDialog.Current is PageDialog open ? Act(open.Dismiss) : Act(() => handled = app.SendBackButtonPressed());
+                    said = PageDialog.Current is PageDialog open ? Act(open.Dismiss) : Act(() => handled = app?.SendBackButtonPressed() == true);
                     said = said ?? (handled ? null : "Nothing to go back to (Android would close the app; it stays here).");
                     break;
                 case "wait":
@@ -213,11 +218,11 @@ namespace StandIns
         // Prints the screen once nothing is left to run on the UI thread: a message, the page, open alerts, what was opened outside, crashes.
         string Print(string said)
         {
-            // An open alert is the app waiting for the user: its pending await does not keep the phone waiting.
+            // Waiting for the user (an open alert) or for a delay is not work left to run; an answer from the server is.
             for (DateTime end = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < end;)
             {
-                UiThread.AsyncGrace = PageDialog.Current != null ? UiThread.SettlePeriod : TimeSpan.FromSeconds(5);
-                if (UiThread.WaitIdle(null, TimeSpan.FromMilliseconds(200)))
+                UiThread.AsyncGrace = UiThread.SettlePeriod;
+                if (UiThread.WaitIdle(null, TimeSpan.FromMilliseconds(200)) && Requests.Quiet(UiThread.SettlePeriod))
                 {
                     break;
                 }
@@ -370,6 +375,7 @@ namespace StandIns
                     return Act(() => box.IsChecked = !box.IsChecked);
                 case Element e:
                     // The touch reaches the nearest gesture recognizer up the tree, else the list row it is in.
+                    e = e is ViewCell viewCell && StandIns.Screen.HasTap(viewCell.View) ? viewCell.View : e;
                     foreach (Element x in Up(e))
                     {
                         if (x is View view && StandIns.Screen.HasTap(view))
@@ -428,6 +434,58 @@ namespace StandIns
                     return number && n >= 1 && n <= carousel.ItemViews.Count ? Act(() => carousel.Position = n - 1) : "Say a position from 1 to " + carousel.ItemViews.Count + ".";
             }
             return "That cannot be picked.";
+        }
+    }
+
+    // The app's requests to its server that have no answer yet, seen through System.Net.Http's diagnostics.
+    sealed class Requests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        static readonly ConcurrentDictionary<object, bool> open = new ConcurrentDictionary<object, bool>();
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        static long changed;
+        static string server;
+        static IDisposable watching;
+
+        public static void Watch(string root)
+        {
+            server = Uri.TryCreate(root ?? "", UriKind.Absolute, out Uri uri) ? uri.Authority : null;
+            watching = watching ?? DiagnosticListener.AllListeners.Subscribe(new Requests());
+        }
+
+        public static bool Quiet(TimeSpan settle) => open.IsEmpty && clock.ElapsedMilliseconds - Interlocked.Read(ref changed) >= settle.TotalMilliseconds;
+
+        public void OnNext(DiagnosticListener listener)
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener")
+            {
+                listener.Subscribe(this);
+            }
+        }
+
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            object id = e.Value?.GetType().GetProperty("LoggingRequestId")?.GetValue(e.Value);
+            if (id == null)
+            {
+                return;
+            }
+            if (e.Key == "System.Net.Http.Request" && (e.Value.GetType().GetProperty("Request")?.GetValue(e.Value) as HttpRequestMessage)?.RequestUri?.Authority == server)
+            {
+                open[id] = true;
+            }
+            else if (!(e.Key == "System.Net.Http.Response" && open.TryRemove(id, out _)))
+            {
+                return;
+            }
+            Interlocked.Exchange(ref changed, clock.ElapsedMilliseconds);
+        }
+
+        public void OnCompleted()
+        {
+        }
+
+        public void OnError(Exception error)
+        {
         }
     }
 }
