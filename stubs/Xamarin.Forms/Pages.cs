@@ -456,7 +456,7 @@ namespace Xamarin.Forms
                 var dir = Environment.GetEnvironmentVariable("DALLATO_DATA");
                 if (string.IsNullOrEmpty(dir))
                 {
-                    dir = Path.Combine(Path.GetTempPath(), "dallato");
+                    dir = Path.Combine(Path.GetTempPath(), "DallaTo");
                 }
                 Directory.CreateDirectory(dir);
                 return dir;
