@@ -47,7 +47,7 @@ namespace DallaTo.Views
         {
             if (pass.qr_data == null)
                 return;
-            pass.qr_data.Time = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+            pass.qr_data.Time = DateTime.Now.ToString("yyyyMMddHHmmss");
             QrCode.BarcodeValue = JsonConvert.SerializeObject(pass.qr_data);
         }
     }

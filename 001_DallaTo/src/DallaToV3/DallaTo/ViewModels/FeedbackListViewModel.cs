@@ -47,7 +47,7 @@ namespace DallaTo.ViewModels
             {
 
                 var res = await DataStore.GetFeedBackTypes();
-                Header = res.Where(a => a.FeedbackType == "info").FirstOrDefault().FeedbackContent;
+                Header = res.Where(a => a.FeedbackType == "info").FirstOrDefault()?.FeedbackContent;
                 Types = new ObservableCollection<FeedBackType>(res.Where(a => a.FeedbackType != "info").OrderBy(a=>a.OrderNum));
             }
             catch
