@@ -47,7 +47,7 @@ namespace MobileApi
         readonly Dictionary<string, (string user, DateTime exp)> tokens = new Dictionary<string, (string, DateTime)>();
         readonly Dictionary<string, int> counters = new Dictionary<string, int>();
         readonly List<Pass> passes = new List<Pass>();
-        readonly Dictionary<string, (JsonNode ad, string customer, bool done)> insertions = new Dictionary<string, (JsonNode, string, bool)>();
+        readonly Dictionary<string, (JsonNode ad, string customer, HashSet<string> done)> insertions = new Dictionary<string, (JsonNode, string, HashSet<string>)>();
         readonly Dictionary<string, List<object[]>> earned = new Dictionary<string, List<object[]>>();
         readonly Dictionary<string, (byte[] bytes, string mime)> photos = new Dictionary<string, (byte[], string)>();
         readonly List<JsonObject> reports = new List<JsonObject>();
@@ -286,7 +286,7 @@ namespace MobileApi
                 .Where(x => vehicle == null || x.t.Vehicle.ToString() == vehicle).Select(x => new
                 {
                     Speed = "18", TrainID = (double)x.t.Vehicle, Car1 = "", Car2 = "", Latitude = x.lat, Longitude = x.lon, ShapeId = x.t.P.RouteId + "-" + Transit.Heading(x.t.P.Stops[0], x.t.P.Last),
-                    RouteColor = x.t.P.Color, ServiceDirection = x.t.P.Dir, Service = x.t.P.Alias, Direction = Transit.Heading(x.t.P.Stops[x.seg], x.t.P.Stops[x.seg + 1]), Name = x.t.Vehicle.ToString(),
+                    RouteColor = x.t.P.Color, ServiceDirection = x.t.P.Dir, Service = Transit.Heading(x.t.P.Stops[0], x.t.P.Last), Direction = Transit.Heading(x.t.P.Stops[x.seg], x.t.P.Stops[x.seg + 1]), Name = x.t.Vehicle.ToString(),
                     RouteAliasShort = x.t.P.Alias, TripHeadsign = x.t.Headsign, LocationUpdatedDiff = (x.t.Vehicle % 30) + " s", LocationUpdated = T.Now().AddSeconds(-(x.t.Vehicle % 30))
                 }));
             app.MapGet("/v1/bus/tracker", (int routeId, string direction, int stopId, string track) =>
@@ -334,7 +334,7 @@ namespace MobileApi
             {
                 Speed = "45", TrainID = (double)x.t.Vehicle, Car1 = (x.t.Vehicle * 10 + 1).ToString(), Car2 = (x.t.Vehicle * 10 + 2).ToString(), Car3 = (x.t.Vehicle * 10 + 3).ToString(),
                 Car4 = (x.t.Vehicle * 10 + 4).ToString(), Car5 = "", Car6 = "", Latitude = x.lat, Longitude = x.lon, ShapeId = x.t.P.RouteId, RouteColor = x.t.P.Color,
-                ServiceDirection = x.t.P.Dir == "Northbound" ? "NB" : "SB", Service = x.t.P.RouteName, Direction = x.t.P.Dir, Name = x.t.Vehicle.ToString(), LineID = x.t.P.RouteId,
+                ServiceDirection = x.t.P.Dir == "Northbound" ? "NB" : "SB", Service = x.t.P.RouteName, Direction = x.t.P.Dir, Name = x.t.P.RouteName.Replace(" Line", ""), LineID = x.t.P.RouteId,
                 CarsUpdated = T.Now(), OutOfService = 0
             }));
             app.MapGet("/v1/mover/stations", (double? lat, double? lon, int? id) =>
@@ -369,7 +369,7 @@ namespace MobileApi
             {
                 Speed = "12", TrainID = (double)x.t.Vehicle, Car1 = x.t.Vehicle.ToString(), Car2 = "", Latitude = x.lat, Longitude = x.lon, ShapeId = x.t.P.RouteId, RouteColor = x.t.P.Color,
                 ServiceDirection = Transit.Heading(x.t.P.Stops[x.seg], x.t.P.Stops[x.seg + 1]), Service = x.t.P.RouteName, Direction = DirName(Transit.Heading(x.t.P.Stops[x.seg], x.t.P.Stops[x.seg + 1])),
-                Name = x.t.Vehicle.ToString(), LoopID = x.t.P.RouteId, CarsUpdated = T.Now(), OutOfService = 0
+                Name = x.t.P.RouteName.Replace(" Loop", ""), LoopID = x.t.P.RouteId, CarsUpdated = T.Now(), OutOfService = 0
             }));
             app.MapGet("/v1/stations/{id}/connecting", (string id) =>
             {

@@ -44,12 +44,13 @@ namespace MobileApi
                 return new
                 {
                     Id = i + 1, Name = (string)p["name"], Description = (string)p["desc"] + (st == null ? "" : $" {Free((int)st.Info["garage"], 1)} spaces free now."),
-                    Latitude = place.Lat, Longitude = place.Lon, DistanceToMe = Dist(lat, lon, place).d
+                    Latitude = place.Lat, Longitude = place.Lon, DistanceToMe = Math.Round(Dist(lat, lon, place).d, 1)
                 };
             }).OrderBy(p => p.DistanceToMe));
-            app.MapGet("/v1/additionalinfo/{type}", (HttpContext c, string type) =>
+            app.MapGet("/v1/additionalinfo/{type}", (HttpContext c, string type, string lang) =>
             {
-                var kv = T.Content["additionalInfo"].AsObject().FirstOrDefault(k => k.Key.Equals(type, OIC));
+                // the text in the rider's language where one is written (additionalInfo_fr), else the English one
+                var kv = new[] { "additionalInfo_" + lang, "additionalInfo" }.Select(n => T.Content[n]?.AsObject().FirstOrDefault(k => k.Key.Equals(type, OIC)) ?? default).FirstOrDefault(k => k.Value != null);
                 return kv.Value == null ? Results.NotFound() : Results.Ok(new { InfoType = type, InfoContent = R(c, kv.Value.ToString()) });
             });
             app.MapGet("/v1/links/{type}", (HttpContext c, string type, string v1, string v2, string v3, string v4, string v5) =>
@@ -125,8 +126,11 @@ namespace MobileApi
                 {
                     title = "Trip Planner";
                     var stops = T.Patterns.SelectMany(p => p.Stops.Select((s, i) => (p, s, i))).ToList();
-                    var trips = stops.Where(a => !string.IsNullOrEmpty(from) && a.s.Name.Contains(from, OIC))
-                        .SelectMany(a => stops.Where(b => b.p == a.p && b.i > a.i && !string.IsNullOrEmpty(to) && b.s.Name.Contains(to, OIC)).Select(b => (a, b)))
+                    // The origin is a stop name, or "lat,lon" (the rider's location): then every stop within half a mile.
+                    var ll = (from ?? "").Split(',').Select(v => double.TryParse(v, System.Globalization.NumberStyles.Float, Transit.Inv, out double d) ? d : double.NaN).ToArray();
+                    bool origin(Place s) => ll.Length == 2 && !ll.Any(double.IsNaN) ? Transit.Miles(ll[0], ll[1], s) <= 0.5 : !string.IsNullOrEmpty(from) && s.Name.Contains(from, OIC);
+                    var trips = stops.Where(a => origin(a.s))
+                        .SelectMany(a => stops.Where(b => b.p == a.p && b.i > a.i && !string.IsNullOrEmpty(to) && b.s.Name.Contains(to, OIC)).Take(1).Select(b => (a, b)))
                         .Select(x => (x, next: T.Arrivals(p => p == x.a.p, x.a.s.Id, 180, true).FirstOrDefault()))
                         .Where(x => x.next.t != null).OrderBy(x => x.next.at).Take(3);
                     body = $"<p>From {WebUtility.HtmlEncode(from)} to {WebUtility.HtmlEncode(to)}</p>" + ul(trips.Select(x => $"{x.x.a.p.Mode} {x.x.a.p.Alias} {x.x.a.p.Dir}: leave {x.x.a.s.Name} at {Transit.Clock(x.next.at)}, arrive {x.x.b.s.Name} at {Transit.Clock(x.next.t.Times[x.x.b.i])}"));
@@ -271,7 +275,7 @@ namespace MobileApi
                 {
                     slotTurns[slot] = slotTurns.GetValueOrDefault(slot) + 1;
                     ad = ads[slotTurns[slot] % ads.Count];
-                    insertions[id] = (ad, S(b, "customer_id"), false);
+                    insertions[id] = (ad, S(b, "customer_id"), new HashSet<string>());
                 }
                 var q = (string)ad["question"];
                 var options = ad["options"].ToJsonString();
@@ -298,7 +302,7 @@ namespace MobileApi
                     var ad = ins.ad;
                     var awards = new List<object[]>();
                     Count("ad response " + ad["id"]);
-                    if (a != null && (bool)a["optedIn"] && !ins.done)
+                    if (a != null && (bool)a["optedIn"])
                     {
                         bool video = ((string)ad["mime"]).StartsWith("video");
                         if (S(b, "adViewCriteriaMet") == "true" && (!video || S(b, "adVideoComplete") == "true"))
@@ -313,7 +317,8 @@ namespace MobileApi
                         {
                             awards.Add(new object[] { "Survey: " + ad["advertiser"], (int)ad["survey"] });
                         }
-                        insertions[id] = (ad, customer, true);
+                        // Each award (view, visit, survey) once per insertion.
+                        awards.RemoveAll(x => !ins.done.Add((string)x[0]));
                         if (!earned.ContainsKey(customer))
                         {
                             earned[customer] = new List<object[]>();

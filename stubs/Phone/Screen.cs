@@ -53,6 +53,7 @@ namespace StandIns
         const int MaxText = 300;
         static readonly ConditionalWeakTable<Element, object> renderers = new ConditionalWeakTable<Element, object>();
         static Dictionary<Type, Type> exported;
+        static readonly ConditionalWeakTable<UrlWebViewSource, string> pages = new ConditionalWeakTable<UrlWebViewSource, string>();
 
         public readonly List<Line> Lines = new List<Line>();
         public string Title;
@@ -288,6 +289,9 @@ namespace StandIns
                     return sw.IsToggled ? "on" : "off";
                 case CheckBox box:
                     return box.IsChecked ? "checked" : "unchecked";
+                case WebView web when web.Source is UrlWebViewSource page:
+                    note = Join(note, Page(page));
+                    return page.Url;
                 case WebView web:
                     return web.Source is HtmlWebViewSource html ? Regex.Replace(Regex.Replace(html.Html ?? "", "<(script|style)[^>]*>.*?</\\1>|<[^>]*>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "\\s+", " ").Trim()
                         : (web.Source as UrlWebViewSource)?.Url;
@@ -303,6 +307,31 @@ namespace StandIns
             }
             note = null;
             return null;
+        }
+
+        // A web view on one of the server's pages shows that page (loaded once, as a WebView does): the words the user reads.
+        static string Page(UrlWebViewSource source)
+        {
+            string root = Environment.GetEnvironmentVariable("DALLATO_API_URL");
+            if (string.IsNullOrEmpty(root) || source.Url == null || !source.Url.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            return pages.GetValue(source, s =>
+            {
+                try
+                {
+                    using (var http = new System.Net.Http.HttpClient())
+                    {
+                        string html = http.GetStringAsync(s.Url).GetAwaiter().GetResult();
+                        return "page: " + Clip(System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<(script|style|title)[^>]*>.*?</\\1>|<[^>]*>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "\\s+", " ").Trim()), 600);
+                    }
+                }
+                catch (Exception e)
+                {
+                    return "page not loaded: " + e.Message;
+                }
+            });
         }
 
         static string NotEmpty(string s) => string.IsNullOrEmpty(s) ? null : s;

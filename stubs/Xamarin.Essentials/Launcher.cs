@@ -16,10 +16,15 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
+        // Stand-in only: the phone has a browser, a dialer and a mail app, no other app, so other schemes do not open.
         public static Task<bool> TryOpenAsync(string uri)
         {
-            Record(uri);
-            return Task.FromResult(true);
+            bool opens = Uri.TryCreate(uri, UriKind.Absolute, out Uri u) && (u.Scheme == "http" || u.Scheme == "https" || u.Scheme == "tel" || u.Scheme == "mailto");
+            if (opens)
+            {
+                Record(uri);
+            }
+            return Task.FromResult(opens);
         }
 
         internal static void Record(string target)

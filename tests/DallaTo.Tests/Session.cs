@@ -17,9 +17,9 @@ namespace DallaTo.Tests
         readonly WebApplication server;
         readonly string data = Directory.CreateTempSubdirectory("dallato-").FullName;
 
-        public Session(string location = "25.7743,-80.1937")
+        public Session(string location = "25.7743,-80.1937", string now = null)
         {
-            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning", "--Now=" + now });
             server.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("DALLATO_API_URL", server.Urls.First());
             Environment.SetEnvironmentVariable("DALLATO_LOCATION", location);
@@ -43,7 +43,7 @@ namespace DallaTo.Tests
             return Phone.Screen;
         }
 
-        public string Do(string command) => Phone.Do(command);
+        public string Do(string command) { var r = Phone.Do(command); System.IO.File.AppendAllText("/tmp/jobsD-trace.txt", "> " + command + "\n" + r); return r; }
 
         // A first start, swiped through the first-use screens to Home, then put to sleep: the app as a rider has it after installing it.
         public void Install()

@@ -628,7 +628,10 @@ namespace Xamarin.Forms.Xaml
                             }
                         }
                     }
-                    candidates.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+                    // This app's own copies first (the phone may hold earlier starts of the app in other load contexts), then the shared ones.
+                    var own = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(_assembly);
+                    candidates.AddRange(AppDomain.CurrentDomain.GetAssemblies().Where(a => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(a) == own));
+                    candidates.AddRange(AppDomain.CurrentDomain.GetAssemblies().Where(a => System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(a) == System.Runtime.Loader.AssemblyLoadContext.Default));
                     var t = names.SelectMany(n => candidates.Select(a => a.GetType(clr + "." + n))).FirstOrDefault(x => x != null);
                     if (t != null)
                     {

@@ -155,6 +155,7 @@ namespace DallaTo.ViewModels
 			Color = color;
 			Direction = dir;
 			StopID = stopid;
+			Sequence = seq;
 			Title = title;
 			LoadStationCommand = new Command(async () => await ExecuteLoadStationCommand());
 			AddFavoriteCommand = new Command(async () => await AddFavorite());
