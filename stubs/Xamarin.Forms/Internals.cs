@@ -161,7 +161,7 @@ namespace Xamarin.Forms.Internals
             }
         }
 
-        // Follows the tasks run on the thread pool (Task.Run and the like) while their code runs, from the runtime's task events.
+        // Follows the tasks run on the thread pool (Task.Run and the like) from when they are queued until their code ends, from the runtime's task events.
         sealed class TaskWatch : EventListener
         {
             protected override void OnEventSourceCreated(EventSource source)
@@ -174,16 +174,16 @@ namespace Xamarin.Forms.Internals
 
             protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                if (e.EventId != 8 && e.EventId != 9)
+                if (e.EventId < 7 || e.EventId > 9)
                 {
                     return;
                 }
                 var id = (int)e.Payload[e.PayloadNames.IndexOf("TaskID")];
                 lock (_tasks)
                 {
-                    if (e.EventId == 8)
+                    if (e.EventId != 9)
                     {
-                        _tasks[id] = _clock.ElapsedMilliseconds;
+                        _tasks.TryAdd(id, _clock.ElapsedMilliseconds);
                     }
                     else if (_tasks.Remove(id))
                     {

@@ -7,13 +7,21 @@ namespace DallaTo.Tests
 {
     public class AccountAndWalletTests
     {
-        // A first start swiped to Home, where the rider logs in with the login box as Alex (accounts.json).
-        static Session LoggedIn()
+        // The installed app started again: Home, with the server's announcement answered.
+        static Session Home()
         {
             var s = new Session();
+            s.Install();
             s.Start();
-            s.Do("pick Screens 6");
+            s.Do("wait 3");
             s.Do("answer OK");
+            return s;
+        }
+
+        // Home, where the rider logs in with the login box as Alex (accounts.json).
+        static Session LoggedIn()
+        {
+            var s = Home();
             s.Do("type username alex@melvaria.example");
             s.Do("type password Transit#2024");
             s.Do("tap LOGIN");
@@ -33,10 +41,7 @@ namespace DallaTo.Tests
         [Fact]
         public void J29()
         {
-            using var s = new Session();
-            s.Start();
-            s.Do("pick Screens 6");
-            s.Do("answer OK");
+            using var s = Home();
             Assert.Contains("/mobileview/index?Option=register&", s.Do("tap REGISTER"));
             s.Do("back");
             Assert.Contains("/mobileview/index?Option=forgot&", s.Do("tap RESET PASSWORD"));
@@ -75,7 +80,8 @@ namespace DallaTo.Tests
             Assert.Contains("You have no unused passes.", s.Do("tap WALLET"));
             Buy("17234", 2);
             Buy("17235", 1);
-            string screen = s.Do("tap icon_refresh");
+            s.Do("tap icon_refresh");
+            string screen = s.Do("wait 1");
             Assert.Contains("Row \"Mobile 1-Day Pass | NOT ACTIVE | REMAINING | 2\"", screen);
             Assert.Contains("Row \"Mobile 7-Day Pass | NOT ACTIVE | REMAINING | 1\"", screen);
             Assert.Contains("Row \"Weekend card | 0123456789013\"", screen);
@@ -124,7 +130,8 @@ namespace DallaTo.Tests
             s.Do("tap WALLET");
             Assert.Contains("Option=easypass", s.Do("tap BUY NEW MOBILE PASS"));
             Buy("17236", 1);
-            Assert.Contains("Row \"Mobile 1-Month Pass | NOT ACTIVE | REMAINING | 1\"", s.Do("back"));
+            s.Do("back");
+            Assert.Contains("Row \"Mobile 1-Month Pass | NOT ACTIVE | REMAINING | 1\"", s.Do("wait 1"));
             Assert.Contains("Option=easycards&lang=en&EasyCard=0123456789012", s.Do("tap Work card"));
         }
 
@@ -153,10 +160,7 @@ namespace DallaTo.Tests
         [Fact]
         public void J36()
         {
-            using var s = new Session();
-            s.Start();
-            s.Do("pick Screens 6");
-            s.Do("answer OK");
+            using var s = Home();
             string screen = s.Do("tap TRANSIT");
             Assert.Contains("URLImage theimage \"" + Environment.GetEnvironmentVariable("DALLATO_API_URL") + "/files/ad-", screen);
             Assert.Contains("Opened outside the app: " + Environment.GetEnvironmentVariable("DALLATO_API_URL") + "/pages/ad?advertiser=", s.Do("tap theimage"));

@@ -43,7 +43,7 @@ namespace DallaTo.Tests
             return Phone.Screen;
         }
 
-        public string Do(string command) { var r = Phone.Do(command); System.IO.File.AppendAllText("/tmp/jobsD-trace.txt", "> " + command + "\n" + r); return r; }
+        public string Do(string command) => Phone.Do(command);
 
         // A first start, swiped through the first-use screens to Home, then put to sleep: the app as a rider has it after installing it.
         public void Install()
