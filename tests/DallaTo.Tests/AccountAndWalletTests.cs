@@ -13,7 +13,7 @@ namespace DallaTo.Tests
             var s = new Session();
             s.Install();
             s.Start();
-            s.Do("wait 3");
+            s.WaitForHome();
             s.Do("answer OK");
             return s;
         }

@@ -13,7 +13,7 @@ namespace DallaTo.Tests
         {
             s.Install();
             s.Start();
-            s.Do("wait 3");
+            s.WaitForHome();
             return s.Do("answer OK");
         }
 

@@ -13,7 +13,7 @@ namespace DallaTo.Tests
         {
             s.Install();
             s.Start();
-            return s.Do("wait 3");
+            return s.WaitForHome();
         }
 
         // The number of the first line on the screen that holds the text.

@@ -13,7 +13,7 @@ namespace DallaTo.Tests
                 s.Install();
             }
             s.Start();
-            if (s.Do("wait 3").Contains("answer: OK"))
+            if (s.WaitForHome().Contains("answer: OK"))
             {
                 s.Do("answer OK");
             }

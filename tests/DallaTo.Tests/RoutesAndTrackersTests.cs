@@ -13,7 +13,7 @@ namespace DallaTo.Tests
         {
             s.Install();
             s.Start();
-            s.Do("wait 3");
+            s.WaitForHome();
             s.Do("answer OK");
             return s.Do("tap TRANSIT");
         }

@@ -45,6 +45,17 @@ namespace DallaTo.Tests
 
         public string Do(string command) => Phone.Do(command);
 
+        // Lets Loading's 3 seconds pass until Home shows; on a loaded machine its timer may fire late.
+        public string WaitForHome()
+        {
+            string screen = Do("wait 3");
+            for (int i = 0; i < 10 && !screen.StartsWith("== HomePage"); i++)
+            {
+                screen = Do("wait 1");
+            }
+            return screen;
+        }
+
         // A first start, swiped through the first-use screens to Home, then put to sleep: the app as a rider has it after installing it.
         public void Install()
         {

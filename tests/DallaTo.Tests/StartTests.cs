@@ -30,7 +30,7 @@ namespace DallaTo.Tests
             string screen = s.Start();
             Assert.StartsWith("== Loading ==", screen);
             Assert.Contains("ActivityIndicator ActIndicator (spinning)", screen);
-            Assert.StartsWith("== HomePage", s.Do("wait 3"));
+            Assert.StartsWith("== HomePage", s.WaitForHome());
             s.Do("quit");
             s.Offline = true;
             Assert.StartsWith("== ConnectionLost ==", s.Start());

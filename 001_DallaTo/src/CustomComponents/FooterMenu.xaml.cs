@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -16,8 +15,6 @@ namespace DallaTo.CustomComponents
             get { return (string)GetValue(ActivePageProperty); }
             set { SetValue(ActivePageProperty, value); }
         }
-
-        public event EventHandler FooterClicked;
 
         static readonly string[] pages = { "home", "transit", "wallet", "store", "burger" };
 
@@ -41,7 +38,6 @@ namespace DallaTo.CustomComponents
 
         void Show(string page)
         {
-            FooterClicked?.Invoke(this, EventArgs.Empty);
             var app = (App)Application.Current;
             app.MainPage = page == "home" ? app.Home : page == "transit" ? app.Transit : page == "wallet" ? app.Wallet
                 : page == "store" ? app.Store : app.MenuPage;
