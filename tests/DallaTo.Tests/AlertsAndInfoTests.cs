@@ -102,7 +102,7 @@ namespace DallaTo.Tests
             Assert.Contains("Label \"As of 8:15 AM\"", screen);
         }
 
-        // J25: the system maps: Metrobus's page in the app, Metrorail's PDF in the system browser.
+        // J25: the system maps: Metrobus's page in the app, Metrorail's PDF in the system browser (and only the PDF).
         [Fact]
         public void J25()
         {
@@ -117,6 +117,7 @@ namespace DallaTo.Tests
             screen = s.Do("tap SYSTEM MAP");
             Assert.StartsWith("== TransitRail", screen);
             Assert.Matches("Opened outside the app: http://127.0.0.1:\\d+/files/systemmap-metrorail.pdf", screen);
+            Assert.DoesNotContain("mode=bus", screen);
         }
 
         // J26: each TRANSIT tab ends with its mode's information text.

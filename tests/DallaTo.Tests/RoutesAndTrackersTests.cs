@@ -111,7 +111,7 @@ namespace DallaTo.Tests
             Assert.Contains("Label \"Route 3, Route 11, Route 150\"", screen);
         }
 
-        // J16: the live train map shows both lines, the stations and the trains; the station's arrivals, and a train's line and cars.
+        // J16: the live train map shows both lines, the stations and the trains; the station's arrivals, and a train's line and cars; an arrival opens it on that train.
         [Fact]
         public void J16()
         {
@@ -127,6 +127,10 @@ namespace DallaTo.Tests
             Assert.Matches("Row \"Green Line \\| Northside \\| \\d+ \\| MIN\"", screen);
             screen = s.Do("tap " + Line(screen, "Graphic \"NB at"));
             Assert.Matches("Callout \"Green Line NB \\| Cars: \\d+-\\d+-\\d+-\\d+ ", screen);
+            s.Do("back");
+            screen = s.Do("tap International Airport");
+            Assert.StartsWith("== TrainMap ==", screen);
+            Assert.Matches("Callout \"Orange Line NB \\| Cars: ", screen);
         }
 
         // J17: Mover Tracker lists the stations; a station shows the next car of each loop and direction, and the Metromover alerts.
@@ -145,7 +149,7 @@ namespace DallaTo.Tests
             Assert.Contains("Brickell Loop cars run every 5 minutes", screen);
         }
 
-        // J18: the live Metromover map shows the loops, stations and cars; a car shows its loop, a station its arrivals.
+        // J18: the live Metromover map, opened from an arrival on that car, shows the loops, stations and cars; a car shows its loop, a station its arrivals.
         [Fact]
         public void J18()
         {
@@ -156,6 +160,7 @@ namespace DallaTo.Tests
             s.Do("tap Government Plaza");
             string screen = s.Do("tap Inner Loop");
             Assert.StartsWith("== MoverMap ==", screen);
+            Assert.Matches("Callout \"Inner Loop NB \\| Car: \\d+", screen);
             Assert.Contains("Graphic \"line of 5 points\"", screen);
             screen = s.Do("tap " + Line(screen, "Graphic \"INN"));
             Assert.Matches("Callout \"Inner Loop [NSEW]B \\| Car: \\d+", screen);

@@ -421,7 +421,7 @@ namespace DallaTo.ViewModels
 
 				try
 				{
-					allpositions = new List<MetroRailPosition>();
+					allpositions = await getPositions();
 					allshapes = await getShapes();
 
 					stops = await getStops();

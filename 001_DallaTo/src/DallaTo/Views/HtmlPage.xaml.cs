@@ -18,7 +18,7 @@ namespace DallaTo.Views
 
 
             MessagingCenter.Subscribe<App>(
-                Application.Current as App,
+                this,
                 "this is a pdf",
                 async (sender) =>
                 {
@@ -60,6 +60,12 @@ namespace DallaTo.Views
 
 
 
+        }
+
+        protected override void OnDisappearing()
+        {
+            MessagingCenter.Unsubscribe<App>(this, "this is a pdf");
+            base.OnDisappearing();
         }
     }
 }

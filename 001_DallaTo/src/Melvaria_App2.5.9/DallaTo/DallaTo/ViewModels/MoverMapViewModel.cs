@@ -477,7 +477,7 @@ namespace DallaTo.ViewModels
                 IsBusy = true;
                 try
                 {
-                    allpositions = new List<MetroMoverPosition>();
+                    allpositions = await getPositions();
                     allshapes = await getShapes();
                     stops = await getStops();
 
