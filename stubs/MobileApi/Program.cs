@@ -19,13 +19,13 @@ namespace MobileApi
         public static void Main(string[] args) => Build(args).Run();
 
         // Tests: var app = Server.Build(new[] { "--urls", url }); await app.StartAsync(); ... await app.StopAsync();
-        // "--Now=2026-12-07T08:00" starts the server's clock at that local time.
+        // "--Now=2026-12-07T08:00" starts the server's clock at that local time; "--Popup=8" answers that popup of the data instead of the first.
         public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
             var app = builder.Build();
-            new Api(new Transit(builder.Configuration["Now"])).Map(app);
+            new Api(new Transit(builder.Configuration["Now"]), builder.Configuration["Popup"]).Map(app);
             return app;
         }
     }
@@ -43,18 +43,19 @@ namespace MobileApi
     {
         const StringComparison OIC = StringComparison.OrdinalIgnoreCase;
         readonly Transit T;
+        readonly string popup;
         readonly object sync = new object();
         readonly Dictionary<string, (string user, DateTime exp)> tokens = new Dictionary<string, (string, DateTime)>();
-        readonly Dictionary<string, int> counters = new Dictionary<string, int>();
         readonly List<Pass> passes = new List<Pass>();
         readonly Dictionary<string, (JsonNode ad, string customer, HashSet<string> done)> insertions = new Dictionary<string, (JsonNode, string, HashSet<string>)>();
         readonly Dictionary<string, List<object[]>> earned = new Dictionary<string, List<object[]>>();
         readonly Dictionary<string, (byte[] bytes, string mime)> photos = new Dictionary<string, (byte[], string)>();
         readonly List<JsonObject> reports = new List<JsonObject>();
 
-        public Api(Transit t)
+        public Api(Transit t, string popup)
         {
             T = t;
+            this.popup = popup;
         }
 
         static string Root(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
@@ -67,14 +68,6 @@ namespace MobileApi
             lock (sync)
             {
                 return h.StartsWith("Bearer ", OIC) && tokens.TryGetValue(h.Substring(7), out var t) && t.exp > DateTime.UtcNow ? t.user : null;
-            }
-        }
-
-        void Count(string key)
-        {
-            lock (sync)
-            {
-                counters[key] = counters.GetValueOrDefault(key) + 1;
             }
         }
 
@@ -207,7 +200,6 @@ namespace MobileApi
                 }
                 await next();
             });
-            app.MapGet("/", () => "Melvaria Transit mobile API (stand-in)");
             app.MapPost("/token", async (HttpContext c) =>
             {
                 var f = c.Request.HasFormContentType ? await c.Request.ReadFormAsync() : null;
@@ -289,28 +281,18 @@ namespace MobileApi
                     RouteColor = x.t.P.Color, ServiceDirection = x.t.P.Dir, Service = Transit.Heading(x.t.P.Stops[0], x.t.P.Last), Direction = Transit.Heading(x.t.P.Stops[x.seg], x.t.P.Stops[x.seg + 1]), Name = x.t.Vehicle.ToString(),
                     RouteAliasShort = x.t.P.Alias, TripHeadsign = x.t.Headsign, LocationUpdatedDiff = (x.t.Vehicle % 30) + " s", LocationUpdated = T.Now().AddSeconds(-(x.t.Vehicle % 30))
                 }));
-            app.MapGet("/v1/bus/tracker", (int routeId, string direction, int stopId, string track) =>
-            {
-                if (track == "yes")
-                {
-                    Count("track Bus " + stopId);
-                }
-                return T.Arrivals(p => p.Mode == "Bus" && p.RouteId == routeId.ToString() && (direction == null || p.Dir == direction), stopId.ToString(), 120, true).Take(5).Select(Tracker);
-            });
+            app.MapGet("/v1/bus/tracker", (int routeId, string direction, int stopId) =>
+                T.Arrivals(p => p.Mode == "Bus" && p.RouteId == routeId.ToString() && (direction == null || p.Dir == direction), stopId.ToString(), 120, true).Take(5).Select(Tracker));
             app.MapGet("/v1/bus/stops/{stopId}/estimates", (string stopId, int? routeId) =>
                 T.Arrivals(p => p.Mode == "Bus" && (routeId == null || p.RouteId == routeId.ToString()), stopId, 120, true).Take(10).Select(Tracker));
             app.MapGet("/v1/rail/stations", (double? lat, double? lon, int? id) =>
                 T.RailStations.Where(s => id == null || s.Id == id.ToString()).OrderBy(s => (lat ?? 0) == 0 ? 0 : Transit.Miles(lat.Value, lon ?? 0, s)).Select(s => Station(s, lat, lon)));
-            app.MapGet("/v1/rail/stations/{id}/tracks", (string id, string direction, string track) =>
+            app.MapGet("/v1/rail/stations/{id}/tracks", (string id, string direction) =>
             {
                 var s = T.RailStations.FirstOrDefault(x => x.Id == id);
                 if (s == null)
                 {
                     return Results.NotFound();
-                }
-                if (track == "yes")
-                {
-                    Count("track Rail " + id);
                 }
                 return Results.Ok(T.Arrivals(p => p.Mode == "Rail" && (direction == null || p.Dir == direction), id, 90)
                     .GroupBy(a => a.t.P.Dir).OrderBy(g => g.Key).SelectMany(g => g.Take(3)).Select(a => Near("Rail", s, s.Id, a.t.P.RouteName, new List<(Trip, int, DateTime)> { a })));
@@ -339,16 +321,12 @@ namespace MobileApi
             }));
             app.MapGet("/v1/mover/stations", (double? lat, double? lon, int? id) =>
                 T.MoverStations.Where(s => id == null || s.Id == id.ToString()).OrderBy(s => (lat ?? 0) == 0 ? 0 : Transit.Miles(lat.Value, lon ?? 0, s)).Select(s => MoverStation(s, lat, lon)));
-            app.MapGet("/v1/mover/stations/{id}/tracks", (string id, string track) =>
+            app.MapGet("/v1/mover/stations/{id}/tracks", (string id) =>
             {
                 var s = T.MoverStations.FirstOrDefault(x => x.Id == id);
                 if (s == null)
                 {
                     return Results.NotFound();
-                }
-                if (track == "yes")
-                {
-                    Count("track Mover " + id);
                 }
                 var alerts = Alerts("Metromover", null).Select(a => new { Message = (string)a["msg"] }).ToList();
                 return Results.Ok(T.Arrivals(p => p.Mode == "Mover", id, 60, true).GroupBy(a => (a.t.P.RouteId, Transit.Heading(a.t.P.Stops[a.i], a.t.P.Stops[a.i + 1]))).Select(g =>

@@ -63,20 +63,9 @@ namespace MobileApi
             {
                 FeedbackType = (string)f[0], FeedbackLink = Root(c) + "/pages/feedback?type=" + Uri.EscapeDataString((string)f[0]), FeedbackContent = (string)f[1], OrderNum = (int)f[2]
             }));
-            app.MapGet("/v1/popup", () => T.Content["popup"]);
+            app.MapGet("/v1/popup", () => Arr(T.Content, "popups").First(p => string.IsNullOrEmpty(popup) || p["Id"].ToString() == popup));
             app.MapGet("/v1/updateslog", () => Arr(T.Content, "updateLog").Select(u => new { Id = (int)u[0], DateUpdated = DateTime.Parse((string)u[1], Transit.Inv), UpdateType = (string)u[2] }));
-            app.MapPost("/v1/appcounter", (JsonElement b) =>
-            {
-                Count(string.Join(" ", new[] { S(b, "name"), S(b, "var1"), S(b, "var2") }.Where(v => !string.IsNullOrEmpty(v))));
-                return true;
-            });
-            app.MapGet("/v1/appcounter", () =>
-            {
-                lock (sync)
-                {
-                    return new Dictionary<string, int>(counters);
-                }
-            });
+            app.MapPost("/v1/appcounter", () => true);
             app.MapGet("/files/{name}", (string name) =>
             {
                 var b64 = T.Accounts["files"][name];
@@ -145,9 +134,12 @@ namespace MobileApi
                 {
                     return Results.NotFound();
                 }
-                return Results.Content($"<!DOCTYPE html><html><head><title>{WebUtility.HtmlEncode(title)}</title></head><body><h1>{WebUtility.HtmlEncode(title)}</h1>{body}</body></html>", "text/html");
+                return Html(title, body);
             });
         }
+
+        static IResult Html(string title, string body) =>
+            Results.Content($"<!DOCTYPE html><html><head><title>{WebUtility.HtmlEncode(title)}</title></head><body><h1>{WebUtility.HtmlEncode(title)}</h1>{body}</body></html>", "text/html");
 
         JsonNode Account(string customerUniqueId) => Arr(T.Accounts, "accounts").FirstOrDefault(a => customerUniqueId != null && (string)a["customerUniqueId"] == customerUniqueId);
 
@@ -230,8 +222,15 @@ namespace MobileApi
                 }
             });
             app.MapGet("/v1/codeimages/{type}", (string type) => T.Accounts["codeImages"][type] is JsonNode n ? Results.Json((string)n) : Results.NotFound());
+            // The agency's store, account and rewards sites (transitstore.example, rewards.example), which the phone points here: a plain page that says which page it is
+            // and for whom, with the fare products where they are sold. It takes no payment and redeems nothing.
+            app.MapGet("/mobileview/index", (string Option, string CustomerUniqueid) =>
+            {
+                var a = Account(CustomerUniqueid);
+                var products = Option == "products" || Option == "easypass" ? "<ul>" + string.Concat(Arr(T.Accounts, "fareProducts").Select(f => $"<li>{f["long"]}: ${((decimal)f["price"]).ToString("0.00", Transit.Inv)}</li>")) + "</ul>" : "";
+                return Html("Page: " + Option, "<p>" + WebUtility.HtmlEncode(a == null ? "Nobody is logged in." : $"Account: {a["firstName"]} {a["lastName"]}") + "</p>" + products + "<p>No payment is taken here.</p>");
+            });
             // The Transit Store's billing: the only way a purchased pass comes to exist.
-            app.MapGet("/store/products", () => T.Accounts["fareProducts"]);
             app.MapPost("/store/purchases", (JsonElement b) =>
             {
                 var a = Account(S(b, "customerUniqueId")) ?? Arr(T.Accounts, "accounts").FirstOrDefault(x => ((string)x["username"]).Equals(S(b, "username") ?? "", OIC));
@@ -247,13 +246,6 @@ namespace MobileApi
                     var made = Enumerable.Range(0, n).Select(i => new Pass { Id = 5001 + passes.Count + i, Sales = sales, Customer = (string)a["customerUniqueId"], Product = product, Bought = T.Now() }).ToList();
                     passes.AddRange(made);
                     return Results.Json(made.Select(NotActive).ToList(), statusCode: 201);
-                }
-            });
-            app.MapGet("/store/purchases", (string customerUniqueId) =>
-            {
-                lock (sync)
-                {
-                    return passes.Where(p => customerUniqueId == null || p.Customer == customerUniqueId).Select(NotActive).ToList();
                 }
             });
         }
@@ -301,7 +293,6 @@ namespace MobileApi
                     var a = Account(customer);
                     var ad = ins.ad;
                     var awards = new List<object[]>();
-                    Count("ad response " + ad["id"]);
                     if (a != null && (bool)a["optedIn"])
                     {
                         bool video = ((string)ad["mime"]).StartsWith("video");

@@ -310,10 +310,12 @@ namespace StandIns
         }
 
         // A web view on one of the server's pages shows that page (loaded once, as a WebView does): the words the user reads.
+        // The agency's store and rewards sites are pointed at the server, as a hosts entry would: same path and query.
         static string Page(UrlWebViewSource source)
         {
             string root = Environment.GetEnvironmentVariable("DALLATO_API_URL");
-            if (string.IsNullOrEmpty(root) || source.Url == null || !source.Url.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+            string url = string.IsNullOrEmpty(root) ? null : Regex.Replace(source.Url ?? "", "^https?://(transitstore|rewards)\\.example/", root.TrimEnd('/') + "/", RegexOptions.IgnoreCase);
+            if (url == null || !url.StartsWith(root, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
@@ -323,7 +325,7 @@ namespace StandIns
                 {
                     using (var http = new System.Net.Http.HttpClient())
                     {
-                        string html = http.GetStringAsync(s.Url).GetAwaiter().GetResult();
+                        string html = http.GetStringAsync(url).GetAwaiter().GetResult();
                         return "page: " + Clip(System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<(script|style|title)[^>]*>.*?</\\1>|<[^>]*>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase), "\\s+", " ").Trim()), 600);
                     }
                 }

@@ -55,7 +55,7 @@ namespace DallaTo.Tests
             Assert.Contains("Row \"Work card | 0123456789012\"", s.Do("tap WALLET"));
         }
 
-        // J30: My account shows the store's account pages for this rider; log out brings the login box back.
+        // J30: My account shows the store's account pages for this rider, by name; log out brings the login box back.
         [Fact]
         public void J30()
         {
@@ -65,7 +65,7 @@ namespace DallaTo.Tests
             Assert.Contains("CustomerUniqueid=c3f1a7e2-5b44-4c1e-9d51-0a6f3c2b1001&Option=personalinfo", screen);
             Assert.Contains("Option=licenseplates", s.Do("tap VEHICLES"));
             Assert.Contains("Option=history", s.Do("tap PURCHASES"));
-            s.Do("tap PROFILE");
+            Assert.Contains("(page: Page: personalinfo Account: Alex Rivera ", s.Do("tap PROFILE"));
             Assert.StartsWith("== MenuPage", s.Do("tap LOG OUT"));
             screen = s.Do("tap WALLET");
             Assert.Contains("Button \"LOGIN\"", screen);
@@ -121,12 +121,14 @@ namespace DallaTo.Tests
             Assert.Contains("Row \"Mobile 7-Day Pass | Expires:", s.Do("tap HOME"));
         }
 
-        // J34: the Transit Store opens for the rider's account; a pass bought there shows in the wallet on return.
+        // J34: the Transit Store opens for the rider's account with the fare products; a pass bought there shows in the wallet on return.
         [Fact]
         public void J34()
         {
             using var s = LoggedIn();
-            Assert.Contains("CustomerUniqueid=c3f1a7e2-5b44-4c1e-9d51-0a6f3c2b1001&Option=products", s.Do("tap STORE"));
+            string screen = s.Do("tap STORE");
+            Assert.Contains("CustomerUniqueid=c3f1a7e2-5b44-4c1e-9d51-0a6f3c2b1001&Option=products", screen);
+            Assert.Contains("Account: Alex Rivera Mobile 1-Day Pass: $5.65 Mobile 7-Day Pass: $29.25 Mobile 1-Month Pass: $112.50 ", screen);
             s.Do("tap WALLET");
             Assert.Contains("Option=easypass", s.Do("tap BUY NEW MOBILE PASS"));
             Buy("17236", 1);
@@ -135,7 +137,7 @@ namespace DallaTo.Tests
             Assert.Contains("Option=easycards&lang=en&EasyCard=0123456789012", s.Do("tap Work card"));
         }
 
-        // J35: rewards show the rider's stars; watching a video ad to its end and answering its survey earn stars, listed in the history.
+        // J35: rewards show the rider's stars; watching a video ad to its end and answering its survey earn stars, listed in the history; redeeming opens the rewards site for this rider.
         [Fact]
         public void J35()
         {
@@ -154,6 +156,8 @@ namespace DallaTo.Tests
             screen = s.Do("tap REWARDS HISTORY");
             Assert.Contains("| 20 | PTS | Watched ad: Science Museum\"", screen);
             Assert.Contains("| 10 | PTS | Survey: Science Museum\"", screen);
+            s.Do("back");
+            Assert.Contains("(page: Page: redeemstars Account: Alex Rivera ", s.Do("tap REDEEM"));
         }
 
         // J36: an ad shows on the Transit page; tapping it opens the advertiser's page.

@@ -28,18 +28,28 @@ namespace DallaTo.Tests
         }
 
         // J3: the server's announcement pops up over Home once; coming back to Home does not show it again.
+        // An update announcement offers the app store's page, and shows again on each return to Home.
         [Fact]
         public void J3()
         {
-            using var s = new Session();
-            string screen = Home(s);
-            Assert.StartsWith("== HomePage", screen);
-            Assert.Contains("Alert \"Welcome to the new Melvaria Transit app: live Metromover arrivals are here.\"", screen);
-            Assert.DoesNotContain("Welcome to the new", s.Do("answer OK"));
-            s.Do("tap TRANSIT");
-            screen = s.Do("tap HOME");
-            Assert.StartsWith("== HomePage", screen);
-            Assert.DoesNotContain("Welcome to the new", screen);
+            string screen;
+            using (var s = new Session())
+            {
+                screen = Home(s);
+                Assert.StartsWith("== HomePage", screen);
+                Assert.Contains("Alert \"Welcome to the new Melvaria Transit app: live Metromover arrivals are here.\"", screen);
+                Assert.DoesNotContain("Welcome to the new", s.Do("answer OK"));
+                s.Do("tap TRANSIT");
+                screen = s.Do("tap HOME");
+                Assert.StartsWith("== HomePage", screen);
+                Assert.DoesNotContain("Welcome to the new", screen);
+            }
+            using var u = new Session(popup: "8");
+            screen = Home(u);
+            Assert.Contains("Alert \"A new version of the Melvaria Transit app is out. Update now to keep live arrivals working.\"\n  answer: Update now | Close", screen);
+            Assert.Matches("Opened outside the app: http://127.0.0.1:\\d+/pages/appstore\\?platform=android&app=transitapp", u.Do("answer UPDATE NOW"));
+            u.Do("tap TRANSIT");
+            Assert.Contains("Alert \"A new version of the Melvaria Transit app is out.", u.Do("tap HOME"));
         }
 
         // J4: Home's Nearby tab shows the next departures at the nearest bus stops, rail and mover stations; a bus tile opens the map on that bus.

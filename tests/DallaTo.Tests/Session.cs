@@ -17,9 +17,9 @@ namespace DallaTo.Tests
         readonly WebApplication server;
         readonly string data = Directory.CreateTempSubdirectory("dallato-").FullName;
 
-        public Session(string location = "25.7743,-80.1937", string now = null)
+        public Session(string location = "25.7743,-80.1937", string now = null, string popup = null)
         {
-            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning", "--Now=" + now });
+            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning", "--Now=" + now, "--Popup=" + popup });
             server.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("DALLATO_API_URL", server.Urls.First());
             Environment.SetEnvironmentVariable("DALLATO_LOCATION", location);
