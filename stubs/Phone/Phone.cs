@@ -346,7 +346,7 @@ namespace StandIns
             return line == null ? "Nothing on the screen is \"" + what + "\"." : act(line);
         }
 
-        static bool Touchable(Line l) => l.Target is Button || l.Target is ImageButton || l.Target is MenuItem || l.Host != null
+        static bool Touchable(Line l) => l.Target is Button || l.Host != null
             || l.Target is Element e && Up(e).Any(x => StandIns.Screen.HasTap(x) || x is Cell);
 
         static IEnumerable<Element> Up(Element e)
@@ -365,14 +365,8 @@ namespace StandIns
                     return Act(() => ((MapView)line.Host).SendGeoViewTapped(graphic));
                 case Button button:
                     return Act(button.SendClicked);
-                case ImageButton button:
-                    return Act(button.SendClicked);
-                case MenuItem item:
-                    return Act(item.Activate);
                 case Switch sw:
                     return Act(() => sw.IsToggled = !sw.IsToggled);
-                case CheckBox box:
-                    return Act(() => box.IsChecked = !box.IsChecked);
                 case Element e:
                     // The touch reaches the nearest gesture recognizer up the tree, else the list row it is in.
                     e = e is ViewCell viewCell && StandIns.Screen.HasTap(viewCell.View) ? viewCell.View : e;
@@ -392,10 +386,6 @@ namespace StandIns
                         {
                             return Act(() => list.SendItemTapped(cell));
                         }
-                        if (x is View row && row.Parent is SelectableItemsView items && items.ItemViews.Contains(row))
-                        {
-                            return items.SelectionMode == SelectionMode.None ? "Nothing happens." : Act(() => items.SelectedItem = row.BindingContext);
-                        }
                     }
                     break;
             }
@@ -409,7 +399,7 @@ namespace StandIns
 
         static string Pick(Line line, string value)
         {
-            bool? on = value.ToLowerInvariant() switch { "on" or "true" or "yes" or "checked" => true, "off" or "false" or "no" or "unchecked" => false, _ => null };
+            bool? on = value.ToLowerInvariant() switch { "on" or "true" or "yes" => true, "off" or "false" or "no" => false, _ => null };
             bool number = int.TryParse(value, out int n);
             switch (line.Target)
             {
@@ -423,10 +413,7 @@ namespace StandIns
                     return DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.NoCurrentDateDefault, out DateTime t) ? Act(() => time.Time = t.TimeOfDay) : "Say a time, e.g. 14:30.";
                 case Switch sw when on != null:
                     return Act(() => sw.IsToggled = on.Value);
-                case CheckBox box when on != null:
-                    return Act(() => box.IsChecked = on.Value);
                 case Switch _:
-                case CheckBox _:
                     return "Say on or off.";
                 case CarouselView.FormsPlugin.Abstractions.CarouselViewControl carousel:
                     return number && n >= 1 && n <= carousel.Count ? Act(() => carousel.Position = n - 1) : "Say a position from 1 to " + carousel.Count + ".";

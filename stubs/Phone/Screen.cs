@@ -58,7 +58,7 @@ namespace StandIns
         public readonly List<Line> Lines = new List<Line>();
         public string Title;
 
-        // Reads the visible page (on the UI thread): its title, toolbar and content.
+        // Reads the visible page (on the UI thread): its title and content.
         public static Screen Read(Application app)
         {
             var screen = new Screen();
@@ -69,11 +69,7 @@ namespace StandIns
                 return screen;
             }
             screen.Title = "== " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\"") + (page.IsBusy ? " (busy)" : "") + " ==";
-            foreach (ToolbarItem item in page.ToolbarItems)
-            {
-                screen.Add(item, 0, item.Text ?? Source(item.IconImageSource), null);
-            }
-            foreach (Element child in page.LogicalChildren.Where(c => !(c is ToolbarItem)))
+            foreach (Element child in page.LogicalChildren)
             {
                 screen.Walk(child, 0, null);
             }
@@ -157,15 +153,6 @@ namespace StandIns
                 case Xamarin.Forms.CarouselView carousel:
                     Add(carousel, depth, null, carousel.ItemViews.Count == 0 ? "empty" : (carousel.Position + 1) + " of " + carousel.ItemViews.Count);
                     Walk(carousel.ItemViews.ElementAtOrDefault(carousel.Position), depth + 1, null);
-                    Walk(carousel.EmptyViewElement, depth + 1, null);
-                    return;
-                case ItemsView items:
-                    Add(items, depth, null, Count(items.ItemViews.Count, "row"));
-                    foreach (View v in items.ItemViews)
-                    {
-                        Row(v, "Row", depth + 1, items);
-                    }
-                    Walk(items.EmptyViewElement, depth + 1, null);
                     return;
                 case CarouselViewControl control:
                     Add(control, depth, null, control.Count == 0 ? "empty" : (control.Position + 1) + " of " + control.Count);
@@ -200,25 +187,12 @@ namespace StandIns
         // A list row: its words on one line, then what in it can be touched on its own.
         void Row(Element cell, string type, int depth, Element list)
         {
-            if (cell is VisualElement v && !v.IsVisible)
-            {
-                return;
-            }
             var words = new List<string>();
             var line = Add(cell, depth, null, null, type, list);
             line.Name = null;
-            if (cell is TextCell text)
-            {
-                words.Add(text.Text);
-                words.Add(text.Detail);
-            }
-            else if (cell is ViewCell vc)
+            if (cell is ViewCell vc)
             {
                 Inner(vc.View, depth, words);
-            }
-            else if (cell is View view)
-            {
-                Inner(view, depth, words);
             }
             line.Text = Clip(string.Join(" | ", words.Where(w => !string.IsNullOrEmpty(w))));
         }
@@ -246,8 +220,8 @@ namespace StandIns
 
         public static bool HasTap(Element e) => (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
 
-        static bool IsLeaf(Element e) => e is Label || e is Button || e is ImageButton || e is Image || e is InputView || e is Picker
-            || e is DatePicker || e is TimePicker || e is Switch || e is CheckBox || e is WebView || e is ActivityIndicator || e is BoxView
+        static bool IsLeaf(Element e) => e is Label || e is Button || e is Image || e is InputView || e is Picker
+            || e is DatePicker || e is TimePicker || e is Switch || e is WebView || e is ActivityIndicator || e is BoxView
             || e is VideoPlayer || e is ZXingScannerView;
 
         // What the user reads on an element (null: nothing), and a note on its state.
@@ -257,7 +231,7 @@ namespace StandIns
             switch (e)
             {
                 case Label label:
-                    return NotEmpty(label.Text ?? label.FormattedText?.ToString());
+                    return NotEmpty(label.Text);
                 case Button button:
                     string shown = AllCaps(button) ? button.Text?.ToUpper(CultureInfo.CurrentCulture) : button.Text;
                     if (string.IsNullOrEmpty(shown))
@@ -265,8 +239,6 @@ namespace StandIns
                         note = Join(note, Source(button.Image));
                     }
                     return shown;
-                case ImageButton ib:
-                    return Source(ib.Source);
                 case ZXingBarcodeImageView code:
                     return code.EncodedText ?? code.BarcodeValue;
                 case Image image:
@@ -287,8 +259,6 @@ namespace StandIns
                     return DateTime.Today.Add(time.Time).ToString(string.IsNullOrEmpty(time.Format) ? "t" : time.Format, CultureInfo.CurrentCulture);
                 case Switch sw:
                     return sw.IsToggled ? "on" : "off";
-                case CheckBox box:
-                    return box.IsChecked ? "checked" : "unchecked";
                 case WebView web when web.Source is UrlWebViewSource page:
                     note = Join(note, Page(page));
                     return page.Url;

@@ -65,21 +65,7 @@ namespace Xamarin.Forms
     [ContentProperty(nameof(Text))]
     public partial class Label : View
     {
-        public static readonly BindableProperty TextProperty = Bp<Label, string>(nameof(Text), changed: (b, o, n) =>
-        {
-            if (n != null)
-            {
-                ((Label)b).FormattedText = null;
-            }
-        });
-        public static readonly BindableProperty FormattedTextProperty = Bp<Label, FormattedString>(nameof(FormattedText), changed: (b, o, n) =>
-        {
-            ((Element)b).Swap((Element)o, (Element)n);
-            if (n != null)
-            {
-                ((Label)b).Text = null;
-            }
-        });
+        public static readonly BindableProperty TextProperty = Bp<Label, string>(nameof(Text));
         public static readonly BindableProperty TextColorProperty = Bp<Label, Color>(nameof(TextColor), Color.Default);
         public static readonly BindableProperty FontSizeProperty = Bp<Label, double>(nameof(FontSize), 14d);
         public static readonly BindableProperty FontFamilyProperty = Bp<Label, string>(nameof(FontFamily));
@@ -91,7 +77,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CharacterSpacingProperty = Bp<Label, double>(nameof(CharacterSpacing));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
@@ -103,45 +88,6 @@ namespace Xamarin.Forms
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
         public double LineHeight { get => (double)GetValue(LineHeightProperty); set => SetValue(LineHeightProperty, value); }
         public double CharacterSpacing { get => (double)GetValue(CharacterSpacingProperty); set => SetValue(CharacterSpacingProperty, value); }
-
-        public override IReadOnlyList<Element> LogicalChildren => FormattedText == null ? Array.Empty<Element>() : new Element[] { FormattedText };
-    }
-
-    [ContentProperty(nameof(Spans))]
-    public partial class FormattedString : Element
-    {
-        ElementCollection<Span> _spans;
-
-        public IList<Span> Spans => _spans ?? (_spans = new ElementCollection<Span>(this));
-
-        public override IReadOnlyList<Element> LogicalChildren => (IReadOnlyList<Element>)_spans ?? Array.Empty<Element>();
-
-        public static implicit operator FormattedString(string text) => new FormattedString { Spans = { new Span { Text = text } } };
-
-        public static explicit operator string(FormattedString formatted) => formatted?.ToString();
-
-        public override string ToString() => string.Concat(Spans.Select(s => s.Text));
-    }
-
-    [ContentProperty(nameof(Text))]
-    public partial class Span : GestureElement
-    {
-        public static readonly BindableProperty TextProperty = Bp<Span, string>(nameof(Text));
-        public static readonly BindableProperty TextColorProperty = Bp<Span, Color>(nameof(TextColor), Color.Default);
-        public static readonly BindableProperty FontAttributesProperty = Bp<Span, FontAttributes>(nameof(FontAttributes));
-
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-    }
-
-    public partial class GestureElement : Element
-    {
-        ElementCollection<IGestureRecognizer> _gestures;
-
-        public IList<IGestureRecognizer> GestureRecognizers => _gestures ?? (_gestures = new ElementCollection<IGestureRecognizer>(this));
-
-        internal override IEnumerable<BindableObject> InheritingChildren() => base.InheritingChildren().Concat(_gestures?.OfType<BindableObject>() ?? Enumerable.Empty<BindableObject>());
     }
 
     public partial class Button : View
@@ -173,30 +119,6 @@ namespace Xamarin.Forms
         internal override (ICommand, object) CommandAndParameter() => (Command, CommandParameter);
 
         // The user pressed and released the button (nothing happens while it is disabled).
-        public void SendClicked()
-        {
-            if (IsEnabled)
-            {
-                CommandState.Execute(this);
-                Clicked?.Invoke(this, EventArgs.Empty);
-            }
-        }
-    }
-
-    public partial class ImageButton : View
-    {
-        public static readonly BindableProperty SourceProperty = Bp<ImageButton, ImageSource>(nameof(Source));
-        public static readonly BindableProperty CommandProperty = CommandState.Command<ImageButton>();
-        public static readonly BindableProperty CommandParameterProperty = CommandState.Parameter<ImageButton>();
-
-        public event EventHandler Clicked;
-
-        public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-
-        internal override (ICommand, object) CommandAndParameter() => (Command, CommandParameter);
-
         public void SendClicked()
         {
             if (IsEnabled)
@@ -380,30 +302,6 @@ namespace Xamarin.Forms
         public override void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
 
-    public partial class SearchBar : InputView
-    {
-        public static readonly BindableProperty SearchCommandProperty = Bp<SearchBar, ICommand>(nameof(SearchCommand));
-        public static readonly BindableProperty SearchCommandParameterProperty = Bp<SearchBar, object>(nameof(SearchCommandParameter));
-
-        public event EventHandler SearchButtonPressed;
-
-        public ICommand SearchCommand { get => (ICommand)GetValue(SearchCommandProperty); set => SetValue(SearchCommandProperty, value); }
-        public object SearchCommandParameter { get => GetValue(SearchCommandParameterProperty); set => SetValue(SearchCommandParameterProperty, value); }
-
-        public void OnSearchButtonPressed()
-        {
-            var cmd = SearchCommand;
-            if (cmd != null && !cmd.CanExecute(SearchCommandParameter))
-            {
-                return;
-            }
-            cmd?.Execute(SearchCommandParameter);
-            SearchButtonPressed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public override void SendCompleted() => OnSearchButtonPressed();
-    }
-
     // Items holds the texts shown (filled from ItemsSource through ItemDisplayBinding); SelectedIndex and SelectedItem follow each other.
     public partial class Picker : View
     {
@@ -571,26 +469,6 @@ namespace Xamarin.Forms
         public event EventHandler<ToggledEventArgs> Toggled;
 
         public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-    }
-
-    public partial class CheckedChangedEventArgs : EventArgs
-    {
-        public CheckedChangedEventArgs(bool value)
-        {
-            Value = value;
-        }
-
-        public bool Value { get; }
-    }
-
-    public partial class CheckBox : View
-    {
-        public static readonly BindableProperty IsCheckedProperty = Bp<CheckBox, bool>(nameof(IsChecked), false, BindingMode.TwoWay,
-            (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
-
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
-
-        public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
     }
 
     public abstract partial class WebViewSource : BindableObject

@@ -8,16 +8,15 @@
 //                 UiThread.Errors / UnhandledException: exceptions thrown on it (the app would crash).
 //  Application    Application.Current; SendStart() (shows MainPage: Appearing), SendSleep() (saves Properties), SendResume();
 //                 VisiblePage (top modal page, else MainPage down through NavigationPage.CurrentPage); ModalStack.
-//  Tree           Element.LogicalChildren (content, layout children, realized list rows/cells, header/footer, toolbar items),
+//  Tree           Element.LogicalChildren (content, layout children, realized list rows/cells, header/footer),
 //                 Element.Parent, VisualElement.IsVisible, VisualElement.IsEffectivelyVisible (it and all parents visible),
-//                 View.GestureRecognizers, Page.ToolbarItems, Label.Text / FormattedText.ToString(), Image.Source (FileImageSource.File,
-//                 UriImageSource.Uri), WebView.Source (UrlWebViewSource.Url, HtmlWebViewSource.Html), Entry.Text/Placeholder.
+//                 View.GestureRecognizers, Label.Text, Image.Source (FileImageSource.File, UriImageSource.Uri),
+//                 WebView.Source (UrlWebViewSource.Url, HtmlWebViewSource.Html), Entry.Text/Placeholder.
 //  Lists          ListView.Cells (realized cells, group headers first in their group; Cell.IsGroupHeader), Header/FooterElement;
-//                 ItemsView.ItemViews (CollectionView/CarouselView realized views); BindableLayout fills Layout.Children.
-//  Actions        Button.SendClicked(), ImageButton.SendClicked(), TapGestureRecognizer.SendTapped(View), ListView.SendItemTapped(item),
-//                 Cell.OnTapped() via ListView, MenuItem.Activate() (ToolbarItem too), Entry/Editor/SearchBar: set Text then
-//                 SendCompleted(); SearchBar.OnSearchButtonPressed(); Picker.SelectedIndex, DatePicker.Date, TimePicker.Time,
-//                 Switch.IsToggled, CheckBox.IsChecked, CarouselView.Position, SelectableItemsView.SelectedItem (set them);
+//                 ItemsView.ItemViews (CarouselView realized views); BindableLayout fills Layout.Children.
+//  Actions        Button.SendClicked(), TapGestureRecognizer.SendTapped(View), ListView.SendItemTapped(item),
+//                 Cell.OnTapped() via ListView, Entry/Editor: set Text then SendCompleted(); Picker.SelectedIndex, DatePicker.Date,
+//                 TimePicker.Time, Switch.IsToggled, CarouselView.Position (set them);
 //                 RefreshView/ListView: SendRefreshing(); WebView.SendNavigating(url); Page.SendBackButtonPressed() and
 //                 Application.SendBackButtonPressed() (top page: its OnBackButtonPressed, else NavigationPage/modal pops; false
 //                 when nothing handled it).

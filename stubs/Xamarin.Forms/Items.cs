@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: cells, menu items, ListView and the CollectionView family; items are realized as real cells/views.
+// Stand-in for Xamarin.Forms: cells, ListView and CarouselView; items are realized as real cells/views.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,18 +13,13 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty IsEnabledProperty = Bp<Cell, bool>(nameof(IsEnabled), true);
 
-        ElementCollection<MenuItem> _contextActions;
-
         public event EventHandler Tapped;
 
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
         public double Height { get; set; } = -1;
-        public IList<MenuItem> ContextActions => _contextActions ?? (_contextActions = new ElementCollection<MenuItem>(this));
 
         // Set on the cells a ListView made for group headers.
         public bool IsGroupHeader { get; internal set; }
-
-        internal override IEnumerable<BindableObject> InheritingChildren() => base.InheritingChildren().Concat(_contextActions ?? Enumerable.Empty<BindableObject>());
 
         protected internal virtual void OnTapped() => Tapped?.Invoke(this, EventArgs.Empty);
 
@@ -52,82 +47,6 @@ namespace Xamarin.Forms
         }
 
         public override IReadOnlyList<Element> LogicalChildren => _view == null ? Array.Empty<Element>() : new Element[] { _view };
-    }
-
-    public partial class TextCell : Cell
-    {
-        public static readonly BindableProperty TextProperty = Bp<TextCell, string>(nameof(Text));
-        public static readonly BindableProperty DetailProperty = Bp<TextCell, string>(nameof(Detail));
-        public static readonly BindableProperty TextColorProperty = Bp<TextCell, Color>(nameof(TextColor), Color.Default);
-        public static readonly BindableProperty CommandProperty = Bp<TextCell, ICommand>(nameof(Command));
-        public static readonly BindableProperty CommandParameterProperty = Bp<TextCell, object>(nameof(CommandParameter));
-
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-
-        protected internal override void OnTapped()
-        {
-            base.OnTapped();
-            if (Command != null && Command.CanExecute(CommandParameter))
-            {
-                Command.Execute(CommandParameter);
-            }
-        }
-    }
-
-    public partial class ImageCell : TextCell
-    {
-        public static readonly BindableProperty ImageSourceProperty = Bp<ImageCell, ImageSource>(nameof(ImageSource));
-
-        public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
-    }
-
-    public abstract partial class BaseMenuItem : Element
-    {
-    }
-
-    public partial class MenuItem : BaseMenuItem
-    {
-        public static readonly BindableProperty TextProperty = Bp<MenuItem, string>(nameof(Text));
-        public static readonly BindableProperty CommandProperty = Bp<MenuItem, ICommand>(nameof(Command));
-        public static readonly BindableProperty CommandParameterProperty = Bp<MenuItem, object>(nameof(CommandParameter));
-        public static readonly BindableProperty IconImageSourceProperty = Bp<MenuItem, ImageSource>(nameof(IconImageSource));
-        public static readonly BindableProperty IsEnabledProperty = Bp<MenuItem, bool>(nameof(IsEnabled), true);
-
-        public event EventHandler Clicked;
-
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
-
-        // The user chose this menu or toolbar item.
-        public void Activate()
-        {
-            if (!IsEnabled || (Command != null && !Command.CanExecute(CommandParameter)))
-            {
-                return;
-            }
-            Command?.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
-    }
-
-    public enum ToolbarItemOrder
-    {
-        Default,
-        Primary,
-        Secondary
-    }
-
-    public partial class ToolbarItem : MenuItem
-    {
-        public ToolbarItemOrder Order { get; set; }
-        public int Priority { get; set; }
     }
 
     public partial class ItemTappedEventArgs : EventArgs
@@ -301,7 +220,7 @@ namespace Xamarin.Forms
                     now.Add(SourceWatcher.Reuse(old, entry, i => MakeCell(ItemTemplate, i)));
                     continue;
                 }
-                var header = GroupHeaderTemplate != null ? MakeCell(GroupHeaderTemplate, entry) : _groupDisplay != null ? MakeTextCell(entry, _groupDisplay) : null;
+                var header = GroupHeaderTemplate != null ? MakeCell(GroupHeaderTemplate, entry) : _groupDisplay != null ? MakeLabelCell(entry, _groupDisplay) : null;
                 if (header != null)
                 {
                     header.IsGroupHeader = true;
@@ -323,16 +242,16 @@ namespace Xamarin.Forms
         Cell MakeCell(DataTemplate template, object item)
         {
             var content = DataTemplate.For(template, item, this)?.CreateContent();
-            var cell = content as Cell ?? (content is View v ? new ViewCell { View = v } : new TextCell { Text = item?.ToString() });
+            var cell = content as Cell ?? new ViewCell { View = content as View ?? new Label { Text = item?.ToString() } };
             cell.BindingContext = item;
             return cell;
         }
 
-        static Cell MakeTextCell(object group, BindingBase binding)
+        static Cell MakeLabelCell(object group, BindingBase binding)
         {
-            var cell = new TextCell { BindingContext = group };
-            cell.SetBinding(TextCell.TextProperty, binding);
-            return cell;
+            var label = new Label();
+            label.SetBinding(Label.TextProperty, binding);
+            return new ViewCell { View = label, BindingContext = group };
         }
 
         void UpdateHeaderFooter()
@@ -393,42 +312,13 @@ namespace Xamarin.Forms
         }
     }
 
-    public interface IItemsLayout : System.ComponentModel.INotifyPropertyChanged
-    {
-    }
-
-    public abstract partial class ItemsLayout : BindableObject, IItemsLayout
-    {
-        protected ItemsLayout([Parameter("Orientation")] ItemsLayoutOrientation orientation)
-        {
-            Orientation = orientation;
-        }
-
-        public ItemsLayoutOrientation Orientation { get; }
-    }
-
-    public partial class LinearItemsLayout : ItemsLayout
-    {
-        public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
-        public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-
-        public LinearItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
-        {
-        }
-
-        public double ItemSpacing { get; set; }
-    }
-
     public abstract partial class ItemsView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = Bp<ItemsView, IEnumerable>(nameof(ItemsSource), changed: (b, o, n) => ((ItemsView)b).Realize());
         public static readonly BindableProperty ItemTemplateProperty = Bp<ItemsView, DataTemplate>(nameof(ItemTemplate), changed: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty EmptyViewProperty = Bp<ItemsView, object>(nameof(EmptyView), changed: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = Bp<ItemsView, ScrollBarVisibility>(nameof(VerticalScrollBarVisibility));
 
         readonly SourceWatcher _watcher;
         List<View> _views = new List<View>();
-        Element _empty;
 
         protected ItemsView()
         {
@@ -437,21 +327,11 @@ namespace Xamarin.Forms
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
-        public object EmptyView { get => GetValue(EmptyViewProperty); set => SetValue(EmptyViewProperty, value); }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
 
-        // The realized item views in order (BindingContext = item; group headers too when grouped).
+        // The realized item views in order (BindingContext = item).
         public IReadOnlyList<View> ItemViews => _views;
 
-        // The empty view in use (when there are no items), or null.
-        public Element EmptyViewElement => _empty;
-
-        internal virtual Element[] Supplements => new Element[2];
-        internal virtual bool Grouped => false;
-        internal virtual DataTemplate GroupHeader => null;
-
-        public override IReadOnlyList<Element> LogicalChildren =>
-            new[] { Supplements[0] }.Concat(_views).Append(_empty).Append(Supplements[1]).Where(e => e != null).ToList();
+        public override IReadOnlyList<Element> LogicalChildren => _views;
 
         internal void Realize()
         {
@@ -461,29 +341,15 @@ namespace Xamarin.Forms
             }
             var old = _views.ToList();
             var now = new List<View>();
-            foreach (var entry in _watcher.Watch(ItemsSource, Grouped))
+            foreach (var item in _watcher.Watch(ItemsSource, false))
             {
-                if (!Grouped)
-                {
-                    now.Add(SourceWatcher.Reuse(old, entry, i => CreateView(ItemTemplate, i, this)));
-                    continue;
-                }
-                if (GroupHeader != null)
-                {
-                    now.Add(CreateView(GroupHeader, entry, this));
-                }
-                foreach (var item in (entry as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
-                {
-                    now.Add(SourceWatcher.Reuse(old, item, i => CreateView(ItemTemplate, i, this)));
-                }
+                now.Add(SourceWatcher.Reuse(old, item, i => CreateView(ItemTemplate, i, this)));
             }
             var gone = _views.Where(v => !now.Contains(v)).ToList();
             var added = now.Where(v => !_views.Contains(v)).ToList();
             _views = now;
             gone.ForEach(Release);
             added.ForEach(Adopt);
-            Release(_empty);
-            Adopt(_empty = now.Count == 0 ? MakeSupplement(EmptyView, null, this) : null);
             OnItemsRealized();
             OnPropertyChanged(nameof(ItemViews));
         }
@@ -507,7 +373,7 @@ namespace Xamarin.Forms
             return view;
         }
 
-        // Header/footer/empty view: a view as is, an object through its template, or a label with its text.
+        // Header/footer: a view as is, an object through its template, or a label with its text.
         internal static Element MakeSupplement(object value, DataTemplate template, BindableObject container)
         {
             if (template != null)
@@ -516,99 +382,6 @@ namespace Xamarin.Forms
             }
             return value == null || value as string == "" ? null : value as View ?? new Label { Text = value.ToString() };
         }
-
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-        }
-
-        public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-        }
-    }
-
-    public partial class StructuredItemsView : ItemsView
-    {
-        public static readonly BindableProperty HeaderProperty = Bp<StructuredItemsView, object>(nameof(Header), changed: (b, o, n) => ((StructuredItemsView)b).Update());
-        public static readonly BindableProperty FooterProperty = Bp<StructuredItemsView, object>(nameof(Footer), changed: (b, o, n) => ((StructuredItemsView)b).Update());
-        public static readonly BindableProperty ItemsLayoutProperty = Bp<StructuredItemsView, IItemsLayout>(nameof(ItemsLayout), LinearItemsLayout.Vertical);
-
-        readonly Element[] _supplements = new Element[2];
-
-        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
-        public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
-        public IItemsLayout ItemsLayout { get => (IItemsLayout)GetValue(ItemsLayoutProperty); set => SetValue(ItemsLayoutProperty, value); }
-        public Element HeaderElement => _supplements[0];
-        public Element FooterElement => _supplements[1];
-
-        internal override Element[] Supplements => _supplements;
-
-        void Update()
-        {
-            Release(_supplements[0]);
-            Release(_supplements[1]);
-            Adopt(_supplements[0] = MakeSupplement(Header, null, this));
-            Adopt(_supplements[1] = MakeSupplement(Footer, null, this));
-        }
-    }
-
-    public partial class SelectionChangedEventArgs : EventArgs
-    {
-        public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
-        {
-            PreviousSelection = previousSelection;
-            CurrentSelection = currentSelection;
-        }
-
-        public IReadOnlyList<object> PreviousSelection { get; }
-        public IReadOnlyList<object> CurrentSelection { get; }
-    }
-
-    public partial class SelectableItemsView : StructuredItemsView
-    {
-        public static readonly BindableProperty SelectionModeProperty = Bp<SelectableItemsView, SelectionMode>(nameof(SelectionMode));
-        public static readonly BindableProperty SelectedItemProperty = Bp<SelectableItemsView, object>(nameof(SelectedItem), null, BindingMode.TwoWay,
-            (b, o, n) => ((SelectableItemsView)b).OnSelected(o, n));
-        public static readonly BindableProperty SelectionChangedCommandProperty = Bp<SelectableItemsView, ICommand>(nameof(SelectionChangedCommand));
-
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
-
-        public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
-        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
-
-        void OnSelected(object old, object now)
-        {
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }));
-            if (SelectionChangedCommand?.CanExecute(null) == true)
-            {
-                SelectionChangedCommand.Execute(null);
-            }
-        }
-
-        // The user tapped the item view showing 'item' (selects it when selection is on).
-        public void SendItemTapped(object item)
-        {
-            if (SelectionMode != SelectionMode.None)
-            {
-                SelectedItem = item;
-            }
-        }
-    }
-
-    public partial class GroupableItemsView : SelectableItemsView
-    {
-        public static readonly BindableProperty IsGroupedProperty = Bp<GroupableItemsView, bool>(nameof(IsGrouped), changed: (b, o, n) => ((ItemsView)b).Realize());
-        public static readonly BindableProperty GroupHeaderTemplateProperty = Bp<GroupableItemsView, DataTemplate>(nameof(GroupHeaderTemplate), changed: (b, o, n) => ((ItemsView)b).Realize());
-
-        public bool IsGrouped { get => (bool)GetValue(IsGroupedProperty); set => SetValue(IsGroupedProperty, value); }
-        public DataTemplate GroupHeaderTemplate { get => (DataTemplate)GetValue(GroupHeaderTemplateProperty); set => SetValue(GroupHeaderTemplateProperty, value); }
-
-        internal override bool Grouped => IsGrouped;
-        internal override DataTemplate GroupHeader => GroupHeaderTemplate;
-    }
-
-    public partial class CollectionView : GroupableItemsView
-    {
     }
 
     public partial class PositionChangedEventArgs : EventArgs

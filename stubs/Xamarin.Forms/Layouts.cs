@@ -228,30 +228,6 @@ namespace Xamarin.Forms
         }
     }
 
-    [Flags]
-    public enum AbsoluteLayoutFlags
-    {
-        None = 0,
-        XProportional = 1 << 0,
-        YProportional = 1 << 1,
-        WidthProportional = 1 << 2,
-        HeightProportional = 1 << 3,
-        PositionProportional = XProportional | YProportional,
-        SizeProportional = WidthProportional | HeightProportional,
-        All = ~0
-    }
-
-    public partial class AbsoluteLayout : Layout<View>
-    {
-        public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
-        public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, -1, -1));
-
-        public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
-        public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
-        public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);
-        public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
-    }
-
     public partial class TemplatedView : Layout
     {
     }

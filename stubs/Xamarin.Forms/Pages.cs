@@ -16,7 +16,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty PaddingProperty = Bp<Page, Thickness>(nameof(Padding));
         public static readonly BindableProperty BackgroundImageSourceProperty = Bp<Page, ImageSource>(nameof(BackgroundImageSource));
 
-        ElementCollection<ToolbarItem> _toolbarItems;
         bool _appeared;
 
         public event EventHandler Appearing;
@@ -27,12 +26,9 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
         public string BackgroundImage { get => (BackgroundImageSource as FileImageSource)?.File; set => BackgroundImageSource = value; }
-        public IList<ToolbarItem> ToolbarItems => _toolbarItems ?? (_toolbarItems = new ElementCollection<ToolbarItem>(this));
 
         // True between Appearing and Disappearing.
         public bool HasAppeared => _appeared;
-
-        public override IReadOnlyList<Element> LogicalChildren => (IReadOnlyList<Element>)_toolbarItems ?? Array.Empty<Element>();
 
         protected virtual void OnAppearing()
         {

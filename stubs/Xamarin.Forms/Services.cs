@@ -20,7 +20,6 @@ namespace Xamarin.Forms
         public const string WPF = "WPF";
 
         public static string RuntimePlatform => Android;
-        public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
         public static bool IsInvokeRequired => UiThread.IsInvokeRequired;
 
         public static void BeginInvokeOnMainThread(Action action)

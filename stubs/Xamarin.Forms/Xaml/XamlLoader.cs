@@ -418,7 +418,7 @@ namespace Xamarin.Forms.Xaml
             return m;
         }
 
-        // The type a value for m must have: a Setter's or Trigger's Value takes the type of its Property.
+        // The type a value for m must have: a Setter's or Condition's Value takes the type of its Property.
         static Type TypeFor(object o, MemberRef m, Scope s)
         {
             if (m.Name == "Value" && o.GetType().GetProperty("Property")?.GetValue(o) is BindableProperty bp)

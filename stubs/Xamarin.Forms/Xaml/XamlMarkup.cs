@@ -343,7 +343,7 @@ namespace Xamarin.Forms.Xaml
             throw Error(li, $"Cannot convert \"{text}\" into {t.FullName}");
         }
 
-        // Setter/Trigger/Condition Property="Name" (or "Owner.Name"): the bindable property on the nearest enclosing TargetType.
+        // Setter/Condition Property="Name" (or "Owner.Name"): the bindable property on the nearest enclosing TargetType.
         BindableProperty PropertyNamed(string v, XElement scope, IXmlLineInfo li, Scope s)
         {
             var dot = v.LastIndexOf('.');
