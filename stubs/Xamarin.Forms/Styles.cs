@@ -275,42 +275,6 @@ namespace Xamarin.Forms
             return TriggerBase.ValueMatches(target.GetValue(_bound), Value);
         }
     }
-
-    public sealed partial class PropertyCondition : Condition
-    {
-        readonly Dictionary<BindableObject, System.ComponentModel.PropertyChangedEventHandler> _handlers =
-            new Dictionary<BindableObject, System.ComponentModel.PropertyChangedEventHandler>();
-
-        public BindableProperty Property { get; set; }
-        public object Value { get; set; }
-
-        internal override void Attach(BindableObject target)
-        {
-            System.ComponentModel.PropertyChangedEventHandler h = (s, e) =>
-            {
-                if (e.PropertyName == Property.PropertyName)
-                {
-                    Changed?.Invoke(target);
-                }
-            };
-            _handlers[target] = h;
-            target.PropertyChanged += h;
-        }
-
-        internal override void Detach(BindableObject target)
-        {
-            if (_handlers.TryGetValue(target, out var h))
-            {
-                target.PropertyChanged -= h;
-                _handlers.Remove(target);
-            }
-        }
-
-        internal override bool IsTrue(BindableObject target)
-        {
-            return TriggerBase.ValueMatches(target.GetValue(Property), Value);
-        }
-    }
 }
 
 namespace Xamarin.Forms.Internals

@@ -2,7 +2,5 @@ namespace DallaTo.Models
 {
     public enum MenuItemType
     {
-        Browse,
-        About
     }
 }
