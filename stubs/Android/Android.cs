@@ -8,26 +8,6 @@ namespace Android.Content
     }
 }
 
-namespace Android.Content.PM
-{
-    [Flags]
-    public enum ConfigChanges
-    {
-        Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800
-    }
-
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Landscape = 0,
-        Portrait = 1
-    }
-}
-
 namespace Android.OS
 {
     public sealed class Bundle
@@ -38,18 +18,13 @@ namespace Android.OS
 namespace Android.App
 {
     using Android.Content;
-    using Android.Content.PM;
     using Android.OS;
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     public class Activity : Context
@@ -86,9 +61,8 @@ namespace Android.Widget
         {
         }
 
-        // Stand-in only: what SetAllCaps and SetMinimumHeight set (an Android button shows its text in capitals by default).
+        // Stand-in only: what SetAllCaps set (an Android button shows its text in capitals by default).
         public bool AllCaps { get; private set; } = true;
-        public int MinimumHeight { get; private set; }
 
         public void SetAllCaps(bool allCaps)
         {
@@ -97,7 +71,6 @@ namespace Android.Widget
 
         public void SetMinimumHeight(int minHeight)
         {
-            MinimumHeight = minHeight;
         }
     }
 }

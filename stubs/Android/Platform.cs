@@ -8,12 +8,10 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static Context Context { get; private set; }
-        public static bool IsInitialized { get; private set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
-            IsInitialized = true;
         }
     }
 
@@ -36,9 +34,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
-        public static int TabLayoutResource { get; set; }
-        public static int ToolbarResource { get; set; }
-
         // Stand-in only: the application the activity loaded (the phone runs it).
         public static Application LoadedApplication { get; private set; }
 
@@ -50,27 +45,22 @@ namespace Xamarin.Forms.Platform.Android
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
 
-        public TElement OldElement { get; }
         public TElement NewElement { get; }
     }
 
     public class ButtonRenderer
     {
-        public Button Element { get; private set; }
         public global::Android.Widget.Button Control { get; private set; }
 
         // The phone gives the renderer its view; the native button is made on the first element.
         public void SetElement(VisualElement element)
         {
-            Button old = Element;
-            Element = (Button)element;
-            OnElementChanged(new ElementChangedEventArgs<Button>(old, Element));
+            OnElementChanged(new ElementChangedEventArgs<Button>((Button)element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<Button> e)

@@ -8,42 +8,24 @@ using Xamarin.Forms;
 
 namespace CarouselView.FormsPlugin.Abstractions
 {
-    public enum CarouselViewOrientation
-    {
-        Horizontal,
-        Vertical
-    }
-
     public enum IndicatorsShape
     {
-        Circle,
-        Square
-    }
-
-    public class PositionSelectedEventArgs : EventArgs
-    {
-        public int NewValue { get; set; }
+        Circle
     }
 
     public partial class CarouselViewControl : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl), null, propertyChanged: SourceChanged);
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(CarouselViewControl), null, propertyChanged: (b, o, n) => ((CarouselViewControl)b).Realize());
-        public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselViewControl), 0, BindingMode.TwoWay, propertyChanged: PositionChanged);
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(CarouselViewOrientation), typeof(CarouselViewControl), CarouselViewOrientation.Horizontal);
+        public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselViewControl), 0, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((CarouselViewControl)b).Realize());
         public static readonly BindableProperty IndicatorsShapeProperty = BindableProperty.Create(nameof(IndicatorsShape), typeof(IndicatorsShape), typeof(CarouselViewControl), IndicatorsShape.Circle);
-        public static readonly BindableProperty InterPageSpacingProperty = BindableProperty.Create(nameof(InterPageSpacing), typeof(int), typeof(CarouselViewControl), 0);
 
         View current;
 
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
         public DataTemplate ItemTemplate { get { return (DataTemplate)GetValue(ItemTemplateProperty); } set { SetValue(ItemTemplateProperty, value); } }
         public int Position { get { return (int)GetValue(PositionProperty); } set { SetValue(PositionProperty, value); } }
-        public CarouselViewOrientation Orientation { get { return (CarouselViewOrientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
         public IndicatorsShape IndicatorsShape { get { return (IndicatorsShape)GetValue(IndicatorsShapeProperty); } set { SetValue(IndicatorsShapeProperty, value); } }
-        public int InterPageSpacing { get { return (int)GetValue(InterPageSpacingProperty); } set { SetValue(InterPageSpacingProperty, value); } }
-
-        public event EventHandler<PositionSelectedEventArgs> PositionSelected;
 
         // Stand-in only: the number of items and the realized view of the item at Position (null when there is none).
         public int Count => ItemsSource?.Cast<object>().Count() ?? 0;
@@ -63,13 +45,6 @@ namespace CarouselView.FormsPlugin.Abstractions
                 n.CollectionChanged += c.ItemsChanged;
             }
             c.Realize();
-        }
-
-        static void PositionChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            var c = (CarouselViewControl)bindable;
-            c.Realize();
-            c.PositionSelected?.Invoke(c, new PositionSelectedEventArgs { NewValue = (int)newValue });
         }
 
         void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)

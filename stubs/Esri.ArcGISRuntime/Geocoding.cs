@@ -27,19 +27,16 @@ namespace Esri.ArcGISRuntime.Tasks.Geocoding
         }
 
         public string Label { get; }
-        public bool IsCollection => false;
     }
 
     public class GeocodeResult
     {
         internal GeocodeResult(Place p, double score)
         {
-            Label = p.Label;
             Score = score;
             DisplayLocation = new MapPoint(p.Lon, p.Lat, SpatialReferences.Wgs84);
         }
 
-        public string Label { get; }
         public double Score { get; }
         public MapPoint DisplayLocation { get; }
     }
@@ -48,10 +45,8 @@ namespace Esri.ArcGISRuntime.Tasks.Geocoding
     {
         public LocatorTask(Uri serviceUri)
         {
-            Uri = serviceUri;
         }
 
-        public Uri Uri { get; }
         public LocatorInfo LocatorInfo { get; } = new LocatorInfo();
 
         public Task LoadAsync() => Task.CompletedTask;
@@ -62,12 +57,10 @@ namespace Esri.ArcGISRuntime.Tasks.Geocoding
             return Task.FromResult(found);
         }
 
-        public Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(string searchText)
+        public Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(SuggestResult suggestResult)
         {
-            IReadOnlyList<GeocodeResult> found = Places.Search(searchText).Select(f => new GeocodeResult(f.Place, f.Score)).ToList();
+            IReadOnlyList<GeocodeResult> found = Places.Search(suggestResult.Label).Select(f => new GeocodeResult(f.Place, f.Score)).ToList();
             return Task.FromResult(found);
         }
-
-        public Task<IReadOnlyList<GeocodeResult>> GeocodeAsync(SuggestResult suggestResult) => GeocodeAsync(suggestResult.Label);
     }
 }

@@ -7,34 +7,22 @@ namespace Esri.ArcGISRuntime.Geometry
 {
     public class SpatialReference
     {
-        public SpatialReference(int wkid)
-        {
-            Wkid = wkid;
-        }
-
-        public int Wkid { get; }
     }
 
     public static class SpatialReferences
     {
-        public static SpatialReference Wgs84 { get; } = new SpatialReference(4326);
-        public static SpatialReference WebMercator { get; } = new SpatialReference(3857);
+        public static SpatialReference Wgs84 { get; } = new SpatialReference();
+        public static SpatialReference WebMercator { get; } = new SpatialReference();
     }
 
     public abstract class Geometry
     {
-        protected Geometry(SpatialReference spatialReference)
-        {
-            SpatialReference = spatialReference;
-        }
-
-        public SpatialReference SpatialReference { get; }
         public abstract Envelope Extent { get; }
     }
 
     public class MapPoint : Geometry
     {
-        public MapPoint(double x, double y, SpatialReference spatialReference) : base(spatialReference)
+        public MapPoint(double x, double y, SpatialReference spatialReference)
         {
             X = x;
             Y = y;
@@ -42,14 +30,14 @@ namespace Esri.ArcGISRuntime.Geometry
 
         public double X { get; }
         public double Y { get; }
-        public override Envelope Extent => new Envelope(X, Y, X, Y, SpatialReference);
+        public override Envelope Extent => new Envelope(X, Y, X, Y);
 
         public override string ToString() => FormattableString.Invariant($"{Y:0.####},{X:0.####}");
     }
 
     public class Envelope : Geometry
     {
-        public Envelope(double xMin, double yMin, double xMax, double yMax, SpatialReference spatialReference) : base(spatialReference)
+        public Envelope(double xMin, double yMin, double xMax, double yMax)
         {
             XMin = xMin;
             YMin = yMin;
@@ -61,31 +49,29 @@ namespace Esri.ArcGISRuntime.Geometry
         public double YMin { get; }
         public double XMax { get; }
         public double YMax { get; }
-        public MapPoint GetCenter() => new MapPoint((XMin + XMax) / 2, (YMin + YMax) / 2, SpatialReference);
+        public MapPoint GetCenter() => new MapPoint((XMin + XMax) / 2, (YMin + YMax) / 2, null);
         public override Envelope Extent => this;
     }
 
     public class EnvelopeBuilder
     {
         Envelope env;
-        readonly SpatialReference sr;
 
         public EnvelopeBuilder(SpatialReference spatialReference)
         {
-            sr = spatialReference;
         }
 
         public void UnionOf(Envelope other)
         {
-            env = env == null ? other : new Envelope(Math.Min(env.XMin, other.XMin), Math.Min(env.YMin, other.YMin), Math.Max(env.XMax, other.XMax), Math.Max(env.YMax, other.YMax), sr);
+            env = env == null ? other : new Envelope(Math.Min(env.XMin, other.XMin), Math.Min(env.YMin, other.YMin), Math.Max(env.XMax, other.XMax), Math.Max(env.YMax, other.YMax));
         }
 
-        public Envelope ToGeometry() => env ?? new Envelope(double.NaN, double.NaN, double.NaN, double.NaN, sr);
+        public Envelope ToGeometry() => env ?? new Envelope(double.NaN, double.NaN, double.NaN, double.NaN);
     }
 
     public class Polyline : Geometry
     {
-        public Polyline(IEnumerable<MapPoint> points) : base(points.FirstOrDefault()?.SpatialReference)
+        public Polyline(IEnumerable<MapPoint> points)
         {
             Points = points.ToList();
         }
@@ -97,7 +83,7 @@ namespace Esri.ArcGISRuntime.Geometry
         {
             get
             {
-                var b = new EnvelopeBuilder(SpatialReference);
+                var b = new EnvelopeBuilder(null);
                 foreach (MapPoint p in Points)
                 {
                     b.UnionOf(p.Extent);

@@ -35,29 +35,16 @@ namespace Esri.ArcGISRuntime.Mapping
     {
         public Viewpoint(MapPoint center, double targetScale)
         {
-            TargetGeometry = center;
-            TargetScale = targetScale;
         }
-
-        public Viewpoint(Geometry.Geometry targetExtent)
-        {
-            TargetGeometry = targetExtent;
-            TargetScale = double.NaN;
-        }
-
-        public Geometry.Geometry TargetGeometry { get; }
-        public double TargetScale { get; }
     }
 
     public class IdentifyGraphicsOverlayResult
     {
-        internal IdentifyGraphicsOverlayResult(GraphicsOverlay overlay, IEnumerable<Graphic> graphics)
+        internal IdentifyGraphicsOverlayResult(IEnumerable<Graphic> graphics)
         {
-            GraphicsOverlay = overlay;
             Graphics = graphics.ToList();
         }
 
-        public GraphicsOverlay GraphicsOverlay { get; }
         public IReadOnlyList<Graphic> Graphics { get; }
     }
 }
@@ -66,22 +53,16 @@ namespace Esri.ArcGISRuntime.UI
 {
     public class Graphic
     {
-        public Graphic()
-        {
-        }
-
         public Graphic(Geometry.Geometry geometry, Symbol symbol)
         {
             Geometry = geometry;
             Symbol = symbol;
         }
 
-        public Geometry.Geometry Geometry { get; set; }
-        public Symbol Symbol { get; set; }
-        public IDictionary<string, object> Attributes { get; } = new Dictionary<string, object>();
-        public bool IsVisible { get; set; } = true;
+        public Geometry.Geometry Geometry { get; }
+        public Symbol Symbol { get; }
+        public bool IsVisible { get; } = true;
         public bool IsSelected { get; set; }
-        public int ZIndex { get; set; }
     }
 
     public class GraphicCollection : ObservableCollection<Graphic>
@@ -91,7 +72,7 @@ namespace Esri.ArcGISRuntime.UI
     public class GraphicsOverlay
     {
         public GraphicCollection Graphics { get; } = new GraphicCollection();
-        public bool IsVisible { get; set; } = true;
+        public bool IsVisible { get; } = true;
 
         public void SelectGraphics(IEnumerable<Graphic> graphics)
         {
@@ -122,7 +103,7 @@ namespace Esri.ArcGISRuntime.UI
             DetailText = detail;
         }
 
-        public string Text { get; set; }
-        public string DetailText { get; set; }
+        public string Text { get; }
+        public string DetailText { get; }
     }
 }

@@ -3,10 +3,7 @@ namespace Esri.ArcGISRuntime
 {
     public enum LicenseStatus
     {
-        Invalid,
-        Expired,
-        LoginRequired,
-        Valid
+        Invalid
     }
 
     public class LicenseResult
@@ -29,34 +26,6 @@ namespace Esri.ArcGISRuntime
 namespace Esri.ArcGISRuntime.Data
 {
     public abstract class FeatureTable
-    {
-    }
-}
-
-namespace Esri.ArcGISRuntime.Http
-{
-    public class ArcGISHttpClientHandler
-    {
-    }
-}
-
-namespace Esri.ArcGISRuntime.Location
-{
-    public abstract class LocationDataSource
-    {
-    }
-}
-
-namespace Esri.ArcGISRuntime.Mapping.Popups
-{
-    public class PopupDefinition
-    {
-    }
-}
-
-namespace Esri.ArcGISRuntime.Navigation
-{
-    public class RouteTracker
     {
     }
 }
@@ -85,13 +54,6 @@ namespace Esri.ArcGISRuntime.Tasks.NetworkAnalysis
 namespace Esri.ArcGISRuntime.UI.Controls
 {
     public class Callout
-    {
-    }
-}
-
-namespace Esri.ArcGISRuntime.UI.Editing
-{
-    public class SketchEditor
     {
     }
 }

@@ -23,12 +23,7 @@ namespace Esri.ArcGISRuntime.Symbology
 
     public enum SimpleMarkerSymbolStyle
     {
-        Circle,
-        Cross,
-        Diamond,
-        Square,
-        Triangle,
-        X
+        Circle
     }
 
     public class SimpleMarkerSymbol : MarkerSymbol
@@ -39,9 +34,6 @@ namespace Esri.ArcGISRuntime.Symbology
 
     public enum SimpleLineSymbolStyle
     {
-        Dash,
-        Dot,
-        Null,
         Solid
     }
 
@@ -63,8 +55,7 @@ namespace Esri.ArcGISRuntime.Symbology
 
     public enum FontWeight
     {
-        Normal,
-        Bold
+        Normal
     }
 
     public class TextSymbol : MarkerSymbol
@@ -78,16 +69,11 @@ namespace Esri.ArcGISRuntime.Symbology
     public class PictureMarkerSymbol : MarkerSymbol
     {
         public double Height { get; set; }
-        public double Width { get; set; }
-
-        // Stand-in only: the size of the picture it was made from.
-        public long ImageLength { get; private set; }
 
         public static async Task<PictureMarkerSymbol> CreateAsync(Stream stream)
         {
-            var m = new MemoryStream();
-            await stream.CopyToAsync(m);
-            return new PictureMarkerSymbol { ImageLength = m.Length };
+            await stream.CopyToAsync(Stream.Null);
+            return new PictureMarkerSymbol();
         }
     }
 }

@@ -33,7 +33,7 @@ namespace FormsVideoLibrary
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(VideoPlayer), true);
 
         // Stand-in only: how long every video lasts.
-        public static TimeSpan Length { get; set; } = TimeSpan.FromSeconds(5);
+        public static TimeSpan Length { get; } = TimeSpan.FromSeconds(5);
 
         readonly Stopwatch clock = new Stopwatch();
         bool ticking;

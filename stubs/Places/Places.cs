@@ -18,7 +18,6 @@ namespace StandIns
         public double Lon { get; set; }
         public string AdminArea => "Florida";
         public string CountryName => "United States";
-        public string CountryCode => "US";
         public string Label => $"{Name}, {Number} {Street}, {Locality}, FL {PostalCode}";
     }
 

@@ -23,10 +23,6 @@ namespace Plugin.Geolocator.Abstractions
         bool IsGeolocationAvailable { get; }
         bool IsGeolocationEnabled { get; }
     }
-
-    public class Position
-    {
-    }
 }
 
 namespace Plugin.Permissions.Abstractions

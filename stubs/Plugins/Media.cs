@@ -44,34 +44,25 @@ namespace Plugin.Media.Abstractions
 
     public enum CameraDevice
     {
-        Rear,
-        Front
+        Rear
     }
 
-    public class StoreMediaOptions
+    public class StoreCameraMediaOptions
     {
         public string Directory { get; set; }
         public string Name { get; set; }
-    }
-
-    public class StoreCameraMediaOptions : StoreMediaOptions
-    {
         public CameraDevice DefaultCamera { get; set; }
     }
 
-    public sealed class MediaFile : IDisposable
+    public sealed class MediaFile
     {
+        readonly string path;
+
         public MediaFile(string path)
         {
-            Path = path;
+            this.path = path;
         }
 
-        public string Path { get; }
-
-        public Stream GetStream() => File.OpenRead(Path);
-
-        public void Dispose()
-        {
-        }
+        public Stream GetStream() => File.OpenRead(path);
     }
 }

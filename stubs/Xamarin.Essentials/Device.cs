@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials DeviceInfo, DeviceDisplay and Connectivity: an Android phone in portrait, online unless DALLATO_OFFLINE=1.
+// Stand-in for Xamarin.Essentials DeviceInfo and Connectivity: an Android phone, online unless DALLATO_OFFLINE=1.
 using System;
 
 namespace Xamarin.Essentials
@@ -30,34 +30,9 @@ namespace Xamarin.Essentials
         public static string VersionString => "13";
     }
 
-    public enum DisplayOrientation
-    {
-        Unknown,
-        Portrait,
-        Landscape
-    }
-
-    public readonly struct DisplayInfo
-    {
-        public DisplayInfo(DisplayOrientation orientation)
-        {
-            Orientation = orientation;
-        }
-
-        public DisplayOrientation Orientation { get; }
-    }
-
-    public static class DeviceDisplay
-    {
-        public static DisplayInfo MainDisplayInfo => new DisplayInfo(DisplayOrientation.Portrait);
-    }
-
     public enum NetworkAccess
     {
-        Unknown,
         None,
-        Local,
-        ConstrainedInternet,
         Internet
     }
 

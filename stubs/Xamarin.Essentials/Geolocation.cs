@@ -9,7 +9,6 @@ namespace Xamarin.Essentials
 {
     public enum DistanceUnits
     {
-        Kilometers,
         Miles
     }
 
@@ -23,13 +22,11 @@ namespace Xamarin.Essentials
         {
             Latitude = latitude;
             Longitude = longitude;
-            Timestamp = DateTimeOffset.UtcNow;
         }
 
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
+        public double Latitude { get; }
+        public double Longitude { get; }
         public double? Accuracy { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
 
         // Great circle (haversine) on a sphere of 6371 km.
         public static double CalculateDistance(double latitudeStart, double longitudeStart, double latitudeEnd, double longitudeEnd, DistanceUnits units)
@@ -48,11 +45,6 @@ namespace Xamarin.Essentials
             return Task.FromResult(Current());
         }
 
-        public static Task<Location> GetLastKnownLocationAsync()
-        {
-            return Task.FromResult(Current());
-        }
-
         internal static Location Current()
         {
             string[] v = (Environment.GetEnvironmentVariable("DALLATO_LOCATION") ?? "").Split(',');
@@ -67,15 +59,10 @@ namespace Xamarin.Essentials
 
     public class Placemark
     {
-        public Location Location { get; set; }
-        public string FeatureName { get; set; }
-        public string SubThoroughfare { get; set; }
-        public string Thoroughfare { get; set; }
         public string Locality { get; set; }
         public string AdminArea { get; set; }
         public string PostalCode { get; set; }
         public string CountryName { get; set; }
-        public string CountryCode { get; set; }
     }
 
     public static class Geocoding
@@ -85,15 +72,10 @@ namespace Xamarin.Essentials
             Place p = Places.Nearest(latitude, longitude);
             var mark = new Placemark
             {
-                Location = new Location(p.Lat, p.Lon),
-                FeatureName = p.Name,
-                SubThoroughfare = p.Number,
-                Thoroughfare = p.Street,
                 Locality = p.Locality,
                 AdminArea = p.AdminArea,
                 PostalCode = p.PostalCode,
-                CountryName = p.CountryName,
-                CountryCode = p.CountryCode
+                CountryName = p.CountryName
             };
             return Task.FromResult<IEnumerable<Placemark>>(new[] { mark });
         }

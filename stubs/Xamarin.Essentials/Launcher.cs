@@ -10,12 +10,6 @@ namespace Xamarin.Essentials
         // Stand-in only: every uri opened (dialled numbers as "tel:NUMBER"), oldest first.
         public static List<string> Opened { get; } = new List<string>();
 
-        public static Task OpenAsync(Uri uri)
-        {
-            Record(uri.ToString());
-            return Task.CompletedTask;
-        }
-
         // Stand-in only: the phone has a browser, a dialer and a mail app, no other app, so other schemes do not open.
         public static Task<bool> TryOpenAsync(string uri)
         {

@@ -10,9 +10,7 @@ namespace Xamarin.Essentials
     {
         Unknown,
         Denied,
-        Disabled,
-        Granted,
-        Restricted
+        Granted
     }
 
     public static class Permissions
@@ -58,19 +56,15 @@ namespace Xamarin.Essentials
             }
         }
 
-        public class BasePlatformPermission : BasePermission
+        public class Camera : BasePermission
         {
         }
 
-        public class Camera : BasePlatformPermission
+        public class LocationWhenInUse : BasePermission
         {
         }
 
-        public class LocationWhenInUse : BasePlatformPermission
-        {
-        }
-
-        public class StorageWrite : BasePlatformPermission
+        public class StorageWrite : BasePermission
         {
         }
     }

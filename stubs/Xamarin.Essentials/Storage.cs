@@ -9,7 +9,6 @@ namespace Xamarin.Essentials
     public static class FileSystem
     {
         public static string AppDataDirectory => Directory.CreateDirectory(Environment.GetEnvironmentVariable("DALLATO_DATA") is { Length: > 0 } d ? d : Path.Combine(Path.GetTempPath(), "DallaTo")).FullName;
-        public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(AppDataDirectory, "cache")).FullName;
     }
 
     public static class Preferences
@@ -21,14 +20,6 @@ namespace Xamarin.Essentials
         static Dictionary<string, string> Load()
         {
             return File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
-        }
-
-        public static string Get(string key, string defaultValue)
-        {
-            lock (gate)
-            {
-                return Load().TryGetValue(key, out string v) ? v : defaultValue;
-            }
         }
 
         public static void Set(string key, string value)
