@@ -48,7 +48,7 @@ namespace Esri.ArcGISRuntime.Xamarin.Forms
         // Hit testing without a screen: the graphic the user last tapped, when it is in this overlay and the point is that tap's.
         public Task<IdentifyGraphicsOverlayResult> IdentifyGraphicsOverlayAsync(GraphicsOverlay graphicsOverlay, Point screenPoint, double tolerance, bool returnPopupsOnly)
         {
-            bool hit = tapped != null && screenPoint.X == tapPosition.X && screenPoint.Y == tapPosition.Y && graphicsOverlay.IsVisible && graphicsOverlay.Graphics.Contains(tapped);
+            bool hit = tapped != null && screenPoint.X == tapPosition.X && screenPoint.Y == tapPosition.Y && graphicsOverlay.Graphics.Contains(tapped);
             return Task.FromResult(new IdentifyGraphicsOverlayResult(hit ? new[] { tapped } : new Graphic[0]));
         }
 

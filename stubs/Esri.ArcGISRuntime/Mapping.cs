@@ -61,7 +61,6 @@ namespace Esri.ArcGISRuntime.UI
 
         public Geometry.Geometry Geometry { get; }
         public Symbol Symbol { get; }
-        public bool IsVisible { get; } = true;
         public bool IsSelected { get; set; }
     }
 
@@ -72,7 +71,6 @@ namespace Esri.ArcGISRuntime.UI
     public class GraphicsOverlay
     {
         public GraphicCollection Graphics { get; } = new GraphicCollection();
-        public bool IsVisible { get; } = true;
 
         public void SelectGraphics(IEnumerable<Graphic> graphics)
         {

@@ -160,9 +160,9 @@ namespace StandIns
                     return;
                 case MapView map:
                     Add(map, depth, map.Map?.Basemap?.Name, null);
-                    foreach (GraphicsOverlay overlay in map.GraphicsOverlays.Where(o => o.IsVisible))
+                    foreach (GraphicsOverlay overlay in map.GraphicsOverlays)
                     {
-                        foreach (Graphic g in overlay.Graphics.Where(g => g.IsVisible).ToList())
+                        foreach (Graphic g in overlay.Graphics.ToList())
                         {
                             Add(g, depth + 1, Describe(g), g.IsSelected ? "selected" : null, "Graphic", map);
                         }
@@ -222,7 +222,7 @@ namespace StandIns
 
         static bool IsLeaf(Element e) => e is Label || e is Button || e is Image || e is InputView || e is Picker
             || e is DatePicker || e is TimePicker || e is Switch || e is WebView || e is ActivityIndicator || e is BoxView
-            || e is VideoPlayer || e is ZXingScannerView;
+            || e is VideoPlayer;
 
         // What the user reads on an element (null: nothing), and a note on its state.
         string Text(Element e, out string note)
@@ -271,9 +271,6 @@ namespace StandIns
                 case VideoPlayer video:
                     note = video.Status + " " + (int)video.Position.TotalSeconds + "/" + (int)video.Duration.TotalSeconds + " s";
                     return video.Source?.ToString();
-                case ZXingScannerView scanner:
-                    note = scanner.IsScanning ? "camera scanning" : "camera";
-                    return null;
             }
             note = null;
             return null;

@@ -1,4 +1,4 @@
-// Stand-in for ZXing.Net.Mobile.Forms (and the ZXing.Mobile namespace): the scanner view, and a barcode image view that encodes with ZXing.Net.
+// Stand-in for ZXing.Net.Mobile.Forms (and the ZXing.Mobile namespace): a barcode image view that encodes with ZXing.Net.
 using System.Collections.Generic;
 using Xamarin.Forms;
 using ZXing;
@@ -6,13 +6,6 @@ using ZXing.Common;
 
 namespace ZXing.Net.Mobile.Forms
 {
-    public partial class ZXingScannerView : View
-    {
-        public static readonly BindableProperty IsScanningProperty = BindableProperty.Create(nameof(IsScanning), typeof(bool), typeof(ZXingScannerView), false);
-
-        public bool IsScanning { get { return (bool)GetValue(IsScanningProperty); } set { SetValue(IsScanningProperty, value); } }
-    }
-
     public partial class ZXingBarcodeImageView : Image
     {
         public static readonly BindableProperty BarcodeValueProperty = BindableProperty.Create(nameof(BarcodeValue), typeof(string), typeof(ZXingBarcodeImageView), null, propertyChanged: Changed);
