@@ -70,10 +70,6 @@ namespace Esri.ArcGISRuntime.Symbology
     {
         public double Height { get; set; }
 
-        public static async Task<PictureMarkerSymbol> CreateAsync(Stream stream)
-        {
-            await stream.CopyToAsync(Stream.Null);
-            return new PictureMarkerSymbol();
-        }
+        public static Task<PictureMarkerSymbol> CreateAsync(Stream stream) => Task.FromResult(new PictureMarkerSymbol());
     }
 }

@@ -286,7 +286,7 @@ namespace StandIns
             {
                 return null;
             }
-            return pages.GetValue(source, s =>
+            return pages.GetValue(source, _ =>
             {
                 try
                 {
