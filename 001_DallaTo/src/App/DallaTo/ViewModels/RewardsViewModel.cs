@@ -151,7 +151,10 @@ namespace DallaTo.ViewModels
             catch (Exception)
             {
             }
-            IsBusy = false;
+            finally
+            {
+                IsBusy = false;
+            }
 
         }
 
