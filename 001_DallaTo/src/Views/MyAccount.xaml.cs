@@ -16,7 +16,7 @@ namespace DallaTo.Views
         {
             InitializeComponent();
 
-            MessagingCenter.Subscribe<App>((App)Xamarin.Forms.Application.Current, "Login successfull", (sender) =>
+            MessagingCenter.Subscribe<App>(this, "Login successfull", (sender) =>
             {
                 // do something whenever the login is successfull
                 checkLogin();
@@ -105,6 +105,7 @@ namespace DallaTo.Views
                         TabIndex = 20
                     };
                     AutomationProperties.SetIsInAccessibleTree(PaymentWebview, true);
+                    PaymentResults.Children.Clear();
                     PaymentResults.Children.Add(PaymentWebview);
 
                     //Plates Webview
@@ -117,6 +118,7 @@ namespace DallaTo.Views
                         TabIndex = 20
                     };
                     AutomationProperties.SetIsInAccessibleTree(PlatesWebview, true);
+                    PlatesResults.Children.Clear();
                     PlatesResults.Children.Add(PlatesWebview);
 
                     //Purchages Webview
@@ -129,6 +131,7 @@ namespace DallaTo.Views
                         TabIndex = 30
                     };
                     AutomationProperties.SetIsInAccessibleTree(PurchagesWebview, true);
+                    PurchasesResults.Children.Clear();
                     PurchasesResults.Children.Add(PurchagesWebview);
 
                 }
@@ -204,6 +207,17 @@ namespace DallaTo.Views
             else
             {
                 DataStore.AppCounter("My Account", null, null);
+            }
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            // popped off its navigation stack: the page is done with
+            if (Parent == null)
+            {
+                MessagingCenter.Unsubscribe<App>(this, "Login successfull");
             }
         }
 
