@@ -27,11 +27,6 @@ namespace DallaTo.Views {
             this.add = add;
 
             BindingContext = vm = new TransitStoreViewModel(option, add);
-
-            MessagingCenter.Subscribe<App>(Xamarin.Forms.Application.Current, "Login successfull", (sender) => {
-                checkLogin();
-
-            });
         }
         #endregion
 
@@ -40,10 +35,19 @@ namespace DallaTo.Views {
 
         protected override void OnAppearing() {
             base.OnAppearing();
+            MessagingCenter.Subscribe<App>(this, "Login successfull", (sender) => {
+                checkLogin();
+
+            });
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 Navigation.PushAsync(new ConnectionLost());
             else
                 this.checkLogin();
+        }
+
+        protected override void OnDisappearing() {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<App>(this, "Login successfull");
         }
 
         private void aml(App sender) {
