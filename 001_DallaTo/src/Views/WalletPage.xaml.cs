@@ -104,7 +104,10 @@ namespace DallaTo.Views
                 }
             }
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert(activation, error, "Ok");
+            }
         }
 
         private void ManageEasyCards(object sender, EventArgs e)

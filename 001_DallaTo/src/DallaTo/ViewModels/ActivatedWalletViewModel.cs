@@ -192,7 +192,7 @@ namespace DallaTo.ViewModels
                 {
                     if(tries > 0)
                     {
-                        ExecuteLoadActivePassesCommand(tries - 1);
+                        await ExecuteLoadActivePassesCommand(tries - 1);
                     } 
                     else
                     {
