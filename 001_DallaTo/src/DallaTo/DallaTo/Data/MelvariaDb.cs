@@ -481,7 +481,7 @@ namespace DallaTo.Data
             {
                 await database.DeleteAllAsync<Account>();
                 await database.DeleteAllAsync<StarsAccount>();
-                await database.DeleteAllAsync<TrainStation>();
+                await database.DeleteAllAsync<Transaction>();
                 await database.DeleteAllAsync<ApiData>();
                 return true;
             }
