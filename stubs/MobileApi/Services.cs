@@ -429,6 +429,7 @@ namespace MobileApi
                     rep[k] = sum[k]?.DeepClone();
                 }
                 rep["display_title"] = (string)sum["title"];
+                rep["items"] = JsonNode.Parse(b.GetRawText())?["report"]?["items"]?.DeepClone();
                 lock (sync)
                 {
                     reports.Add(rep);

@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace DallaTo.Tests
@@ -34,12 +39,48 @@ namespace DallaTo.Tests
             return s.Do("tap SEND REPORT");
         }
 
+        // The TransitWatch reports the server keeps for this phone, newest first (the app signs in with its MobileID).
+        static JsonArray Reports()
+        {
+            string url = Environment.GetEnvironmentVariable("DALLATO_API_URL");
+            var id = JsonNode.Parse(File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("DALLATO_DATA"), "properties.json")))["MobileID"]["value"];
+            using var http = new HttpClient();
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "client_credentials", ["client_id"] = (string)id });
+            var token = JsonNode.Parse(http.PostAsync(url + "/token", form).Result.Content.ReadAsStringAsync().Result)["access_token"];
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token);
+            return JsonNode.Parse(http.GetStringAsync(url + "/transitwatch/reports").Result).AsArray();
+        }
+
         // J37: a rider sends a TransitWatch safety report with a photo.
         [Fact]
         public void J37()
         {
             using var s = Menu(new Session());
             Assert.Contains("Alert \"Thank you. Your report has been sent.\"", SendReport(s));
+        }
+
+        // J37: a report without location details is sent; a later report keeps its own location; the picked date and time make when it occurred.
+        [Fact]
+        public void J37ReportsInOneVisit()
+        {
+            using var s = Menu(new Session());
+            s.Do("tap TRANSITWATCH");
+            s.Do("pick 10 Vandalism");
+            s.Do("pick 12 Metrobus");
+            Assert.Contains("Alert \"Thank you. Your report has been sent.\"", s.Do("tap SEND REPORT"));
+            s.Do("answer Ok");
+            s.Do("pick 12 Metrorail station");
+            s.Do("pick 14 University Village");
+            s.Do("tap SEND REPORT");
+            s.Do("answer Ok");
+            s.Do("pick 12 Metromover station");
+            s.Do("pick 14 College North");
+            s.Do("pick 20 2026-12-05");
+            s.Do("pick 21 14:30");
+            Assert.Contains("Alert \"Thank you. Your report has been sent.\"", s.Do("tap SEND REPORT"));
+            var report = Reports()[0];
+            Assert.Contains("\"value\":\"College North\"", report["items"].ToJsonString());
+            Assert.Equal(new DateTimeOffset(new DateTime(2026, 12, 5, 14, 30, 0, DateTimeKind.Local)).ToUnixTimeMilliseconds(), (double)report["occurred"]);
         }
 
         // J37: without an incident type nothing is sent; without a location the page says so.

@@ -203,7 +203,7 @@ namespace DallaTo.ViewModels
         {
             var now = DateTime.Now.ToUniversalTime();
             started = now;
-            IncidentDate = now;
+            IncidentDate = now.ToLocalTime();
             IncidentTime = new TimeSpan(now.Hour, now.Minute, now.Second);
             CanContactMe = false;
             TakePhotoCommand = new Command(async () => { await TakePhoto(); });
@@ -236,15 +236,15 @@ namespace DallaTo.ViewModels
                             }
                         }
                         catch { }
-                        if (ss.status_id.Contains("101"))
+                        if (ss.status_id?.Contains("101") == true)
                         {
                             ss.StatusDescription = "New";
                         }
-                        else if (ss.status_id.Contains("102"))
+                        else if (ss.status_id?.Contains("102") == true)
                         {
                             ss.StatusDescription = "Open";
                         }
-                        else if (ss.status_id.Contains("103"))
+                        else if (ss.status_id?.Contains("103") == true)
                         {
                             ss.StatusDescription = "Closed";
                         }
@@ -275,7 +275,7 @@ namespace DallaTo.ViewModels
             {
                 IsBusy = true;
                 AdditionalInfo twhotlineinfo = await DataStore.GetAdditionalInfo("SafetyHotline");
-                this.twhotline = twhotlineinfo.InfoContent;
+                this.twhotline = twhotlineinfo?.InfoContent;
 
                 var reportschema = await Task.Run(() => { return TransitWatchApiClient.GetReportSchema(); });
                 if (reportschema != null)
@@ -404,11 +404,12 @@ namespace DallaTo.ViewModels
                 report.report_summary = new ReportSummary();
                 report.report_summary.state = "62d000000000000000000001";
                 report.report_summary.started = getjstime(started);
-                report.report_summary.occurred = getjstime(incidentDate.GetValueOrDefault());
+                var occurred = getjstime((incidentDate.GetValueOrDefault().Date + incidentTime).ToUniversalTime());
+                report.report_summary.occurred = occurred;
                 report.report_summary.photos = new List<Photo>();
                 report.report_summary.sent = getjstime(now);
                 report.report_summary.description = "FROM GO APP: " + incidentDescription;
-                report.report_summary.location = this.SelectedLocationType.title + "," + selectedLocationDetail.title + "," + this.locationDescription;
+                report.report_summary.location = this.SelectedLocationType.title + "," + selectedLocationDetail?.title + "," + this.locationDescription;
                 try
                 {
                     report.report_summary.coordinate = new Coordinate()
@@ -472,6 +473,7 @@ namespace DallaTo.ViewModels
                 }
 
                 var location = schema.items.Where(a => { return a._id == schema.report_summary_adapter.location_id; }).FirstOrDefault();
+                location = JsonConvert.DeserializeObject<Item>(JsonConvert.SerializeObject(location));
                 if (location != null && location.items.Any())
                 {
                     var listOption = location.items[0];
@@ -483,7 +485,7 @@ namespace DallaTo.ViewModels
                             if (selectedOption.items != null && selectedOption.items[0].items != null && selectedOption.items[0].items.Any())
                             {
                                 var b = selectedOption.items;
-                                var q = b[0].items.Where(a => { return a._id == selectedLocationDetail.id; }).FirstOrDefault();
+                                var q = b[0].items.Where(a => { return a._id == selectedLocationDetail?.id; }).FirstOrDefault();
                                 if (q != null)
                                 {
                                     q.value = selectedLocationDetail.title;
@@ -514,10 +516,10 @@ namespace DallaTo.ViewModels
                             item.items.Add(new ListOption()
                             {
                                 _id = schema.report_summary_adapter.occurred_id,
-                                value = getjstime(incidentDate.GetValueOrDefault()).ToString()
+                                value = occurred.ToString()
                             });
                             report.report.items.Add(item);
-                            report.report_summary.occurred = getjstime(incidentDate.GetValueOrDefault());
+                            report.report_summary.occurred = occurred;
                             break;
                         }
                     }
