@@ -38,27 +38,27 @@ namespace DallaTo.CustomComponents
             BgColor = Color.FromHex("#36d69e");
             StackPadding = 0;
 			Labeltext = "";
-			CheckCommand = new Command(() => check());
+			CheckCommand = new Command(async () => await check());
 
 
 		} 
 
 		private async Task check(){
 			var c = await DataStore.GetAdditionalInfo("HurricaneActive");
-			if (c.InfoContent == "1") {
+			if (c?.InfoContent == "1") {
 				StackPadding = 10;
                 BgColor = Color.FromHex("#d63691");   
 				var l = await DataStore.GetAdditionalInfo ("HurricaneTitle");
-				Labeltext = l.InfoContent;
+				Labeltext = l?.InfoContent;
 			} else{
                 var e = await DataStore.GetAdditionalInfo("Promotion");
-                var html = e.InfoContent;
+                var html = e?.InfoContent;
                 if(!string.IsNullOrEmpty(html)){
                     var extraStyle = Device.RuntimePlatform == Device.iOS ? "<style>body{font-size:40px}</style>" : "";
                     StackPadding = 10;
                     Labeltext = html;
                     var f = await DataStore.GetAdditionalInfo("PromotionDescription");
-                    this.html = f.InfoContent + extraStyle;
+                    this.html = f?.InfoContent + extraStyle;
                 }
 			
             }

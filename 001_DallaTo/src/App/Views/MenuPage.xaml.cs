@@ -191,45 +191,45 @@ namespace DallaTo.Views
 
             Task.Run(async () =>
             {
-                perks.vm.CheckCommand.Execute(null);
-                if ((await DataStore.GetAdditionalInfo("Rewards")).InfoContent == "1")
-                    Button_MyRewards.IsVisible = true;
+                Device.BeginInvokeOnMainThread(() => perks.vm.CheckCommand.Execute(null));
+                if ((await DataStore.GetAdditionalInfo("Rewards"))?.InfoContent == "1")
+                    Device.BeginInvokeOnMainThread(() => Button_MyRewards.IsVisible = true);
 
                 var apid = new ApiData();
 
                 var t = await ApiClient.GetLink("Facebook", apid);
-                fb = t[0];
+                fb = t?[0];
 
                 t = await ApiClient.GetLink("Twitter", apid);
-                twitter = t[0];
+                twitter = t?[0];
 
                 t = await ApiClient.GetLink("Instagram", apid);
-                ig = t[0];
+                ig = t?[0];
 
                 AdditionalInfo ai;
 
                 if (Device.RuntimePlatform == "iOS")
                 {
                     ai = await DataStore.GetAdditionalInfo("Link_iOS_EOC");
-                    eoc = ai.InfoContent.Replace("https", "itms");
+                    eoc = ai?.InfoContent.Replace("https", "itms");
 
                     ai = await DataStore.GetAdditionalInfo("Link_iOS_Transitapp");
-                    rate = ai.InfoContent.Replace("https", "itms");
+                    rate = ai?.InfoContent.Replace("https", "itms");
 
 
                     ai = await DataStore.GetAdditionalInfo("Link_iOS_VIA");
-                    via = ai.InfoContent.Replace("https", "itms");
+                    via = ai?.InfoContent.Replace("https", "itms");
                 }
                 else
                 {
                     ai = await DataStore.GetAdditionalInfo("Link_Android_EOC");
-                    eoc = ai.InfoContent;
+                    eoc = ai?.InfoContent;
 
                     ai = await DataStore.GetAdditionalInfo("Link_Android_TransitApp");
-                    rate = ai.InfoContent;
+                    rate = ai?.InfoContent;
 
                     ai = await DataStore.GetAdditionalInfo("Link_Android_VIA");
-                    via = ai.InfoContent;
+                    via = ai?.InfoContent;
                 }
 
             });
