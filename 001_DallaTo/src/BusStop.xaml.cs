@@ -22,7 +22,7 @@ namespace DallaTo.Views
             viewModel = new BusStopViewModel(arrivalParams, mellanexXMLService);
             BindingContext = viewModel;
 
-            for (var i = 0; i < this.Content.GestureRecognizers.Count; i++)
+            for (var i = this.Content.GestureRecognizers.Count - 1; i >= 0; i--)
             {
                 GestureRecognizer tap = (GestureRecognizer)this.Content.GestureRecognizers[i];
                 this.Content.GestureRecognizers.Remove(tap);

@@ -237,8 +237,13 @@ namespace DallaTo.Views
         void Call_Hotline(object sender, EventArgs e)
         {
             if (!string.IsNullOrEmpty(vm.twhotline)) {
-                PhoneDialer.Open(vm.twhotline);
-
+                try
+                {
+                    PhoneDialer.Open(vm.twhotline);
+                }
+                catch (NotSupportedException)
+                {
+                }
             }
             
         }

@@ -80,6 +80,7 @@ namespace DallaTo.ViewModels
 
         public async Task GetAddressSuggestions(string searchText)
         {
+            await _geocoder.LoadAsync();
             if (_geocoder.LocatorInfo.SupportsSuggestions)
             {
                 SuggestParameters suggestParams = new SuggestParameters()

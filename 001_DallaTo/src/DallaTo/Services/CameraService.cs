@@ -42,9 +42,9 @@ namespace DallaTo.Services
 
                 return file;
             }
-            catch
+            catch (Exception e)
             {
-
+                await Application.Current.MainPage.DisplayAlert("Unable to take photos.", e.Message, "OK");
             }
             return null;
         }

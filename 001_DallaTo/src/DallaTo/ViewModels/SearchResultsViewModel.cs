@@ -234,7 +234,7 @@ namespace DallaTo.ViewModels
             }
             catch (Exception e)
             {
-                // ignored
+                Header = TranslateExtension.Translate("ERROR");
             }
             finally
             {

@@ -201,7 +201,7 @@ namespace DallaTo.ViewModels
                     {
                         await DataStore.UpdateFavHistory(fav);
                         var isfav = await DataStore.IsFavorite(fav);
-                        IsFavorite = isfav;
+                        Device.BeginInvokeOnMainThread(() => IsFavorite = isfav);
                     });
                     foreach (var item in res)
                     {

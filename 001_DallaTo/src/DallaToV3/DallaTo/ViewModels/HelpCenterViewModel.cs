@@ -40,15 +40,15 @@ namespace DallaTo.ViewModels
                 var lang = Device.RuntimePlatform == "iOS" ? "<style>body{font-size:40px}</style>":"";
                 Fares = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("Fares")).InfoContent+"<style>body { background-color:#20262b;color:white;font-family:Arial } </style>"+lang
+                    Html = (await DataStore.GetAdditionalInfo("Fares"))?.InfoContent+"<style>body { background-color:#20262b;color:white;font-family:Arial } </style>"+lang
                 };
                 Faqs = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("FAQ")).InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
+                    Html = (await DataStore.GetAdditionalInfo("FAQ"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
                 };
                 Phones = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("Phone")).InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
+                    Html = (await DataStore.GetAdditionalInfo("Phone"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
                 }; 
             }
             catch

@@ -146,7 +146,7 @@ namespace DallaTo.ViewModels
             try
             {
 
-                twhotline = (await DataStore.GetAdditionalInfo("SafetyHotline")).InfoContent;
+                twhotline = (await DataStore.GetAdditionalInfo("SafetyHotline"))?.InfoContent;
                 allfavhist = await DataStore.GetFavoritesAndHistory();
                 if (allfavhist != null)
                 {
@@ -195,12 +195,12 @@ namespace DallaTo.ViewModels
                             {
                                 if (Device.RuntimePlatform == "iOS")
                                 {
-                                    appurl = (await DataStore.GetAdditionalInfo("Link_iOS_Transitapp")).InfoContent.Replace("https", "itms");
+                                    appurl = (await DataStore.GetAdditionalInfo("Link_iOS_Transitapp"))?.InfoContent.Replace("https", "itms");
                                 }
                                 else
                                 {
 
-                                    appurl = (await DataStore.GetAdditionalInfo("Link_Android_TransitApp")).InfoContent;
+                                    appurl = (await DataStore.GetAdditionalInfo("Link_Android_TransitApp"))?.InfoContent;
                                 }
 
                             }
