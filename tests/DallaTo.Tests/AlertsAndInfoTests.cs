@@ -17,7 +17,7 @@ namespace DallaTo.Tests
             return s.Do("answer OK");
         }
 
-        // J21: the Home banner shows the latest rail alert and opens the Rail tab; TRANSIT's RIDER ALERTS opens the Bus tab.
+        // J21: the Home banner shows the latest rail alert and opens the Rail tab; TRANSIT's RIDER ALERTS opens the Bus tab; a route's banner shows the alerts for all buses too.
         [Fact]
         public void J21()
         {
@@ -35,6 +35,9 @@ namespace DallaTo.Tests
             Assert.Contains("| 3 | Route 3 buses are running up to 10 minutes late because of a bridge opening on Harbor Blvd.\"", screen);
             Assert.Contains("| 11 | Route 11 westbound detour", screen);
             Assert.DoesNotContain("Orange Line", screen);
+            s.Do("back");
+            s.Do("tap BUS TRACKER");
+            Assert.Contains("ALL METROBUS ROUTES: BOARD BY THE FRONT DOOR ONLY", s.Do("tap Harbor Boulevard"));
         }
 
         // J22: service updates by mode, those in effect only, the universal ones on every tab; a row opens its details.

@@ -62,7 +62,7 @@ namespace DallaTo.ViewModels
             AlertHeight = 0;
             HasBus = true;
             HasRail = true;
-            HasBus = true;
+            HasMover = true;
             alertab = 0;
 
             CheckAlertsCommand = new Command(async () => await CheckAlerts());
@@ -116,7 +116,7 @@ namespace DallaTo.ViewModels
                 allRiderAlerts = (await DataStore.GetRiderAlerts(false)).ToList();
                 if (allRiderAlerts != null)
                 {
-                    IEnumerable<RiderAlert> list = allRiderAlerts.Where(a => a.TypeID == route || (string.IsNullOrEmpty(a.Type) && a.Type == "Metrobus"));
+                    IEnumerable<RiderAlert> list = allRiderAlerts.Where(a => a.TypeID == route || (string.IsNullOrEmpty(a.TypeID) && a.Type == "Metrobus"));
                     if (list != null && list.Any())
                     {
                         string text = "";
