@@ -74,6 +74,25 @@ namespace DallaTo.Tests
             Assert.Contains("/pages/routemap?route=150\"", screen);
         }
 
+        // J13: a rail station's details, opened from a trip's destinations, show its parking and its places of interest, each in its place.
+        [Fact]
+        public void J13StationParkingAndPlacesOfInterest()
+        {
+            using var s = new Session(location: "25.7055,-80.279", now: Monday);
+            Transit(s);
+            s.Do("tap RAIL");
+            s.Do("tap TRAIN TRACKER");
+            s.Do("tap Grove Park");
+            s.Do("tap SCHEDULE");
+            s.Do("tap Weekday");
+            s.Do("tap Southbound");
+            s.Do("tap Southland Mall");
+            s.Do("tap NEARBY");
+            string screen = s.Do("tap University Village");
+            Assert.Contains("Label \"PARKING:\\nSurface lot, 400 spaces, $4 daily\"", screen);
+            Assert.Contains("Label \"Places of interest\\nMelvaria University\"", screen);
+        }
+
         // J14: the route's map shows its line, stops and buses; a bus shows where it goes, a stop its next arrivals.
         [Fact]
         public void J14()

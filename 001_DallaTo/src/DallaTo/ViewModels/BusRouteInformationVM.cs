@@ -147,7 +147,7 @@ namespace DallaTo.ViewModels
                             Description = item.Address + "\n" + item.City + ", " + item.State + ", " + item.Zip.ToString();
                             AliasLong = item.Station;
                             if (!string.IsNullOrEmpty(item.PlacesOfInterest)) PointsOfInterest = "PLACESOFINTEREST".Translate() + "\n" + item.PlacesOfInterest;
-                            if (!string.IsNullOrEmpty(item.Parking)) PointsOfInterest = "PARKING:\n" + item.Parking;
+                            if (!string.IsNullOrEmpty(item.Parking)) Parking = "PARKING:\n" + item.Parking;
 
                         }
                     }
