@@ -34,7 +34,7 @@ namespace DallaTo.Views
             Button_Rail.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => { showtab(1); }) });
             Button_Mover.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => { showtab(2); }) });
             vm.LoadListsCommand.Execute(null);
-            showtab(tab.Value);
+            showtab(tab ?? 0);
 
         }
 
