@@ -192,6 +192,7 @@ namespace DallaTo.ViewModels
                            );
                     }
                     ShowTab();
+                    IsBusy = false;
                     return true;
                 }
 
