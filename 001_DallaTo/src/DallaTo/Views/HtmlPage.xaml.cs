@@ -10,6 +10,7 @@ namespace DallaTo.Views
     {
 
         LinkViewModel vm;
+        Action<App> openPdf;
         public HtmlPage(bool isAppforward, string title, string source, string v1 = null, string v2 = null, string v3 = null, string v4 = null, string v5 = null)
         {
             InitializeComponent();
@@ -20,7 +21,7 @@ namespace DallaTo.Views
             MessagingCenter.Subscribe<App>(
                 this,
                 "this is a pdf",
-                async (sender) =>
+                openPdf = async (sender) =>
                 {
                     try
                     {
@@ -60,6 +61,13 @@ namespace DallaTo.Views
 
 
 
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            MessagingCenter.Unsubscribe<App>(this, "this is a pdf");
+            MessagingCenter.Subscribe<App>(this, "this is a pdf", openPdf);
         }
 
         protected override void OnDisappearing()
