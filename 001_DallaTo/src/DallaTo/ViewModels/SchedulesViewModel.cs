@@ -126,11 +126,14 @@ namespace DallaTo.ViewModels
                     {
                         arrow = false;
                         var result = await ApiClient.GetSchedules(type, routeid, service, direction, await DataStore.GetApiData(), stopId, stationId2, tripId);
-                        foreach (ScheduleModel s in result)
+                        if (result != null)
                         {
-                            s.ShowArrow = arrow;
+                            foreach (ScheduleModel s in result)
+                            {
+                                s.ShowArrow = arrow;
+                            }
+                            Services = new ObservableCollection<ScheduleModel>(result);
                         }
-                        Services = new ObservableCollection<ScheduleModel>(result);
                     }
                 }
                 
