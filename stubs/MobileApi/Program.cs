@@ -294,7 +294,7 @@ namespace MobileApi
                 {
                     return Results.NotFound();
                 }
-                return Results.Ok(T.Arrivals(p => p.Mode == "Rail" && (direction == null || p.Dir == direction), id, 90)
+                return Results.Ok(T.Arrivals(p => p.Mode == "Rail" && (direction == null || p.Dir == direction), id, 90, true)
                     .GroupBy(a => a.t.P.Dir).OrderBy(g => g.Key).SelectMany(g => g.Take(3)).Select(a => Near("Rail", s, s.Id, a.t.P.RouteName, new List<(Trip, int, DateTime)> { a })));
             });
             app.MapGet("/v1/rail/stations/{id}/facilityalerts", (string id) =>

@@ -108,7 +108,7 @@ namespace StandIns
     sealed class Device
     {
         const string Head = "DallaTo.Android";
-        const string Help = "Commands: tap N|name|text, type N|name text, enter N|name, pick N|name value, answer text, back, wait S, show, quit.";
+        const string Help = "Commands: tap N|name|text, type N|name text, enter N|name, pick N|name value, pull N|name, answer text, back, wait S, show, quit.";
 
         Application app;
         Screen shown;
@@ -184,6 +184,9 @@ namespace StandIns
                     break;
                 case "enter":
                     said = Dialog() ?? On(rest, false, l => l.Target is InputView input ? Act(input.SendCompleted) : "That is not a text field.");
+                    break;
+                case "pull":
+                    said = Dialog() ?? On(rest, false, l => l.Target is ListView list ? Act(list.SendRefreshing) : "That is not a list.");
                     break;
                 case "answer":
                     PageDialog dialog = PageDialog.Current;
