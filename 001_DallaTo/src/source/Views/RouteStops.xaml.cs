@@ -35,12 +35,6 @@ namespace DallaTo.Views
             vm.LoadAllDirectionsCommand.Execute(null);
             this.BindingContext = vm;
 
-            MessagingCenter.Subscribe<DallaTo.App, int>((DallaTo.App)Xamarin.Forms.Application.Current, "Tab activated", (sender, arg) =>
-            {
-                this.vm.DirectionIndex = arg;
-                this.vm.LoadStopsCommand.Execute(null);
-            });
-
             Button_Globe.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(() => Navigation.PushAsync(new BusRouteMap(route, null, "Bus", false, false, -1, null, null, true)))
@@ -61,11 +55,23 @@ namespace DallaTo.Views
         {
             base.OnAppearing();
 
+            MessagingCenter.Subscribe<DallaTo.App, int>(this, "Tab activated", (sender, arg) =>
+            {
+                this.vm.DirectionIndex = arg;
+                this.vm.LoadStopsCommand.Execute(null);
+            });
+
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 Navigation.PushAsync(new ConnectionLost());
                 return;
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<DallaTo.App, int>(this, "Tab activated");
         }
 
         async void Stop_Tapped(object sender, ItemTappedEventArgs e)

@@ -244,12 +244,12 @@ namespace DallaTo.ViewModels
                 if (asc)
                 {
                     Stops = new ObservableCollection<BusStop>(
-                    allStops.Where(a => a.Direction == RouteDirections[directionIndex].Direction).OrderBy(a => a.Distance));
+                    allStops.Where(a => a.Direction == (string.IsNullOrEmpty(scheddirection) ? RouteDirections[directionIndex].Direction : scheddirection)).OrderBy(a => a.Distance));
                 }
                 else
                 {
                     Stops = new ObservableCollection<BusStop>(
-                    allStops.Where(a => a.Direction == RouteDirections[directionIndex].Direction).OrderByDescending(a => a.Distance));
+                    allStops.Where(a => a.Direction == (string.IsNullOrEmpty(scheddirection) ? RouteDirections[directionIndex].Direction : scheddirection)).OrderByDescending(a => a.Distance));
                 }
             }
             catch (Exception)
@@ -270,12 +270,12 @@ namespace DallaTo.ViewModels
                 if (asc)
                 {
                     Stops = new ObservableCollection<BusStop>(
-                    allStops.Where(a => a.Direction == RouteDirections[directionIndex].Direction).OrderBy(a => a.Sequence));
+                    allStops.Where(a => a.Direction == (string.IsNullOrEmpty(scheddirection) ? RouteDirections[directionIndex].Direction : scheddirection)).OrderBy(a => a.Sequence));
                 }
                 else
                 {
                     Stops = new ObservableCollection<BusStop>(
-                    allStops.Where(a => a.Direction == RouteDirections[directionIndex].Direction).OrderByDescending(a => a.Sequence));
+                    allStops.Where(a => a.Direction == (string.IsNullOrEmpty(scheddirection) ? RouteDirections[directionIndex].Direction : scheddirection)).OrderByDescending(a => a.Sequence));
                 }
             }
             catch (Exception)
