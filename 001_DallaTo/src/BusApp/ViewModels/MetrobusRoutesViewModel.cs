@@ -118,10 +118,8 @@ namespace DallaTo.ViewModels
         {
             try
             {
-                var routes = await Task.Run(async () =>
-                       await ApiClient.GetRoutes(null, await DataStore.GetApiData()));
-                allRoutes = routes;
-                await ExecuteLoaAllCommand();
+                nearby = null;
+                await ExecuteLoadNearByCommand();
             }
             catch (Exception e)
             {
