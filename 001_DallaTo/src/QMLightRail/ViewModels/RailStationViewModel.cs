@@ -185,10 +185,10 @@ namespace DallaTo.ViewModels
                 if (stationtracks != null && stationtracks.Any())
                 {
                     var directions = stationtracks.GroupBy(a => a.direccion).Select(a => a.Key).ToList();
-                    if (directions != null && directions.Count() >= 2)
+                    if (directions != null && directions.Count() >= 1)
                     {
                         Direction1 = directions[0];
-                        Direction2 = directions[1];
+                        Direction2 = directions.ElementAtOrDefault(1);
 
                         StationTracks = new ObservableCollection<HomeNearBy>
                             (stationtracks.Where(a => a.direccion == direction1));
@@ -271,7 +271,7 @@ namespace DallaTo.ViewModels
             var facilityAlert = await ApiClient.GetStationFacilityAlerts(stationid);
             string parking = "";
 
-            if (facilityAlert.GarageParking != null)
+            if (facilityAlert?.GarageParking != null)
             {
                 if (!string.IsNullOrEmpty(facilityAlert.GarageParking.AvailableCount))
                 {
@@ -299,7 +299,7 @@ namespace DallaTo.ViewModels
                 }
             }
 
-            if (facilityAlert.Alerts != null)
+            if (facilityAlert?.Alerts != null)
             {
                 string ser = "";
 
@@ -313,7 +313,7 @@ namespace DallaTo.ViewModels
                     parking = parking + "\n" + TranslateExtension.Translate("ALERTS") + "\n" + ser;
                 }
             }
-            if (!string.IsNullOrEmpty(facilityAlert.MessageFacilities))
+            if (!string.IsNullOrEmpty(facilityAlert?.MessageFacilities))
             {
                 parking = parking + "\n" + TranslateExtension.Translate("FACILITIES" ) + "\n" + facilityAlert.MessageFacilities;
             }
