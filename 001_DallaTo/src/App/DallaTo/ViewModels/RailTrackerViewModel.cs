@@ -129,6 +129,7 @@ namespace DallaTo.ViewModels
                     NearBy = new ObservableCollection<TrainStation>(allStations.Take(5));
 
                 }
+                asc = false;
                 ExecuteSortByNameCommand();
 
             }
@@ -149,8 +150,7 @@ namespace DallaTo.ViewModels
             {
                 if (HasLocationOn)
                 {
-                    var stations = await Task.Run(async () => await DataStore.GetTrainStations());
-                    allStations = stations;
+                    allStations = null;
                     await ExecuteLoaAllCommand();
                 }
 

@@ -52,6 +52,7 @@ namespace DallaTo.ViewModels
                 if (allStations != null)
                 {
                     allStations = allStations.OrderBy(a => a.Distance).ToList();
+                    asc = false;
                     ExecuteSortByNameCommand();
                     NearBy = new ObservableCollection<MoverStation>(allStations.Take(5));
                 }
