@@ -52,12 +52,9 @@ namespace DallaTo.ViewModels
             try
             {
                 IsBusy = true;
-                Task.Run(async () =>
-              {
-                  var res = await Task.Run(async () => await ApiClient.GetConnecting(stationId, await DataStore.GetApiData()));
-                  Connecting = new ObservableCollection<ConnectingRoute>(res);
-                  ListHeight = res.Count() * 50;
-              });
+                var res = await Task.Run(async () => await ApiClient.GetConnecting(stationId, await DataStore.GetApiData()));
+                Connecting = new ObservableCollection<ConnectingRoute>(res);
+                ListHeight = res.Count() * 50;
             }
             catch
             {
