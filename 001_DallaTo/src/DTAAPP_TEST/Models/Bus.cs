@@ -47,8 +47,7 @@ namespace DallaTo.Models
     [XmlRoot("RecordSet")]
     public class BusCollection
     {
-        [XmlArray("RecordSet")]
-        [XmlArrayItem("Record", typeof(Bus))]
+        [XmlElement("Record", typeof(Bus))]
         public Bus[] Buses { get; set; }
 
     }
