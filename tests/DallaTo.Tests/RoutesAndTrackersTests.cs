@@ -39,6 +39,20 @@ namespace DallaTo.Tests
             Assert.Contains("\"Route 24\"", screen);
         }
 
+        // J11: the rider turns the location on and pulls the empty nearby list down: it shows the routes near the rider.
+        [Fact]
+        public void J11_PullNearby()
+        {
+            using var s = new Session(location: null, now: Monday);
+            Transit(s);
+            s.Do("tap BUS TRACKER");
+            string screen = s.Do("tap NEARBY");
+            Assert.Contains("ListView (empty)", screen);
+            System.Environment.SetEnvironmentVariable("DALLATO_LOCATION", "25.7743,-80.1937");
+            screen = s.Do("pull " + Line(screen, "ListView (empty)"));
+            Assert.Contains("Row \"3 | Harbor Boulevard\"", screen);
+        }
+
         // J12: a route's stops by direction, in route order with the distance from the rider (metres when close); a tab shows the other direction.
         [Fact]
         public void J12()
@@ -53,6 +67,15 @@ namespace DallaTo.Tests
             Assert.Matches("ListView \\(6 rows\\)\\n *\\[\\d+\\] Row \"Civic Center \\| \\d+ \\| m\"", screen);
             screen = s.Do("tap ROUTE ORDER");
             Assert.Matches("ListView \\(6 rows\\)\\n *\\[\\d+\\] Row \"Lighthouse Tower", screen);
+            // The page keeps its stops while a tab is tapped on another stops page opened above it.
+            string stops = Regex.Match(screen, "ListView \\(6 rows\\)(\\n +\\[\\d+\\] Row .*)+").Value;
+            s.Do("tap Civic Center");
+            s.Do("tap Button_Detail");
+            s.Do("tap TRACKER");
+            s.Do("tap Northbound");
+            s.Do("back");
+            s.Do("back");
+            Assert.Contains(stops, s.Do("back"));
         }
 
         // J13: a route's details: name, description, what it offers (icons), and its quick links.
@@ -109,6 +132,11 @@ namespace DallaTo.Tests
             Assert.Matches("Label \"Southbound\"\\n.*ArrivalsList2 \\(3 rows\\)\\n *\\[\\d+\\] Row \"Orange Line \\| University Village \\| \\d+ \\| MIN\"", screen);
             Assert.Contains("Orange Line trains are single-tracking", screen);
             Assert.Contains("Label \"Route 3, Route 11, Route 150\"", screen);
+            // A terminus, where every train leaves one way, lists them.
+            s.Do("back");
+            s.Do("tap ALL STATIONS");
+            screen = s.Do("tap Southland Mall");
+            Assert.Matches("Label \"Northbound\"\\n.*ArrivalsList \\(3 rows\\)\\n *\\[\\d+\\] Row \"Green Line \\| Northside \\| \\d+ \\| MIN\"", screen);
         }
 
         // J16: the live train map shows both lines, the stations and the trains; the station's arrivals, and a train's line and cars; an arrival opens it on that train.
