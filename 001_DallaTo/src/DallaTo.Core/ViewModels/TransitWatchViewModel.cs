@@ -204,7 +204,7 @@ namespace DallaTo.ViewModels
             var now = DateTime.Now.ToUniversalTime();
             started = now;
             IncidentDate = now.ToLocalTime();
-            IncidentTime = new TimeSpan(now.Hour, now.Minute, now.Second);
+            IncidentTime = IncidentDate.Value.TimeOfDay;
             CanContactMe = false;
             TakePhotoCommand = new Command(async () => { await TakePhoto(); });
             ReportIncidentCommand = new Command(async () => { await Report(); });
