@@ -74,11 +74,13 @@ namespace DallaTo.Tests
             Assert.Contains("/pages/routemap?route=150\"", screen);
         }
 
-        // J14: the route's map shows its line, stops and buses; a bus shows where it goes, a stop its next arrivals.
+        // J14: the route's map shows its line, stops and buses; a bus shows where it goes and how long ago it reported, a stop its next
+        // arrivals (none at the route's last stop). From Home, an arrival opens the map on its direction, where a tapped bus is that bus.
         [Fact]
         public void J14()
         {
-            using var s = new Session(now: Monday);
+            // A Monday morning a week or more before the phone's clock: each bus last reported days ago.
+            using var s = new Session(now: System.DateTime.Today.AddDays(-7 - ((int)System.DateTime.Today.DayOfWeek + 6) % 7).AddHours(8.25).ToString("s"));
             Transit(s);
             s.Do("tap BUS TRACKER");
             s.Do("tap Harbor Boulevard");
@@ -86,12 +88,36 @@ namespace DallaTo.Tests
             Assert.StartsWith("== BusRouteMap ==", screen);
             Assert.Contains("Graphic \"line of 6 points\"", screen);
             screen = s.Do("tap " + Line(screen, "Graphic \"NB at"));
-            Assert.Matches("Callout \"Bus# 40\\d\\d NB \\| To Harbor Blvd & 36 St", screen);
+            Assert.Matches("Callout \"Bus# 40\\d\\d NB \\| To Harbor Blvd & 36 St \\(\\d+ min ago\\)\"", screen);
             screen = s.Do("tap " + Line(screen, "circle at 25.7788,-80.1872"));
             Assert.Contains("LetterSpacingLabel \"Bayside Market\"", screen);
             Assert.Contains("\"(Bus Stop #3004)\"", screen);
             Assert.Matches("Row \"\\w+ \\| Harbor Blvd & 36 St \\| \\d+ \\| MIN\"", screen);
+            screen = s.Do("tap " + Line(screen, "circle at 25.8095,-80.1905"));
+            Assert.Contains("\"(Bus Stop #3006)\"", screen);
+            Assert.DoesNotContain("Row \"", screen);
             Assert.DoesNotContain("Bus Stop #", s.Do("tap Close"));
+            s.Do("tap HOME");
+            screen = s.Do("tap Lighthouse Tower");
+            screen = s.Do("tap " + Line(screen, "Graphic \"SB at"));
+            Assert.Matches("Callout \"Bus# 40\\d\\d SB \\| To Lighthouse Tower", screen);
+        }
+
+        // J14: a route's map opened before its service starts has no buses; the first ones show when a later poll finds them.
+        [Fact]
+        public void J14BusesPolled()
+        {
+            using var s = new Session(now: "2026-12-07T04:54:30");
+            Transit(s);
+            s.Do("tap BUS TRACKER");
+            s.Do("tap Harbor Boulevard");
+            string screen = s.Do("tap Button_Globe");
+            Assert.DoesNotContain("Graphic \"NB at", screen);
+            for (int i = 0; i < 20 && !screen.Contains("Graphic \"NB at"); i++)
+            {
+                screen = s.Do("wait 2");
+            }
+            Assert.Contains("Graphic \"NB at 25.7592,-80.1916\"", screen);
         }
 
         // J15: Train Tracker lists the stations nearest first; a station shows the next trains each way, its alerts and information.

@@ -272,7 +272,7 @@ namespace DallaTo.ViewModels
             try
             {
                 map.DismissCallout();
-                int sec = DateTime.Now.Subtract(p.LocationUpdated).Seconds;
+                int sec = (int)DateTime.Now.Subtract(p.LocationUpdated).TotalSeconds;
                 string time = " (" + sec.ToString() + " s ago)";
 
                 if (sec >= 120)
@@ -302,7 +302,7 @@ namespace DallaTo.ViewModels
                 int stopid = stop.StopID;
                 List<BusTracker> data = await ApiClient.GetBusTracker(id,direction, stopid, await DataStore.GetApiData(), "no");
                 TimeUpdated = DallaTo.Helpers.TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
-                if (data.Any())
+                if (data != null && data.Any())
                 {
                     foreach (BusTracker bt in data)
                     {
@@ -311,6 +311,11 @@ namespace DallaTo.ViewModels
                     BusTimes = new ObservableCollection<BusTracker>(data);
 
                     ListHeight = data.Count() * 43;
+                }
+                else
+                {
+                    BusTimes = new ObservableCollection<BusTracker>();
+                    ListHeight = 0;
                 }
             }
             catch
@@ -470,6 +475,7 @@ namespace DallaTo.ViewModels
                     if (b.Any())
                     {
                         positions = new ObservableCollection<BusPosition>(showAll || string.IsNullOrEmpty(direction) ?b: b.Where(t=>t.ServiceDirection==direction));
+                        allpositions = positions.ToList();
 
                         busesOverlay.Graphics.Clear();
                         setMyPosition();
@@ -491,10 +497,10 @@ namespace DallaTo.ViewModels
                             Graphic bus = new Graphic(point, markerSymbol);
                             busesOverlay.Graphics.Add(bus);
                         }
-
-                        await Task.Delay(frequency);
-                        positionsHelper();
                     }
+
+                    await Task.Delay(frequency);
+                    positionsHelper();
                 }
             }
             catch
