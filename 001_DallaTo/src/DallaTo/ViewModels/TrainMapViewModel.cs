@@ -150,7 +150,10 @@ namespace DallaTo.ViewModels
 
 			var freq = await DataStore.GetAdditionalInfo("LocationFrequency");
 
-			frequency = (int.Parse(freq.InfoContent) * 1000);
+			if (int.TryParse(freq?.InfoContent, out int seconds))
+			{
+				frequency = seconds * 1000;
+			}
 
 
 			ExecuteLoadRoute();
@@ -326,7 +329,7 @@ namespace DallaTo.ViewModels
 					map.DismissCallout();
 
 					allpositions = await getPositions();
-					if (allpositions.Any())
+					if (allpositions != null && allpositions.Any())
 					{
 						map.IsVisible = true;
 						NoData = false;
@@ -368,11 +371,14 @@ namespace DallaTo.ViewModels
 							labelsOverlay.Graphics.Add(graphic);
 
 						}
-
-						await Task.Delay(frequency);
-						positionsHelper();
+					}
+					else
+					{
+						NoData = true;
 					}
 
+					await Task.Delay(frequency);
+					positionsHelper();
 				}
 			}
 			catch
@@ -563,6 +569,11 @@ namespace DallaTo.ViewModels
 
 					}
 
+				}
+				else
+				{
+					StationTracks = null;
+					StationTracks2 = null;
 				}
 			}
 			catch
