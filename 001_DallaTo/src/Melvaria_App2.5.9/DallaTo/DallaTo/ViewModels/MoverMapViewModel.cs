@@ -126,7 +126,10 @@ namespace DallaTo.ViewModels
                 map.GeoViewTapped += MyMapView_GeoViewTapped;
 
                 AdditionalInfo freqinfo = await DataStore.GetAdditionalInfo("LocationFrequency");
-                frequency = int.Parse(freqinfo.InfoContent) * 1000;
+                if (int.TryParse(freqinfo?.InfoContent, out int seconds))
+                {
+                    frequency = seconds * 1000;
+                }
 
                 ExecuteLoadRoute();
             }
@@ -229,7 +232,7 @@ namespace DallaTo.ViewModels
 
                     foreach (var y in sb)
                     {
-                        SimpleLineSymbol markerSymbol = new SimpleLineSymbol(SimpleLineSymbolStyle.Solid, Xamarin.Forms.Color.FromHex(y.ShapeList[0].Color), 12 - (lineindex * 3));
+                        SimpleLineSymbol markerSymbol = new SimpleLineSymbol(SimpleLineSymbolStyle.Solid, Xamarin.Forms.Color.FromHex(y.ShapeList[0].Color), Math.Max(3, 12 - (lineindex * 3)));
                         lineindex += 1;
 
                         List<MapPoint> mplist = new List<MapPoint>();
@@ -307,7 +310,7 @@ namespace DallaTo.ViewModels
 
                     allpositions = await getPositions();
 
-                    if (allpositions.Any())
+                    if (allpositions != null && allpositions.Any())
                     {
 
                         map.IsVisible = true;
@@ -335,10 +338,10 @@ namespace DallaTo.ViewModels
                                     dir = "⇧";
                                     break;
                                 case "WB":
-                                    dir = "⇨";
+                                    dir = "⇦";
                                     break;
                                 case "EB":
-                                    dir = "⇦";
+                                    dir = "⇨";
                                     break;
                             }
                             ts.Text = p.ShapeId + dir;
@@ -424,10 +427,14 @@ namespace DallaTo.ViewModels
 
                             labelsOverlay.Graphics.Add(g);
                         }
-
-                        await Task.Delay(frequency);
-                        positionsHelper();
                     }
+                    else
+                    {
+                        NoData = true;
+                    }
+
+                    await Task.Delay(frequency);
+                    positionsHelper();
                 }
                 
             }
