@@ -91,29 +91,29 @@ namespace DallaTo.ViewModels
             {
                 string fontsize = Device.RuntimePlatform == "iOS" ? "<style>body{font-size:40px}</style>" : "";
                 AdditionalInfo getadditionalinfo = await DataStore.GetAdditionalInfo("Bus");
-                MetrobusInfo = getadditionalinfo.InfoContent.Replace("\\n", System.Environment.NewLine+System.Environment.NewLine)
+                MetrobusInfo = getadditionalinfo?.InfoContent?.Replace("\\n", System.Environment.NewLine+System.Environment.NewLine)
                     .Replace("<br><br>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br/>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br />", System.Environment.NewLine + System.Environment.NewLine);
                 getadditionalinfo = await DataStore.GetAdditionalInfo("Rail");
-                MetrorailInfo = getadditionalinfo.InfoContent.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
+                MetrorailInfo = getadditionalinfo?.InfoContent?.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br><br>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br/>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br />", System.Environment.NewLine + System.Environment.NewLine);
                 getadditionalinfo = await DataStore.GetAdditionalInfo("Mover");
-                MetromoverInfo = getadditionalinfo.InfoContent.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
+                MetromoverInfo = getadditionalinfo?.InfoContent?.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br><br>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br/>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br />", System.Environment.NewLine + System.Environment.NewLine);
                 getadditionalinfo = await DataStore.GetAdditionalInfo("STS");
-                STSInfo = getadditionalinfo.InfoContent.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
+                STSInfo = getadditionalinfo?.InfoContent?.Replace("\\n", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br><br>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br/>", System.Environment.NewLine + System.Environment.NewLine)
                     .Replace("<br />", System.Environment.NewLine + System.Environment.NewLine);
 
                 var page = new HtmlWebViewSource();
                 getadditionalinfo = await DataStore.GetAdditionalInfo("STSphone");
-                page.Html = getadditionalinfo.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + fontsize;
+                page.Html = getadditionalinfo?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + fontsize;
                 STSPhones = page;
 
             }

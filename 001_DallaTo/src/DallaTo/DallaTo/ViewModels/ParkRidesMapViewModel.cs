@@ -137,6 +137,7 @@ namespace DallaTo.ViewModels
                     img.Height = 20;
 
                     var env = new EnvelopeBuilder(SpatialReferences.Wgs84);
+                    parksOverlay.Graphics.Clear();
                     foreach (var s in allpositions)
                     {
                         var g = new MapPoint(s.Longitude, s.Latitude, SpatialReferences.Wgs84);
