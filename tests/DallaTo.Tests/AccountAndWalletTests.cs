@@ -169,5 +169,25 @@ namespace DallaTo.Tests
             Assert.Contains("URLImage theimage \"" + Environment.GetEnvironmentVariable("DALLATO_API_URL") + "/files/ad-", screen);
             Assert.Contains("Opened outside the app: " + Environment.GetEnvironmentVariable("DALLATO_API_URL") + "/pages/ad?advertiser=", s.Do("tap theimage"));
         }
+
+        // J36: the ad slots of a closed page load no more ads: logging in again earns no stars for ads the rider no longer sees (150 + 30 seen).
+        [Fact]
+        public void J36_ClosedPageLoadsNoAds()
+        {
+            using var s = LoggedIn();
+            s.Do("tap MENU");
+            s.Do("tap MY REWARDS");
+            s.Do("tap EARN");
+            s.Do("wait 9");
+            s.Do("back");
+            s.Do("tap MY ACCOUNT");
+            s.Do("tap LOG OUT");
+            s.Do("tap HOME");
+            s.Do("type username alex@melvaria.example");
+            s.Do("type password Transit#2024");
+            s.Do("tap LOGIN");
+            s.Do("tap MENU");
+            Assert.Contains("Label \"180\"", s.Do("tap MY REWARDS"));
+        }
     }
 }

@@ -43,8 +43,19 @@ namespace DallaTo.CustomComponents
             InitializeComponent();
             vm = new AdSlotBaseViewModel();
 
-            MessagingCenter.Subscribe<App>(Application.Current, "Login successfull", (sender) =>
+            MessagingCenter.Subscribe<App>(this, "Login successfull", (sender) =>
             {
+                Element page = this;
+                while (page != null && !(page is Page))
+                {
+                    page = page.Parent;
+                }
+                if (page?.Parent == null)
+                {
+                    //the page of this slot was closed: let the view go instead of loading ads for it
+                    MessagingCenter.Unsubscribe<App>(this, "Login successfull");
+                    return;
+                }
                 vm.LoadAdCommand.Execute(null);
             });
 
