@@ -10,7 +10,7 @@ namespace DallaTo.Services
         {
             try
             {
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.Timeout = System.TimeSpan.FromSeconds(15);
 
                 using (HttpResponseMessage httpResponse = await httpClient.GetAsync(url))

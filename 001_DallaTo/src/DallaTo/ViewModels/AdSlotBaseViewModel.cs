@@ -356,7 +356,8 @@ namespace DallaTo.ViewModels
                     if (TheAd.adInsertionExpiration != null)
                         try
                         {
-                            await Task.Delay((DateTime)TheAd.adInsertionExpiration - DateTime.Now);
+                            var wait = (DateTime)TheAd.adInsertionExpiration - DateTime.Now;
+                            await Task.Delay(wait > TimeSpan.Zero ? wait : new TimeSpan(0, 0, 10));
                             LoadAd();
                         }
                         catch

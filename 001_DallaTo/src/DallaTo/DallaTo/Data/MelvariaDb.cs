@@ -107,7 +107,7 @@ namespace DallaTo.Data
             try
             {
                 await database.DeleteAllAsync<ParkRide>();
-                database.InsertAllAsync(parks, true);
+                await database.InsertAllAsync(parks, true);
                 return true;
             }
             catch (Exception e)

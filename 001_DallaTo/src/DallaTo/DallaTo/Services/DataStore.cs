@@ -121,7 +121,7 @@ namespace DallaTo.Services
                                 var adpath = System.IO.Path.Combine(directoryPath, slotid);
                                 try
                                 {
-                                    System.IO.Directory.Delete(adpath);
+                                    System.IO.Directory.Delete(adpath, true);
                                 }
                                 catch { }
 
@@ -149,6 +149,10 @@ namespace DallaTo.Services
                                     {
                                         return null;
                                     }
+                                }
+                                else
+                                {
+                                    return null;
                                 }
 
                             }
@@ -206,7 +210,7 @@ namespace DallaTo.Services
                     var cloudparks = await ApiClient.GetParkAndRide(lat, lon, apidata);
                     if (cloudparks != null && cloudparks.Any())
                     {
-                        App.Database.RefreshParkRide(cloudparks);
+                        await App.Database.RefreshParkRide(cloudparks);
                         return cloudparks;
                     }
 
@@ -758,7 +762,7 @@ namespace DallaTo.Services
                 }
 
                 //get mobile do        
-                var mid = Application.Current.Properties["MobileID"];
+                Application.Current.Properties.TryGetValue("MobileID", out var mid);
 
                 //construct data
                 var a = new ApiData()
