@@ -31,7 +31,7 @@ namespace DallaTo.Views
 
             vm.LoadListsCommand.Execute(null);
 
-            showtab(tab.Value);
+            showtab(tab ?? 0);
         }
         
         private void showtab(int tab)

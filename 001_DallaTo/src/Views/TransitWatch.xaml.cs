@@ -93,7 +93,13 @@ namespace DallaTo.Views
         {
             if (!string.IsNullOrEmpty(vm.twhotline))
             {
-                PhoneDialer.Open(vm.twhotline);
+                try
+                {
+                    PhoneDialer.Open(vm.twhotline);
+                }
+                catch (NotSupportedException)
+                {
+                }
             }
         }
         public void TakePhoto_Clicked(System.Object sender, System.EventArgs e)

@@ -25,7 +25,7 @@ namespace DallaTo.Views
 
             vm.LoadListsCommand.Execute(tab);
             if (route != null) { FilterMenu.IsVisible = false; }
-            showtab((int)tab);
+            showtab(tab ?? 0);
         }
 
         async void ServiceTapped(object sender, ItemTappedEventArgs e)
