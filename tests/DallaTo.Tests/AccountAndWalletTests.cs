@@ -172,7 +172,7 @@ namespace DallaTo.Tests
 
         // J36: the ad slots of a closed page load no more ads: logging in again earns no stars for ads the rider no longer sees (150 + 30 seen).
         [Fact]
-        public void J36_ClosedPageLoadsNoAds()
+        public void J36ClosedPageLoadsNoAds()
         {
             using var s = LoggedIn();
             s.Do("tap MENU");

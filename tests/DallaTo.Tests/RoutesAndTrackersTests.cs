@@ -41,7 +41,7 @@ namespace DallaTo.Tests
 
         // J11: the rider turns the location on and pulls the empty nearby list down: it shows the routes near the rider.
         [Fact]
-        public void J11_PullNearby()
+        public void J11PullNearby()
         {
             using var s = new Session(location: null, now: Monday);
             Transit(s);
