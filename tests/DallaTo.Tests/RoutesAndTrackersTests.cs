@@ -121,8 +121,8 @@ namespace DallaTo.Tests
         [Fact]
         public void J14()
         {
-            // A Monday morning a week or more before the phone's clock: each bus last reported days ago.
-            using var s = new Session(now: System.DateTime.Today.AddDays(-7 - ((int)System.DateTime.Today.DayOfWeek + 6) % 7).AddHours(8.25).ToString("s"));
+            // The server's clock starts days before the phone's: each bus last reported minutes ago and more.
+            using var s = new Session(now: Monday);
             Transit(s);
             s.Do("tap BUS TRACKER");
             s.Do("tap Harbor Boulevard");
