@@ -238,9 +238,10 @@ namespace DallaTo.ViewModels
         {
             try
             {
+                var cards = await Task.Run(() => DataStore.GetRegisteredEasyCards());
+                if (cards == null) return;
                 this.RegEasyCardWalletHeight = 0;
                 this.RegisteredEasyCards = new ObservableCollection<EasyCard>();
-                var cards = await Task.Run(() => DataStore.GetRegisteredEasyCards());
                 if (cards != null && cards.Count > 0)
                 {
                     this.RegisteredEasyCards = new ObservableCollection<EasyCard>(cards);

@@ -54,6 +54,7 @@ namespace DallaTo.ViewModels
                     return await ApiClient.GetMoverStationTracks(StationId, track, await DataStore.GetApiData());
                 });
                 track = "no";
+                if (arrivals == null) return;
                 TimeUpdated = TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
                 if (arrivals.Any())
                 {

@@ -193,6 +193,7 @@ namespace DallaTo.ViewModels
 				IsBusy = true;
 				var res = await Task.Run(async () => await ApiClient.GetBusTracker(RouteId, direction, stopid, await DataStore.GetApiData(),track));
 				track = "no";
+				if (res == null) return;
 				TimeUpdated = TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
 				if (res.Any())
 				{
