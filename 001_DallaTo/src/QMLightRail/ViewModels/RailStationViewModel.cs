@@ -181,6 +181,7 @@ namespace DallaTo.ViewModels
                        return await ApiClient.GetRailStationTracks(stationid, null, track, await DataStore.GetApiData());
                    });
                 track = "no";
+                if (stationtracks == null) return;
                 TimeUpdated = TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
                 if (stationtracks != null && stationtracks.Any())
                 {
