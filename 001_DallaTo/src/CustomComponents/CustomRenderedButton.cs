@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace DallaTo.CustomComponents
 {
-    // A Button whose Android renderer (Helpers/CustomRenderedButton.cs) keeps the text's case.
+    // A Button whose Android renderer (CustomRenderedButtonRenderer in the Android head) keeps the text's case.
     public class CustomRenderedButton : Button
     {
     }
