@@ -157,7 +157,7 @@ namespace DallaTo.Tests
             using var s = new Session(now: Monday);
             Home(s);
             s.Do("tap MyLocationButton");
-            s.Do("type currloc Riverwalk");
+            s.Do("type destinationEntry Riverwalk");
             string screen = s.Do("tap ❯");
             Assert.Contains("LetterSpacingLabel thetitle \"TRIP PLANNER\"", screen);
             Assert.Contains("/pages/tripplanner?from=25.7743%2C-80.1937&to=Riverwalk\"", screen);

@@ -52,11 +52,11 @@ namespace DallaTo.CustomComponents
 				Labeltext = l?.InfoContent;
 			} else{
                 var e = await DataStore.GetAdditionalInfo("Promotion");
-                var html = e?.InfoContent;
-                if(!string.IsNullOrEmpty(html)){
+                var promotion = e?.InfoContent;
+                if(!string.IsNullOrEmpty(promotion)){
                     var extraStyle = Device.RuntimePlatform == Device.iOS ? "<style>body{font-size:40px}</style>" : "";
                     StackPadding = 10;
-                    Labeltext = html;
+                    Labeltext = promotion;
                     var f = await DataStore.GetAdditionalInfo("PromotionDescription");
                     this.html = f?.InfoContent + extraStyle;
                 }

@@ -59,7 +59,7 @@ namespace DallaTo.Data
             }
             return null;
         }
-        public bool AdStarAccount(StarsAccount acc)
+        public bool AddStarAccount(StarsAccount acc)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace DallaTo.Data
             }
             return false;
         }
-        public bool AdTransactions(List<Transaction> t)
+        public bool AddTransactions(List<Transaction> t)
         {
             try
             {
@@ -340,14 +340,14 @@ namespace DallaTo.Data
             return null;
 
         }
-        public async Task<bool> RefreshStops(List<BusStop> routes)
+        public async Task<bool> RefreshStops(List<BusStop> stops)
         {
             try
             {
                 await database.DeleteAllAsync<BusStop>();
-                if (routes != null && routes.Count > 0)
+                if (stops != null && stops.Count > 0)
                 {
-                    await database.InsertAllAsync(routes, true);
+                    await database.InsertAllAsync(stops, true);
                     return true;
                 }
             }

@@ -13,7 +13,7 @@ namespace DallaTo.Data
         public static string transitWatchUrl => apiRoot + "/transitwatch";
         public const bool isTest= false;
 
-        public static Dictionary<string, string> PassAndCardsDicttionary = new Dictionary<string, string>
+        public static Dictionary<string, string> PassAndCardsDictionary = new Dictionary<string, string>
         {
             {"17234","mobile1day" },
             {"234","mobile1day" },
@@ -125,7 +125,7 @@ namespace DallaTo.Data
         public static class MESSAGECENTER
         {
             public const string ISPDF = "this is a pdf";
-            public const string LOGINSUCCESSFULL = "Login successfull";
+            public const string LOGINSUCCESSFUL = "Login successfull";
             public const string DONELOADING = "Done loading";
             public const string TABACTIVATED = "Tab activated";
             public const string PASSACTIVATED = "Easy pass activated";

@@ -14,7 +14,7 @@ namespace DallaTo.Helpers
         readonly CultureInfo _culture;
         private const string ResourceId = "DallaTo.AppResources";
 
-        private static readonly Lazy<ResourceManager> _ressources = new Lazy<ResourceManager>(
+        private static readonly Lazy<ResourceManager> _resources = new Lazy<ResourceManager>(
         () => new ResourceManager(ResourceId, typeof(TranslateExtension).GetTypeInfo().Assembly));
 
         public TranslateExtension()
@@ -30,7 +30,7 @@ namespace DallaTo.Helpers
             if (Text == null)
                 return "";
 
-            string translation = _ressources.Value.GetString(Text, _culture);
+            string translation = _resources.Value.GetString(Text, _culture);
             if (translation == null)
             {
                 translation = Text; // returns the key, which GETS DISPLAYED TO THE USER
@@ -45,7 +45,7 @@ namespace DallaTo.Helpers
             try
             {
                 CultureInfo _cult = DependencyService.Get<ILocalize>().GetPreferredLanguage();
-                return _ressources.Value.GetString(t.ToUpper(), _cult);
+                return _resources.Value.GetString(t.ToUpper(), _cult);
             } catch
             {
                 return "";

@@ -301,7 +301,7 @@ namespace DallaTo.Services
                
                 int? id = null;
                 var apidata = await GetApiData();
-                return await ApiClient.GetRiderAlers(id,null, apidata);
+                return await ApiClient.GetRiderAlerts(id,null, apidata);
             }
             catch { }
             return null;
@@ -517,7 +517,7 @@ namespace DallaTo.Services
                     var lon = loc.Longitude;
                     int? id = null;
                     var apidata = await GetApiData();
-                    var cloud = await ApiClient.GetMoverSations(lat,lon, id, apidata);
+                    var cloud = await ApiClient.GetMoverStations(lat,lon, id, apidata);
                     App.Database.RefreshMoverStations(cloud);
                     return cloud;
                 }
@@ -673,8 +673,8 @@ namespace DallaTo.Services
                             {
                                 
                                 var img = await GetCodeImage(item.ImageName.Replace(".png", ""));
-                                var stream = img.ItemData;
-                                item.Img = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(stream)));
+                                var base64 = img.ItemData;
+                                item.Img = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(base64)));
                             }
                             catch { }
                         }
@@ -751,13 +751,13 @@ namespace DallaTo.Services
                 //get city from the device placemark 
                 if (locator.IsGeolocationAvailable && locator.IsGeolocationEnabled)
                 {
-                    var placemarks = await LocationModel.RequestPlaceMarkAsync();
-                    if(placemarks != null)
+                    var placemark = await LocationModel.RequestPlaceMarkAsync();
+                    if(placemark != null)
                     {
-                        city = placemarks.Locality;
-                        country = placemarks.CountryName;
-                        zip = placemarks.PostalCode;
-                        state = placemarks.AdminArea;
+                        city = placemark.Locality;
+                        country = placemark.CountryName;
+                        zip = placemark.PostalCode;
+                        state = placemark.AdminArea;
                     }
                 }
 

@@ -380,7 +380,7 @@ namespace DallaTo.ViewModels
             }
         }
 
-        public string BuildEmbedUrl(string videoSource)
+        public string BuildEmbedHtml(string videoSource)
         {
             string embedHtml = $"<iframe style=\"width:100%;\" src=\"{videoSource}\" frameborder=\"0\" allowfullscreen></iframe>";
             return BuildFinalHtml(embedHtml);

@@ -281,9 +281,9 @@ namespace DallaTo.ViewModels
                     time = " (" + min.ToString() + " min ago)";
                 }
                 string title = "Bus# " + p.Name + " " + p.Service;
-                string updated = "To " + p.TripHeadsign;
+                string destination = "To " + p.TripHeadsign;
 
-                CalloutDefinition cd = new CalloutDefinition(title, updated + time);
+                CalloutDefinition cd = new CalloutDefinition(title, destination + time);
                 MapPoint mp = new MapPoint(p.Longitude, p.Latitude, SpatialReferences.Wgs84);
                 map.ShowCalloutAt(mp, cd);
             }
@@ -453,9 +453,9 @@ namespace DallaTo.ViewModels
                 MapPoint point = new MapPoint(l.Longitude, l.Latitude, SpatialReferences.Wgs84);
 
                 // Create the graphic and add it to the graphics overlay
-                Graphic bus = new Graphic(point, markerSymbol);
+                Graphic myPositionGraphic = new Graphic(point, markerSymbol);
                 myPositionOverlay.Graphics.Clear();
-                myPositionOverlay.Graphics.Add(bus);
+                myPositionOverlay.Graphics.Add(myPositionGraphic);
             }
         }
 

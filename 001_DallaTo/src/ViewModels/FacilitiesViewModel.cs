@@ -13,10 +13,10 @@ namespace DallaTo.ViewModels
     public class FacilitiesViewModel : BaseViewModel
     {
         public int moverescheight, movereleheight, railescheight, raileleheight;
-        bool isServieVisible;
+        bool isUpdateVisible;
         ObservableCollection<Facility> railAlertsesc, moverAlertsesc, railAlertsele, moverAlertsele;
         string alert;
-        List<Facility> allServiceUpdates;
+        List<Facility> allFacilities;
         public int MoverEscHeight
         {
             get
@@ -84,8 +84,8 @@ namespace DallaTo.ViewModels
         }
         public bool IsUpdateVisible
         {
-            get { return isServieVisible; }
-            set { SetProperty(ref isServieVisible, value); }
+            get { return isUpdateVisible; }
+            set { SetProperty(ref isUpdateVisible, value); }
         }
         public string ServiceUpdateText
         {
@@ -105,7 +105,7 @@ namespace DallaTo.ViewModels
             try
             {
                 IsBusy = true;
-                allServiceUpdates = await DataStore.GetFacilities();
+                allFacilities = await DataStore.GetFacilities();
                 await LoadLists();
             }
             catch
@@ -120,19 +120,19 @@ namespace DallaTo.ViewModels
             try
             {
                 IsBusy = true;
-                if (allServiceUpdates == null)
+                if (allFacilities == null)
                 {
-                    allServiceUpdates = await DataStore.GetFacilities();
+                    allFacilities = await DataStore.GetFacilities();
                 }
-                if (allServiceUpdates != null)
+                if (allFacilities != null)
                 {
-                    MoverAlertsEsc = new ObservableCollection<Facility>(allServiceUpdates.Where(a => a.Mover == 1 && a.Type=="esc").OrderBy(a => a.LocationName));
+                    MoverAlertsEsc = new ObservableCollection<Facility>(allFacilities.Where(a => a.Mover == 1 && a.Type=="esc").OrderBy(a => a.LocationName));
                     MoverEscHeight = moverAlertsesc.Count * 55;
-                    MoverAlertsEle = new ObservableCollection<Facility>(allServiceUpdates.Where(a => a.Mover == 1 && a.Type == "elv").OrderBy(a => a.LocationName));
+                    MoverAlertsEle = new ObservableCollection<Facility>(allFacilities.Where(a => a.Mover == 1 && a.Type == "elv").OrderBy(a => a.LocationName));
                     MoverEleHeight = moverAlertsele.Count * 55;
-                    RailAlertsEsc = new ObservableCollection<Facility>(allServiceUpdates.Where(a => a.Rail == 1 && a.Type == "esc").OrderBy(a => a.LocationName));
+                    RailAlertsEsc = new ObservableCollection<Facility>(allFacilities.Where(a => a.Rail == 1 && a.Type == "esc").OrderBy(a => a.LocationName));
                     RailEscHeight = railAlertsesc.Count * 55;
-                    RailAlertsEle = new ObservableCollection<Facility>(allServiceUpdates.Where(a => a.Rail == 1 && a.Type == "elv").OrderBy(a => a.LocationName));
+                    RailAlertsEle = new ObservableCollection<Facility>(allFacilities.Where(a => a.Rail == 1 && a.Type == "elv").OrderBy(a => a.LocationName));
                     RailEleHeight = railAlertsele.Count * 55;
                 }
             }

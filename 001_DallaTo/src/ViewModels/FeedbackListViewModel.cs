@@ -10,16 +10,16 @@ namespace DallaTo.ViewModels
 {
     public class FeedbackListViewModel : BaseViewModel
     {
-        string t;
+        string header;
         public string Header
         {
             get
             {
-                return t;
+                return header;
             }
             set
             {
-                SetProperty(ref t, value);
+                SetProperty(ref header, value);
             }
         }
 

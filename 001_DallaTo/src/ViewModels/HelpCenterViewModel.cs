@@ -37,18 +37,18 @@ namespace DallaTo.ViewModels
         {
             try
             {
-                var lang = Device.RuntimePlatform == "iOS" ? "<style>body{font-size:40px}</style>":"";
+                var extraStyle = Device.RuntimePlatform == "iOS" ? "<style>body{font-size:40px}</style>":"";
                 Fares = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("Fares"))?.InfoContent+"<style>body { background-color:#20262b;color:white;font-family:Arial } </style>"+lang
+                    Html = (await DataStore.GetAdditionalInfo("Fares"))?.InfoContent+"<style>body { background-color:#20262b;color:white;font-family:Arial } </style>"+extraStyle
                 };
                 Faqs = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("FAQ"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
+                    Html = (await DataStore.GetAdditionalInfo("FAQ"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + extraStyle
                 };
                 Phones = new HtmlWebViewSource
                 {
-                    Html = (await DataStore.GetAdditionalInfo("Phone"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + lang
+                    Html = (await DataStore.GetAdditionalInfo("Phone"))?.InfoContent + "<style>body { background-color:#20262b;color:white;font-family:Arial } </style>" + extraStyle
                 }; 
             }
             catch

@@ -28,7 +28,7 @@ namespace DallaTo.ViewModels
         public MetrobusRoutesViewModel()
         {
             LoadNearByCommand = new Command(async () => await ExecuteLoadNearByCommand());
-            LoadAllCommand = new Command(async () => await ExecuteLoaAllCommand());
+            LoadAllCommand = new Command(async () => await ExecuteLoadAllCommand());
             RefreshNearByCommand = new Command(async () => await ExecuteRefreshNearByCommand());
             RefreshAllCommand = new Command(async () => await ExecuteRefreshAllCommand());
         }
@@ -73,7 +73,7 @@ namespace DallaTo.ViewModels
 
         }
 
-        async Task ExecuteLoaAllCommand()
+        async Task ExecuteLoadAllCommand()
         {
             try
             {
@@ -134,7 +134,7 @@ namespace DallaTo.ViewModels
                 int? id = null;
                 var routes = await ApiClient.GetRoutes(id, await DataStore.GetApiData());
                 allRoutes = routes;
-                await ExecuteLoaAllCommand();
+                await ExecuteLoadAllCommand();
 
             }
             catch (Exception e)

@@ -64,12 +64,12 @@ namespace DallaTo.ViewModels
                 SetProperty(ref vehicleid, value);
                 try
                 {
-                    var thestop = allpositions.Where(a => a.TrainID == vehicleid).FirstOrDefault();
-                    if (thestop != null)
+                    var thevehicle = allpositions.Where(a => a.TrainID == vehicleid).FirstOrDefault();
+                    if (thevehicle != null)
                     {
                         ShowTracker = false;
-                        SetViewPoint(thestop.Latitude, thestop.Longitude);
-                        showCalloutForBus(thestop);
+                        SetViewPoint(thevehicle.Latitude, thevehicle.Longitude);
+                        showCalloutForBus(thevehicle);
                     }
                 }
                 catch { }
@@ -223,8 +223,8 @@ namespace DallaTo.ViewModels
                         LoopID = b.Key,
                         ShapeList = b.ToList()
                     }).OrderByDescending(a => a.ShapeList.Count);
-                    var innermost = sb.Where(a => a.LoopID != "INN");
-                    var outer = sb.Where(a => a.LoopID == "INN").FirstOrDefault();
+                    var otherLoops = sb.Where(a => a.LoopID != "INN");
+                    var innerLoop = sb.Where(a => a.LoopID == "INN").FirstOrDefault();
 
                     int lineindex = 0;
 

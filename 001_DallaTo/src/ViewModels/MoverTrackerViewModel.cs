@@ -30,12 +30,12 @@ namespace DallaTo.ViewModels
         public MoverTrackerViewModel()
         {
             AllRoutes = new ObservableCollection<MoverStation>();
-            LoadAllCommand = new Command(async () => await ExecuteLoaAllCommand());
+            LoadAllCommand = new Command(async () => await ExecuteLoadAllCommand());
             Refresh = new Command(async () => await ExecuteRefreshNearByCommand());
-            SortByDistance = new Command(async () => await ExecutSortByDistanceCommand());
+            SortByDistance = new Command(async () => await ExecuteSortByDistanceCommand());
             SortByName = new Command(async () => await ExecuteSortByNameCommand());
         }
-        async Task ExecuteLoaAllCommand()
+        async Task ExecuteLoadAllCommand()
         {
             IsBusy2 = true;
             try
@@ -78,7 +78,7 @@ namespace DallaTo.ViewModels
                         return await DataStore.GetMoverStations();
                     });
                     allStations = allstations;
-                    await ExecuteLoaAllCommand();
+                    await ExecuteLoadAllCommand();
 
                 }
             }
@@ -130,7 +130,7 @@ namespace DallaTo.ViewModels
                 IsBusy = false;
             }
         }
-        async Task ExecutSortByDistanceCommand()
+        async Task ExecuteSortByDistanceCommand()
         {
             IsBusy = true;
             try

@@ -140,10 +140,10 @@ namespace DallaTo.ViewModels
                     parksOverlay.Graphics.Clear();
                     foreach (var s in allpositions)
                     {
-                        var g = new MapPoint(s.Longitude, s.Latitude, SpatialReferences.Wgs84);
-                        var context = new Graphic(g, img);
-                        parksOverlay.Graphics.Add(context);
-                        env.UnionOf(g.Extent);
+                        var point = new MapPoint(s.Longitude, s.Latitude, SpatialReferences.Wgs84);
+                        var graphic = new Graphic(point, img);
+                        parksOverlay.Graphics.Add(graphic);
+                        env.UnionOf(point.Extent);
                     }
 
                     await map.SetViewpointGeometryAsync(env.ToGeometry(), 50);

@@ -329,15 +329,15 @@ namespace DallaTo.ViewModels
             {
                 this.Station = s;
             }
-            var ship = new FavHistory()
+            var fav = new FavHistory()
             {
                 StationID = StationID,
                 IsFavorite = "N",
                 Type = "Rail",
                 Name = this.Title
             };
-            DataStore.UpdateFavHistory(ship);
-            var isfav = await DataStore.IsFavorite(ship);
+            DataStore.UpdateFavHistory(fav);
+            var isfav = await DataStore.IsFavorite(fav);
             IsFavorite = isfav;
         }
     }

@@ -94,13 +94,13 @@ namespace DallaTo.ViewModels
             IsDestination = !string.IsNullOrEmpty(fromStation);
             direction = dir;
             this.order = order;
-            LoadAllCommand = new Command(async () => await ExecuteLoaAllCommand());
+            LoadAllCommand = new Command(async () => await ExecuteLoadAllCommand());
             RefreshNearByCommand = new Command(async () => await ExecuteRefreshNearByCommand());
-            SortByDistance = new Command(async () => await ExecutSortByDistanceCommand());
+            SortByDistance = new Command(async () => await ExecuteSortByDistanceCommand());
             SortByName = new Command(async () => await ExecuteSortByNameCommand());
         }
 
-        private async Task ExecuteLoaAllCommand()
+        private async Task ExecuteLoadAllCommand()
         {
             IsBusy2 = true;
             try
@@ -151,7 +151,7 @@ namespace DallaTo.ViewModels
                 if (HasLocationOn)
                 {
                     allStations = null;
-                    await ExecuteLoaAllCommand();
+                    await ExecuteLoadAllCommand();
                 }
 
 
@@ -201,7 +201,7 @@ namespace DallaTo.ViewModels
             }
         }
 
-        private async Task ExecutSortByDistanceCommand()
+        private async Task ExecuteSortByDistanceCommand()
         {
 
             try

@@ -127,8 +127,8 @@ namespace DallaTo.ViewModels
             IconName = "icon_sortup.png";
             LoadStopsCommand = new Command(async () => await ExecuteLoadByDirectionCommand());
             LoadAllDirectionsCommand = new Command(async () => await ExecuteLoadAllDirectionsCommand());
-            SortCommand = new Command(async () => await ExecutSortCommand());
-            SortBySequenceCommand = new Command(async () => await ExecutSortSequenceCommand());
+            SortCommand = new Command(async () => await ExecuteSortCommand());
+            SortBySequenceCommand = new Command(async () => await ExecuteSortSequenceCommand());
 
         }
 
@@ -144,10 +144,10 @@ namespace DallaTo.ViewModels
                 allStops = await Task.Run(async () => await DataStore.GetStops(routeId));
                 if (!string.IsNullOrEmpty(scheddirection))
                 {
-                    var nexropen = allStops.Where(a => a.Direction == scheddirection && a.Sequence == sequence).FirstOrDefault();
-                    if (nexropen != null)
+                    var fromStop = allStops.Where(a => a.Direction == scheddirection && a.Sequence == sequence).FirstOrDefault();
+                    if (fromStop != null)
                     {
-                        stop1Name = nexropen.StopName;
+                        stop1Name = fromStop.StopName;
                     }
                     allStops = allStops.Where(a => a.Direction == scheddirection && a.Sequence > sequence).ToList();
                     Stops = new ObservableCollection<BusStop>(
@@ -286,7 +286,7 @@ namespace DallaTo.ViewModels
                 IsBusy = false;
             }
         }
-        private async Task ExecutSortCommand()
+        private async Task ExecuteSortCommand()
         {
             try
             {
@@ -307,7 +307,7 @@ namespace DallaTo.ViewModels
             }
 
         }
-        private async Task ExecutSortSequenceCommand()
+        private async Task ExecuteSortSequenceCommand()
         {
             try
             {

@@ -208,7 +208,7 @@ namespace DallaTo.ViewModels
                     }
                     else if (type == "Mover")
                     {
-                        var result = await Task.Run(async () => await ApiClient.GetMoverSations(x, y, null, await DataStore.GetApiData()));
+                        var result = await Task.Run(async () => await ApiClient.GetMoverStations(x, y, null, await DataStore.GetApiData()));
                         if (result != null)
                         {
                             MoverResults = new ObservableCollection<MoverStation>(result.OrderBy(a => a.Distance));

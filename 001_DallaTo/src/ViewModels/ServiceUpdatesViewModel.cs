@@ -21,7 +21,7 @@ namespace DallaTo.ViewModels
         }
         public int servicetab;
 
-        bool isServieVisible;
+        bool isUpdateVisible;
 
         ObservableCollection<ServiceUpdateModel> busAlerts;
 
@@ -59,8 +59,8 @@ namespace DallaTo.ViewModels
 
         public bool IsUpdateVisible
         {
-            get { return isServieVisible; }
-            set { SetProperty(ref isServieVisible, value); }
+            get { return isUpdateVisible; }
+            set { SetProperty(ref isUpdateVisible, value); }
         }
         string route;
         string routetext;

@@ -380,8 +380,8 @@ namespace DallaTo.ViewModels
         {
             try
             {
-                var vmuser = await DataStore.GetLocation();
-                if (vmuser.Latitude == 0 && vmuser.Longitude == 0)
+                var userLocation = await DataStore.GetLocation();
+                if (userLocation.Latitude == 0 && userLocation.Longitude == 0)
                 {
                     await Application.Current.MainPage.DisplayAlert(error, errormsg, "Ok");
                     return false;
@@ -414,9 +414,9 @@ namespace DallaTo.ViewModels
                 {
                     report.report_summary.coordinate = new Coordinate()
                     {
-                        accuracy = (int)(vmuser.Accuracy == null ? 0 : vmuser.Accuracy),
-                        latitude = vmuser.Latitude,
-                        longitude = vmuser.Longitude,
+                        accuracy = (int)(userLocation.Accuracy == null ? 0 : userLocation.Accuracy),
+                        latitude = userLocation.Latitude,
+                        longitude = userLocation.Longitude,
                         received = getjstime(now)
                     };
                     report.report.coordinate = report.report_summary.coordinate;

@@ -152,7 +152,7 @@ namespace DallaTo.Views
 
         static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         static Style GetStyle(string key)

@@ -8,10 +8,10 @@ namespace DallaTo.Views
     public partial class BusRouteMap : ContentPage
     {
         BusRouteMapViewModel vm;
-        public BusRouteMap(int routeId,string sroute, string type, bool focusLocation, bool showCarrousels, int stopid, string direction, string busname = null,bool showAll=false)
+        public BusRouteMap(int routeId,string sroute, string type, bool focusLocation, bool showCarousels, int stopid, string direction, string busname = null,bool showAll=false)
         {
             InitializeComponent();
-            vm = new BusRouteMapViewModel(routeId, sroute, MyMapView,focusLocation,type,showCarrousels, stopid,direction, busname,showAll);
+            vm = new BusRouteMapViewModel(routeId, sroute, MyMapView,focusLocation,type,showCarousels, stopid,direction, busname,showAll);
             this.BindingContext = vm;
 
             if(vm.Positions==null||vm.Positions.Count==0)

@@ -35,7 +35,7 @@ namespace DallaTo.Views
             InitializeComponent();
             vm = new HomeViewModel();
             BindingContext = vm;
-            HistoryResults.ItemTemplate = new DataTemplate(() => new bd { parentValues = new object[] { this } }.LoadDataTemplate());
+            HistoryResults.ItemTemplate = new DataTemplate(() => new HistoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
             FavBusList.ItemTemplate = FavRailList.ItemTemplate = FavMoverList.ItemTemplate = CreateStopItemTemplate();
 
             if (Application.Current.Properties.ContainsKey("HomeLastTab")) {
@@ -198,7 +198,7 @@ namespace DallaTo.Views
             showtab(((Picker)sender).SelectedIndex.ToString());
         }
 
-        void View_Please_Tapped(object sender, EventArgs e)
+        void Wallet_Tapped(object sender, EventArgs e)
         {
             if (!Wallet.vm.HasActive)
             {
@@ -328,7 +328,7 @@ namespace DallaTo.Views
 
         private void planatrip_Clicked(object sender, EventArgs e)
         {
-            Preferences.Set("WhereTo", currloc.Text);
+            Preferences.Set("WhereTo", destinationEntry.Text);
             Directions_Clicked(sender, e);
         }
 
@@ -440,7 +440,7 @@ namespace DallaTo.Views
             });
         }
 
-        private sealed partial class bd {
+        private sealed partial class HistoryItemTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {

@@ -38,11 +38,11 @@ namespace DallaTo.Views
             });
             await Task.Delay(3000);
 
-            var mainpage = Application.Current as App;
-            mainpage.MainPage = mainpage.Home;
+            var app = Application.Current as App;
+            app.MainPage = app.Home;
 
-            mainpage.MainPage.Navigation.PopAsync();
-            mainpage.MainPage.Navigation.PopToRootAsync();
+            app.MainPage.Navigation.PopAsync();
+            app.MainPage.Navigation.PopToRootAsync();
        
            
         }

@@ -565,7 +565,7 @@ namespace DallaTo.Views
 
         private static string LocalizedText(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private ViewCell CreateStationCell()

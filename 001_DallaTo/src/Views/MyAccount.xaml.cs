@@ -121,8 +121,8 @@ namespace DallaTo.Views
                     PlatesResults.Children.Clear();
                     PlatesResults.Children.Add(PlatesWebview);
 
-                    //Purchages Webview
-                    WebView PurchagesWebview = new WebView
+                    //Purchases Webview
+                    WebView PurchasesWebview = new WebView
                     {
                         Source = vm.PurchaseHistory,
                         MinimumHeightRequest = 100,
@@ -130,9 +130,9 @@ namespace DallaTo.Views
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         TabIndex = 30
                     };
-                    AutomationProperties.SetIsInAccessibleTree(PurchagesWebview, true);
+                    AutomationProperties.SetIsInAccessibleTree(PurchasesWebview, true);
                     PurchasesResults.Children.Clear();
-                    PurchasesResults.Children.Add(PurchagesWebview);
+                    PurchasesResults.Children.Add(PurchasesWebview);
 
                 }
 

@@ -59,7 +59,7 @@ namespace DallaTo.Views
             });
         }
 
-        async Task AdAds()
+        async Task AddAds()
         {
 
             videos.Children.Add(new AdSlot() { SlotID = "7ee08379-47f6-e911-828b-281878b82e3a", RequestedWidth = 300, RequestedHeight = 250, TabIndex = 102 });
@@ -88,7 +88,7 @@ namespace DallaTo.Views
             if (!vm.IsOptedIn) {
                 return;
             }
-            if (!videosshown) { AdAds();videosshown = true; }
+            if (!videosshown) { AddAds();videosshown = true; }
            
             DashResults.IsVisible = false;
             EarnResults.IsVisible = false;

@@ -38,7 +38,7 @@ namespace DallaTo.Views
         void init()
         {
             BindingContext = vm;
-            BusList.ItemTemplate = new DataTemplate(() => new dm { parentValues = new object[] { this } }.LoadDataTemplate());
+            BusList.ItemTemplate = new DataTemplate(() => new BusResultTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
             RailList.ItemTemplate = CreateSearchResultTemplate();
             MoverList.ItemTemplate = CreateStationTemplate();
             TimesList.ItemTemplate = new DataTemplate(CreateResultCell);
@@ -74,7 +74,7 @@ namespace DallaTo.Views
             await Navigation.PushAsync(new BusStop((int)b.RouteID, int.Parse(vm.stopId), b.RouteName, b.RouteName, b.Direction, -1, b.Color));
         }
 
-        private sealed partial class dm {
+        private sealed partial class BusResultTemplate {
             internal object[] parentValues;
 
             internal object LoadDataTemplate() {

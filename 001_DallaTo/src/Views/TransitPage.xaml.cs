@@ -20,7 +20,7 @@ namespace DallaTo.Views
             BindingContext = vm;
             Footer.ActivePage = "transit";
             NearByList.ItemTemplate = CreateNearbyItemTemplate();
-            ParkRideList.ItemTemplate = new DataTemplate(LoadStopCellTemplate);
+            ParkRideList.ItemTemplate = new DataTemplate(LoadParkRideCellTemplate);
 
             App app = (Application.Current as App);
 
@@ -169,7 +169,7 @@ namespace DallaTo.Views
             });
         }
 
-        private object LoadStopCellTemplate()
+        private object LoadParkRideCellTemplate()
         {
             var cell = new ViewCell();
 
@@ -186,7 +186,7 @@ namespace DallaTo.Views
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            var stopInfo = new StackLayout
+            var parkRideInfo = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Margin = new Thickness(0d, 0d, 0d, 0d),
@@ -199,16 +199,16 @@ namespace DallaTo.Views
             nameLabel.LetterSpacing = 0.125f;
             nameLabel.SetBinding(Label.TextProperty, "Name");
             nameLabel.Style = GetResourceStyle("stopLoc");
-            stopInfo.Children.Add(nameLabel);
+            parkRideInfo.Children.Add(nameLabel);
 
             var descriptionLabel = new LetterSpacingLabel();
             AutomationProperties.SetIsInAccessibleTree(descriptionLabel, true);
             descriptionLabel.LetterSpacing = 0.0625f;
             descriptionLabel.SetBinding(Label.TextProperty, "Description");
             descriptionLabel.Style = GetResourceStyle("toLoc");
-            stopInfo.Children.Add(descriptionLabel);
+            parkRideInfo.Children.Add(descriptionLabel);
 
-            row.Children.Add(stopInfo);
+            row.Children.Add(parkRideInfo);
 
             var distanceInfo = new StackLayout
             {

@@ -52,7 +52,7 @@ namespace DallaTo.Views
                 })
             });
             
-            button_STSTConnect.GestureRecognizers.Add(new TapGestureRecognizer()
+            button_STSConnect.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(() => {
                     Navigation.PushAsync(new HtmlPage(true, "STS CONNECT", "STS Connect", null, null, null, null, null));

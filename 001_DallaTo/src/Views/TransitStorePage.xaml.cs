@@ -50,7 +50,7 @@ namespace DallaTo.Views {
             MessagingCenter.Unsubscribe<App>(this, "Login successfull");
         }
 
-        private void aml(App sender) {
+        private void OnLoginSuccessful(App sender) {
             checkLogin();
         }
 
