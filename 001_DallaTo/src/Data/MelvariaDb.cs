@@ -263,8 +263,7 @@ namespace DallaTo.Data
         {
             try
             {
-                var result = await database.QueryAsync<AdditionalInfo>("Select * from AdditionalInfo where InfoType=?", $"{type}");
-                return result[0];
+                return (await database.QueryAsync<AdditionalInfo>("Select * from AdditionalInfo where InfoType=?", $"{type}"))[0];
             }
             catch (Exception e)
             { 
@@ -303,8 +302,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<RiderAlert> result = await database.QueryAsync<RiderAlert>("select * from RiderAlert");
-                return result;
+                return await database.QueryAsync<RiderAlert>("select * from RiderAlert");
             }
             catch (Exception e)
             {
@@ -318,8 +316,7 @@ namespace DallaTo.Data
             try
             {
                 await database.QueryAsync<RiderAlert>("Delete from RiderAlert");
-                int i = await database.InsertAllAsync(alerts, true);
-                return i > 0;
+                return await database.InsertAllAsync(alerts, true) > 0;
             }
             catch (Exception e)
             {
@@ -330,8 +327,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<BusStop> result = await database.QueryAsync<BusStop>("select * from BusStop where RouteId=?", id);
-                return result;
+                return await database.QueryAsync<BusStop>("select * from BusStop where RouteId=?", id);
             }
             catch (Exception e)
             {
@@ -362,8 +358,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<Models.Route> result = await database.QueryAsync<Models.Route>("select * from Route");
-                return result;
+                return await database.QueryAsync<Models.Route>("select * from Route");
             }
             catch (Exception e)
             {
@@ -392,8 +387,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<MoverStation> result = await database.QueryAsync<MoverStation>("select * from MoverStation");
-                return result;
+                return await database.QueryAsync<MoverStation>("select * from MoverStation");
             }
             catch (Exception e)
             {
@@ -422,8 +416,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<TrainStation> result = await database.QueryAsync<TrainStation>("select * from TrainStation");
-                return result;
+                return await database.QueryAsync<TrainStation>("select * from TrainStation");
             }
             catch (Exception e)
             {
@@ -452,8 +445,7 @@ namespace DallaTo.Data
         {
             try
             {
-                IEnumerable<UpdateLog> result = await database.QueryAsync<UpdateLog>("select * from UpdateLog");
-                return result;
+                return await database.QueryAsync<UpdateLog>("select * from UpdateLog");
             }
             catch (Exception e)
             {
@@ -466,8 +458,7 @@ namespace DallaTo.Data
         {
             try
             {
-                List<Account> acct = await database.QueryAsync<Account>("select * from Account");
-                return acct[0];
+                return (await database.QueryAsync<Account>("select * from Account"))[0];
             }
             catch (Exception e)
             {
@@ -494,8 +485,7 @@ namespace DallaTo.Data
         {
             try
             {
-                List<Token> acct = await database.QueryAsync<Token>("select * from Token");
-                return acct[0];
+                return (await database.QueryAsync<Token>("select * from Token"))[0];
             }
             catch (Exception e)
             {
@@ -508,8 +498,7 @@ namespace DallaTo.Data
             try
             {
                 await database.QueryAsync<Token>("Delete from Token");
-                int i = await database.InsertAsync(t);
-                return i > 0;
+                return await database.InsertAsync(t) > 0;
             }
             catch (Exception e)
             {
@@ -565,8 +554,7 @@ namespace DallaTo.Data
             try
             {
                 string query = "select * from ApiData";
-                List<ApiData> acct = await database.QueryAsync<ApiData>(query);
-                return acct[0];
+                return (await database.QueryAsync<ApiData>(query))[0];
             }
             catch (Exception e)
             {

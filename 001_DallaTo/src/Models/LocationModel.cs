@@ -24,9 +24,7 @@ namespace DallaTo.Models
 
                 if (placemarks != null)
                 {
-                    var placemark = placemarks?.FirstOrDefault();
-
-                    return placemark;
+                    return placemarks?.FirstOrDefault();
                 }
 
             }

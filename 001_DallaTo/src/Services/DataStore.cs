@@ -174,9 +174,8 @@ namespace DallaTo.Services
         {
             try
             {
-                var n = name;
                 var apidata = await GetApiData();
-                return (await ApiClient.AppCounter(n, apidata,var1,var2));
+                return (await ApiClient.AppCounter(name, apidata,var1,var2));
             }
             catch { }
             return false;
@@ -277,9 +276,8 @@ namespace DallaTo.Services
                 var local = await App.Database.GetAdditionalInfo(type);
                 if( local == null)
                 {
-                    var t = type;
                     var apidata = await GetApiData();
-                    var cloud = await ApiClient.GetAdditionalInfo(t, apidata);
+                    var cloud = await ApiClient.GetAdditionalInfo(type, apidata);
                     App.Database.AddAdditionalInfo(cloud);
                     return cloud;
                 }
@@ -472,9 +470,8 @@ namespace DallaTo.Services
                 var loc = await GetLocation();
                 var lat = loc.Latitude;
                 var lon = loc.Longitude;
-                var routeid = id;
                 var apidata = await GetApiData();
-                return await ApiClient.GetRouteStops(lat, lon, routeid, null, apidata);
+                return await ApiClient.GetRouteStops(lat, lon, id, null, apidata);
             }
             catch { }
             return null;
@@ -608,13 +605,10 @@ namespace DallaTo.Services
                 var acc = await GetAccount();
                 if (acc == null || acc.MobileUniqueid == null) { newacc = true; }
 
-                var u = username;
-                var p = password;
-                var uniqueid = id;
                 var apidata = await GetApiData();
 
                 //Attempt Authentication here
-                var res = await ApiClient.Authenticate(u, p, uniqueid,apidata);
+                var res = await ApiClient.Authenticate(username, password, id,apidata);
                 if (res != null && !string.IsNullOrEmpty(res.CustomerUniqueid))
                 {
                     if (newacc || acc.CustomerUniqueid != res.CustomerUniqueid)
@@ -804,9 +798,8 @@ namespace DallaTo.Services
                 var img = await App.Database.GetCodeImage(type);
                 if(img == null || String.IsNullOrEmpty(img.ItemData))
                 {
-                    var t = type;
                     var apidata = await GetApiData();
-                    var itemdata = await ApiClient.GetCodeImage(t, apidata);
+                    var itemdata = await ApiClient.GetCodeImage(type, apidata);
                     img = new CodeImage() { ItemData = itemdata, Type = type };
                     App.Database.InsertCodeImage(img);
                 }

@@ -297,10 +297,7 @@ namespace DallaTo.ViewModels
         {
             try
             {
-                int id = RouteId;
-                string direction = stop.Direction;
-                int stopid = stop.StopID;
-                List<BusTracker> data = await ApiClient.GetBusTracker(id,direction, stopid, await DataStore.GetApiData(), "no");
+                List<BusTracker> data = await ApiClient.GetBusTracker(RouteId,stop.Direction, stop.StopID, await DataStore.GetApiData(), "no");
                 TimeUpdated = DallaTo.Helpers.TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
                 if (data != null && data.Any())
                 {
@@ -627,9 +624,7 @@ namespace DallaTo.ViewModels
             List<BusPosition> items = new List<BusPosition>();
             try
             {
-                List<BusPosition> positions = await ApiClient.GetBusPositions(await DataStore.GetApiData(), routeId, null, null, null, null);
-
-                items = positions.ToList();
+                items = (await ApiClient.GetBusPositions(await DataStore.GetApiData(), routeId, null, null, null, null)).ToList();
             }
             catch (Exception e)
             {

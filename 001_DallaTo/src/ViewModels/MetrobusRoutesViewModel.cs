@@ -40,8 +40,7 @@ namespace DallaTo.ViewModels
                 if (HasLocationOn)
                 {
                     IsBusy = true;
-                    var loc = await DataStore.GetLocation();
-                    var location = loc;
+                    var location = await DataStore.GetLocation();
                     if (nearby == null)
                     {
                         nearby = await Task.Run(async () =>
@@ -80,9 +79,8 @@ namespace DallaTo.ViewModels
                 IsBusy2 = true;
                 if (allRoutes == null)
                 {
-                    var routes = await Task.Run(async () =>
+                    allRoutes = await Task.Run(async () =>
                         await DataStore.GetRoutes());
-                    allRoutes = routes;
                 }
                 if (string.IsNullOrEmpty(filter))
                 {
@@ -132,8 +130,7 @@ namespace DallaTo.ViewModels
             try
             {
                 int? id = null;
-                var routes = await ApiClient.GetRoutes(id, await DataStore.GetApiData());
-                allRoutes = routes;
+                allRoutes = await ApiClient.GetRoutes(id, await DataStore.GetApiData());
                 await ExecuteLoadAllCommand();
 
             }

@@ -533,7 +533,7 @@ namespace DallaTo.ViewModels
         private async Task<List<ShapeModel>> getShapes()
         {
             var appdata = await DataStore.GetApiData();
-            return (await ApiClient.GetMoverShapes(apidata: appdata)).Cast<ShapeModel>().ToList();
+            return (await ApiClient.GetMoverShapes(apidata: appdata)).ToList();
         }
         private async Task<List<MetroMoverPosition>> getPositions()
         {
@@ -541,8 +541,7 @@ namespace DallaTo.ViewModels
             {
 
                 var appdata = await DataStore.GetApiData();
-                var positions = await ApiClient.GetMoverPositions(appdata);
-                return positions;
+                return await ApiClient.GetMoverPositions(appdata);
             }
             catch (Exception e)
             {
@@ -557,9 +556,7 @@ namespace DallaTo.ViewModels
                 IsBusy = true;
                 List<MoverTracker> news = (await Task.Run(async () =>
                 {
-                    string sid = stationid;
-                    var appdata = await DataStore.GetApiData();
-                    return await ApiClient.GetMoverStationTracks(sid, "no", appdata);
+                    return await ApiClient.GetMoverStationTracks(stationid, "no", await DataStore.GetApiData());
                 }));
                 TimeUpdated = "Updated: " + System.DateTime.Now.ToLongTimeString();
                 StationTracks = new ObservableCollection<MoverTracker>(news);

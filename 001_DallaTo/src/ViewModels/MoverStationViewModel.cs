@@ -171,8 +171,7 @@ namespace DallaTo.ViewModels
                 Name = Title
             };
             await DataStore.UpdateFavHistory(s);
-            bool r = await DataStore.IsFavorite(s);
-            IsFavorite = r;
+            IsFavorite = await DataStore.IsFavorite(s);
         }
     }
 }

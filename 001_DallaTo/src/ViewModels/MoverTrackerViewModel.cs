@@ -42,11 +42,10 @@ namespace DallaTo.ViewModels
             {
                 if (allStations == null)
                 {
-                    var allstations = await Task.Run(async () =>
+                    allStations = await Task.Run(async () =>
                     {
                         return await DataStore.GetMoverStations();
                     });
-                    allStations = allstations;
                 }
 
                 if (allStations != null)
@@ -73,11 +72,10 @@ namespace DallaTo.ViewModels
             {
                 if (HasLocationOn)
                 {
-                    var allstations = await Task.Run(async () =>
+                    allStations = await Task.Run(async () =>
                     {
                         return await DataStore.GetMoverStations();
                     });
-                    allStations = allstations;
                     await ExecuteLoadAllCommand();
 
                 }

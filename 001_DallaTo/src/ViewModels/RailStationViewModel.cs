@@ -337,8 +337,7 @@ namespace DallaTo.ViewModels
                 Name = this.Title
             };
             DataStore.UpdateFavHistory(fav);
-            var isfav = await DataStore.IsFavorite(fav);
-            IsFavorite = isfav;
+            IsFavorite = await DataStore.IsFavorite(fav);
         }
     }
 }

@@ -107,8 +107,7 @@ namespace DallaTo.ViewModels
             {
                 if (allStations == null)
                 {
-                    var alls = await Task.Run(async () => await DataStore.GetTrainStations());
-                    allStations = alls;
+                    allStations = await Task.Run(async () => await DataStore.GetTrainStations());
                     if(!string.IsNullOrEmpty(direction) && !string.IsNullOrEmpty(fromStation))
                     {
                         TrainStation currentStation = allStations.Where(a => a.StationID == fromStation).FirstOrDefault();

@@ -102,8 +102,7 @@ namespace DallaTo.ViewModels
         private async Task LoadAccount()
         {
             try {
-                var account = await DataStore.GetAccount();
-                 var acc = account;
+                var acc = await DataStore.GetAccount();
                 IsBusy = true;
                 if (acc == null || !acc.IsOptedIn)
                 {

@@ -175,7 +175,7 @@ namespace DallaTo.ViewModels
 
 				if (secondsago >= 120)
 				{
-					int mins = (int)secondsago / 60;
+					int mins = secondsago / 60;
 					time = " (" + mins.ToString() + " min ago)";
 
 				}
@@ -545,10 +545,7 @@ namespace DallaTo.ViewModels
 				IsBusy = true;
 				var departures = await Task.Run(async () =>
 				{
-					var id = stationid;
-					var dat = await DataStore.GetApiData();
-
-					return await ApiClient.GetRailStationTracks(id, null, "no", dat);
+					return await ApiClient.GetRailStationTracks(stationid, null, "no", await DataStore.GetApiData());
 				});
 				TimeUpdated = TranslateExtension.Translate("UPDATED") + DateTime.Now.ToLongTimeString();
 				if (departures != null && departures.Any())
@@ -595,9 +592,7 @@ namespace DallaTo.ViewModels
 		{
 			var dat = await DataStore.GetApiData();
 
-			var api = await ApiClient.GetRailShapes(null, dat);
-
-			return api.Cast<ShapeModel>().ToList();
+			return (await ApiClient.GetRailShapes(null, dat)).ToList();
 
 		}
 
@@ -609,9 +604,7 @@ namespace DallaTo.ViewModels
 
 				var dat = await DataStore.GetApiData();
 
-				var res = await ApiClient.GetRailPositions(dat);
-
-				return res;
+				return await ApiClient.GetRailPositions(dat);
 
 
 			}

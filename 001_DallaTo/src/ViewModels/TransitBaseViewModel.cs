@@ -111,9 +111,7 @@ namespace DallaTo.ViewModels
             {
 				if (HasLocationOn)
 				{
-                    Xamarin.Essentials.Location loc = await DataStore.GetLocation();
-
-					Xamarin.Essentials.Location location = loc;
+                    Xamarin.Essentials.Location location = await DataStore.GetLocation();
                     List<HomeNearBy> nearby = await Task.Run(async () =>
 					{
 						double lat = location.Latitude;

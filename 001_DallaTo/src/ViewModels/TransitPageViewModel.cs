@@ -74,8 +74,7 @@ namespace DallaTo.ViewModels
         {
             try
             {
-                System.Collections.Generic.List<ParkRide> allIn = await Task.Run(() => DataStore.GetParkRides());
-                allparkride = allIn;
+                allparkride = await Task.Run(() => DataStore.GetParkRides());
                 allparkride = allparkride.OrderBy(a => a.DistanceToMe).ToList();
                 NearByParkRide = new ObservableCollection<ParkRide>(allparkride.Take(3));
                 ParkRideHeight = parkride.Count() * 95;

@@ -373,8 +373,7 @@ namespace DallaTo.ViewModels
         {
             DateTime origin = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local);
 
-            var r = d.Subtract(origin).TotalMilliseconds;
-            return r;
+            return d.Subtract(origin).TotalMilliseconds;
         }
         private async Task<bool> Report()
         {

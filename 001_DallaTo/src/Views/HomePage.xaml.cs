@@ -531,8 +531,7 @@ namespace DallaTo.Views
                 rowLayout.Children.Add(arrowLayout);
 
                 frame.Content = rowLayout;
-                var viewCell = new ViewCell { View = frame };
-                return viewCell;
+                return new ViewCell { View = frame };
             }
 
             private object FindResource(string key) {
