@@ -1,3 +1,4 @@
+using DallaTo.Data;
 using DallaTo.Helpers;
 using DallaTo.Models;
 using Newtonsoft.Json;
@@ -762,7 +763,7 @@ namespace DallaTo.Services
                 var a = new ApiData()
                 {
                     //app versin here   
-                    appver = "6.0.8",
+                    appver = Constants.APPVERSION,
                     city = city,
                     country = country,
                     device = DeviceInfo.Model,
